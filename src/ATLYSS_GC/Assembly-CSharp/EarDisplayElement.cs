@@ -1,0 +1,5 @@
+using UnityEngine;
+using Mirror;
+
+public class EarDisplayElement : MonoBehaviour
+{ [Header("Ear Conditionals")] public Animator _earAnimator = null; }

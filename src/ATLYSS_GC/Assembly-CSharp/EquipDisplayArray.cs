@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public class EquipDisplayArray : MonoBehaviour { public GameObject[] _displayArray; }
