@@ -1,4 +1,5 @@
 using Mirror;
+using System.Runtime.InteropServices;
 using UnityEngine;
 
 public class PlayerSound : NetworkBehaviour
@@ -31,6 +32,7 @@ public class PlayerSound : NetworkBehaviour
 
     [Header("Character Voice Audio")]
     [SyncVar] public float _voicePitch = 1f;
+    public float Network_voicePitch { get => _voicePitch; [param: In] set => GeneratedSyncVarSetter(value, ref _voicePitch, 1uL, null); }
 
     [Header("Lexicon Audio")] 
     public AudioSource _aSrcLexicon = null;

@@ -9,6 +9,6 @@ public class PlayerStats_Profile
     public int _currentExp = 0;
     public int _skillPoints = 0;
     public int _attributePoints = 0;
-    public StatStruct _baseStatStruct = null;
+    public StatStruct _baseStatStruct;
     public AttributeStruct[] _attributes = null;
 }

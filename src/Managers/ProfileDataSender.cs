@@ -244,11 +244,11 @@ public class ProfileDataSender : MonoBehaviour
     {
         ScriptablePlayerRace _race = GameManager._current.LocateRace(_message._appearanceProfile._setRaceTag);
 
-        _pCast.Init_SkillLibrary(_race);
+        _pCast.Init_SkillLibrary(_race, null, null);
 
         if (!_player._isHostPlayer)
         {
-            _pCast.Target_Client_InitSkillLibrary(_race._raceName);
+            _pCast.Target_Client_InitSkillLibrary(_race._raceName, null, null);
         }
 
         for (int i = 0; i < _pCast._skillLibrary.Count; i++)

@@ -216,7 +216,7 @@ public class ItemMenuCell : TabMenuCell
                 return;
             }
             // Zone Contraints...
-            if (_mainPlayer._playerZoneType != PlayerZone.Town && sEdible._useOnlyInTown == true)
+            if (_mainPlayer._playerZoneType != ZoneType.Safe && sEdible._useOnlyInTown == true)
             {
                 ErrorPromptTextManager.current.Init_ErrorPrompt("Safe Zone Only");
                 return;
@@ -339,7 +339,7 @@ public class ItemMenuCell : TabMenuCell
         if (!_mainPlayer) return;
         if (_bufferCommandRequest) return;
         if (_mainPlayer._currentPlayerCondition != PlayerCondition.Active) return;
-        if (_mainPlayer._currentPlayerAction != PlayerAction.None) return;
+        if (_mainPlayer._currentPlayerAction != PlayerAction.Idle) return;
         if (_mainPlayer._bufferingStatus) return;
         
         var pInventory = _mainPlayer.GetComponent<PlayerInventory>();

@@ -157,7 +157,7 @@ public class CreepSpawner : NetworkBehaviour
 
             Creep _instantiatedCreep = _spawnedCreepObject.GetComponent<Creep>();
 
-            RaycastPathFinder _creepPathCtrl = _instantiatedCreep.GetComponent<RaycastPathFinder>();
+            PathfindController _creepPathCtrl = _instantiatedCreep.GetComponent<PathfindController>();
 
             _instantiatedCreep._scriptCreep = _creepToUnpackFromCreep;
             _instantiatedCreep.Network_creepBaseName = _creepToUnpackFromCreep._creepName;
@@ -217,7 +217,7 @@ public class CreepSpawner : NetworkBehaviour
                         if (_setSpawnerRotationOnSpawn) { _spawnedCreeps[i].transform.rotation = transform.rotation; }
                         else { _spawnedCreeps[i].transform.rotation = Quaternion.Euler(new Vector3(0, Random.Range(0, 360), 0)); }
 
-                        RaycastPathFinder _creepPathCtrl = _spawnedCreeps[i]._pathFindCtrl;
+                        PathfindController _creepPathCtrl = _spawnedCreeps[i]._pathFindCtrl;
                         if (_pathFindNodes.Length != 0)
                         {
                             _creepPathCtrl._pathFindNodes = _pathFindNodes;

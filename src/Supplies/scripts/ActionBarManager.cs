@@ -68,7 +68,7 @@ public class ActionBarManager : MonoBehaviour
 
     void Handle_Actionkeys()
     {
-        if (InputControlManager.current.axisType != InputAxisType.keyboard)
+        if (InputControlManager.current.axisType != AnalogAxisType.Axis_Mouse)
             if (!InputControlManager.current.isGamePad_Actionbar)
                 return;
 
@@ -149,7 +149,7 @@ public class ActionBarManager : MonoBehaviour
             if (_pCast._underGlobalCooldown)
                 _skillIcons[s].color = Color.grey;
 
-            if (_player._currentPlayerAction != PlayerAction.None)
+            if (_player._currentPlayerAction != PlayerAction.Idle)
                 _skillIcons[s].color = Color.grey;
 
             if (_pCombat._isChargingWeapon)

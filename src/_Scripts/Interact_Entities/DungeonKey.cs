@@ -49,4 +49,6 @@ public class DungeonKey : NetworkBehaviour
 
 
     }
+
+    public bool Network_isPickedUp { get => _isPickedUp; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _isPickedUp, 2uL, OnPickupKey); }
 }

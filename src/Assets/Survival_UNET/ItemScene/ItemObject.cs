@@ -223,4 +223,8 @@ public class ItemObject : NetworkBehaviour, IInteractable
         _rb.velocity = new Vector3(0.0f, 12.5f, 0.0f);
         Invoke(nameof(Init_FollowPlayerOnPickup), 0.35f);
     }
+
+    public NetworkIdentity Network_taggedID { get => _taggedID; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _taggedID, 1uL, null); }
+    public ItemStruct Network_itemStruct { get => _itemStruct; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _itemStruct, 2uL, OnItemStructApply); }
+    public int Network_currencyDropAmount { get => _currencyDropAmount; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currencyDropAmount, 4uL, OnCurrencyApply); }
 }

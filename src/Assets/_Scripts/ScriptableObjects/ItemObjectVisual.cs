@@ -414,4 +414,6 @@ public class ItemObjectVisual : NetworkBehaviour
     }
 
     #endregion
+
+    public bool Network_flashItemMesh { get => _flashItemMesh; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _flashItemMesh, 1uL, OnChangeFlashItemMesh); }
 }

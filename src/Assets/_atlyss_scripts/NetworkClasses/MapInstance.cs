@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Mirror;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -40,6 +41,8 @@ public class MapInstance : NetworkBehaviour
     [SerializeField] private bool                 _copyHubMapConditions = false;
     [SyncVar(hook = nameof(OnWeatherConditionChange))] public bool _isWeatherEnabled = false;
     [SyncVar] public bool _isCurrentlyNight = false;
+    public bool Network_isWeatherEnabled { get => _isWeatherEnabled; [param: In] set => GeneratedSyncVarSetter(value, ref _isWeatherEnabled, 2uL, OnWeatherConditionChange); }
+    public bool Network_isCurrentlyNight { get => _isCurrentlyNight; [param: In] set => GeneratedSyncVarSetter(value, ref _isCurrentlyNight, 4uL, null); }
     float _currentWeatherIntervalBuffer   = 0f;
     float _currentDayNightCycleBuffer     = 0f;
     Vector3 _originDirectionalLightRotation = Vector3.zero;

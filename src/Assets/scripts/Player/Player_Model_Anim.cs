@@ -242,7 +242,7 @@ public class PlayerModelAnimManager : MonoBehaviour
         PhysicsScene _scene = gameObject.scene.GetPhysicsScene();
         PlayerMove _move = GetComponentInParent<PlayerMove>();
 
-        if (_move._movementLockType != MovementLockType.Nothing) {
+        if (_move._movementLockType != MovementLockType.None) {
             return;
         }
 

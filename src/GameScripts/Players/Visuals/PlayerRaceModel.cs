@@ -311,7 +311,7 @@ public class PlayerRaceModel : MonoBehaviour
         if (GetComponentInParent<PlayerVisual>())
         {
             PlayerVisual _lookupVisual = GetComponentInParent<PlayerVisual>();
-            if (_lookupVisual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerActions.Passive)
+            if (_lookupVisual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerAction.Idle)
             {
                 return;
             }

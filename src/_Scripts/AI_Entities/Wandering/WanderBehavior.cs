@@ -2,10 +2,10 @@ using UnityEngine;
 using Mirror;
 
 
-[RequireComponent(typeof(RaycastPathFinder))]
+[RequireComponent(typeof(PathfindController))]
 public class WanderBehavior : NetworkBehaviour
 {
-    RaycastPathFinder _pathFindCtrl = null;
+    PathfindController _pathFindCtrl = null;
     
     [Header("Wandering Behavior")]
     public float _wanderingRadius = 7.5f;
@@ -17,7 +17,7 @@ public class WanderBehavior : NetworkBehaviour
     float _wanderResetTimer;
 
     
-    void Awake() => _pathFindCtrl = GetComponent<RaycastPathFinder>();
+    void Awake() => _pathFindCtrl = GetComponent<PathfindController>();
     void Update() => Handle_WanderingBehavior();
 
     [ServerCallback]

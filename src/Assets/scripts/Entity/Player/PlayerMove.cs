@@ -448,7 +448,7 @@ public class PlayerMove : NetworkBehaviour
             return;
         }
 
-        if (_worldSpaceInput == Vector3.zero || _player._currentPlayerAction != PlayerAction.None)
+        if (_worldSpaceInput == Vector3.zero || _player._currentPlayerAction != PlayerAction.Idle)
         {
             _currentRevUpSpeed = 0f;
         }

@@ -340,7 +340,7 @@ public class ItemListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerEx
 
     void Handle_ItemInput()
     {
-        if (Player._mainPlayer._currentPlayerAction != Player.PlayerAction.Idle)
+        if (Player._mainPlayer._currentPlayerAction != PlayerAction.Idle)
             return;
 
         if (_parentItemSlotUI)

@@ -49,7 +49,7 @@ public class SkillListDataEntry : ListDataEntry
 
         switch (Player._mainPlayer._playerZoneType)
         {
-            case Player.PlayerZoneType.Default:
+            case ZoneType.Safe:
 
                 if (_skillStruct._rank <= 0)
                 {
@@ -116,7 +116,7 @@ public class SkillListDataEntry : ListDataEntry
 
     public void Init_DragSkillIcon()
     {
-        if (Player._mainPlayer._playerZoneType != Player.PlayerZoneType.Default)
+        if (Player._mainPlayer._playerZoneType != ZoneType.Safe)
         {
             ErrorPromptTextManager.current.Init_ErrorPrompt("Cannot Attune Here");
             return;

@@ -467,6 +467,56 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
             }
         }
     }
+
+    void OnConditionsUpdated(SyncList<string>.Operation _op, int _index, string _oldCondition, string _newCondition)
+    {
+        if (_op == SyncList<string>.Operation.OP_ADD)
+        {
+            ScriptableCondition _scriptCondition = GameManager._current.LocateCondition(_newCondition);
+            if (!_scriptCondition)
+                return;
+
+            ConditionData _condition = new ConditionData
+            {
+                _scriptableCondition = _scriptCondition,
+                _currentDuration = _scriptCondition._duration
+            };
+
+            if (_scriptCondition._conditionEffectPrefab)
+            {
+                _condition._conditionEffectObject = PoolManager._current.RequestObject(_scriptCondition._conditionEffectPrefab.name, 0f);
+                _condition._conditionEffectObject.transform.position = transform.position;
+            }
+
+            _appliedConditions.Add(_condition);
+
+            if (_scriptCondition._repeatRate <= 0)
+                _scriptCondition.Init_ConditionEffect(this);
+
+            if (isLocalPlayer && _scriptCondition._displayConditionOnUI)
+                InGameUI._current.Add_ConditionListEntry(_condition);
+        }
+
+        if (_op == SyncList<string>.Operation.OP_REMOVEAT && _index < _appliedConditions.Count)
+        {
+            ConditionData _condition = _appliedConditions[_index];
+            _appliedConditions.RemoveAt(_index);
+            _condition._scriptableCondition.End_ConditionEffect(this);
+
+            if (_condition._conditionEffectObject)
+                PoolManager._current.Init_ReturnObjectToContainer(_condition._conditionEffectObject);
+
+            if (isLocalPlayer)
+            {
+                ConditionListDataEntry _entry = InGameUI._current._conditionDataEntires.Find(x => x._conditionData == _condition);
+                if (_entry)
+                {
+                    InGameUI._current._conditionDataEntires.Remove(_entry);
+                    Destroy(_entry.gameObject);
+                }
+            }
+        }
+    }
     #endregion
 
     #region Server RPC Counters
@@ -1445,4 +1495,8 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
     }
     #endregion
     #endregion
+
+    public int Network_currentHealth { get => _currentHealth; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentHealth, 1uL, OnHealthChange); }
+    public int Network_currentMana { get => _currentMana; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentMana, 2uL, OnManaChange); }
+    public int Network_currentStamina { get => _currentStamina; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentStamina, 4uL, null); }
 }

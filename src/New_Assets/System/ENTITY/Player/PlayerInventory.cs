@@ -252,6 +252,38 @@ public partial class PlayerInventory : NetworkBehaviour
         }
     }
 
+    void OnInventoryUpdated(SyncList<ItemStruct>.Operation _op, int _index, ItemStruct _oldItem, ItemStruct _newItem)
+    {
+        if (_op == SyncList<ItemStruct>.Operation.OP_REMOVEAT)
+        {
+            _heldItems.RemoveAt(_index);
+            _scriptableItems.RemoveAt(_index);
+            return;
+        }
+
+        ItemData _itemData = new ItemData
+        {
+            _itemName = _newItem._itemName,
+            _statStruct = _newItem._statStruct,
+            _quantity = _newItem._quantity,
+            _maxQuantity = _newItem._maxQuantity,
+            _isEquipped = _newItem._isEquipped,
+            _isAltWeapon = _newItem._isAltWeapon,
+            _slotNumber = _newItem._slotNumber
+        };
+
+        if (_op == SyncList<ItemStruct>.Operation.OP_ADD)
+        {
+            _heldItems.Insert(_index, _itemData);
+            _scriptableItems.Insert(_index, GameManager._current.LocateItem(_newItem._itemName));
+        }
+        else
+        {
+            _heldItems[_index] = _itemData;
+            _scriptableItems[_index] = GameManager._current.LocateItem(_newItem._itemName);
+        }
+    }
+
     // Update is called once per frame
     void Update()
     {
@@ -327,4 +359,6 @@ public partial class PlayerInventory : NetworkBehaviour
         }
     }
 
+    public MaxInventorySlotStruct Network_maxInventoryStruct { get => _maxInventoryStruct; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _maxInventoryStruct, 1uL, null); }
+    public int Network_currentCurrency { get => _currentCurrency; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentCurrency, 16uL, null); }
 }

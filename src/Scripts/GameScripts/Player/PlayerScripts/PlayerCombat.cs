@@ -290,7 +290,7 @@ public class PlayerCombat : NetworkBehaviour {
             {
                 ErrorPromptTextManager.current.Init_ErrorPrompt("Busy");
             }
-            else if (_pMove._movementLockType != MovementLockType.NoMovementLock)
+            else if (_pMove._movementLockType != MovementLockType.None)
             {
                 ErrorPromptTextManager.current.Init_ErrorPrompt("Stunned");
             }
@@ -376,7 +376,7 @@ public class PlayerCombat : NetworkBehaviour {
             return;
         }
 
-        if (_pMove._movementLockType != MovementLockType.NoMovementLock)
+        if (_pMove._movementLockType != MovementLockType.None)
         {
             return;
         }
@@ -516,7 +516,7 @@ public class PlayerCombat : NetworkBehaviour {
             return;
         }
 
-        if (_pMove._movementLockType != MovementLockType.NoMovementLock)
+        if (_pMove._movementLockType != MovementLockType.None)
         {
             return;
         }
@@ -1118,4 +1118,8 @@ public class PlayerCombat : NetworkBehaviour {
             _currentAttackConditionBuffer = 0.5f;
         }
     }
+
+    public WeaponSheathCondition Network_currentSheathCondition { get => _currentSheathCondition; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentSheathCondition, 1uL, OnWeaponSheatheChange); }
+    public bool Network_isUsingAltWeapon { get => _isUsingAltWeapon; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _isUsingAltWeapon, 2uL, null); }
+    public bool Network_isBlocking { get => _isBlocking; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _isBlocking, 4uL, OnBlockingChange); }
 }

@@ -59,6 +59,13 @@ public partial class PlayerCasting : NetworkBehaviour
         for (int i = 0; i < _syncSkills.Count; i++) { OnSkillsUpdated(0, i, new SkillStruct(), _syncSkills[i]); }
     }
 
+    void OnSkillsUpdated(SyncList<SkillStruct>.Operation _op, int _index, SkillStruct _oldSkill, SkillStruct _newSkill)
+    {
+        if (_op == SyncList<SkillStruct>.Operation.OP_ADD) { _playerSkillStructs.Insert(_index, _newSkill); }
+        else if (_op == SyncList<SkillStruct>.Operation.OP_SET) { _playerSkillStructs[_index] = _newSkill; }
+        else { _playerSkillStructs.RemoveAt(_index); }
+    }
+
     void Update()
     {
         Iterate_SkillLoadout();
@@ -120,7 +127,7 @@ public partial class PlayerCasting : NetworkBehaviour
     public void Cmd_AssignSkillToLoadout(int _libIndex, SkillStruct _newSkillStruct)
     {
         //CAN'T UPDATE LOADOUT IN ZONES
-        if (_player._playerZoneType != PlayerZoneType.Safezone) { return; }
+        if (_player._playerZoneType != ZoneType.Safe) { return; }
         if (_libIndex < 0 || _libIndex >= _syncSkills.Count) { return; }
         if (_newSkillStruct._isAppliedToLoadout && (_newSkillStruct._loadoutIndex < 0 || _newSkillStruct._loadoutIndex >= _skillLoadoutSlots.Length)) { return; }
         if (!_newSkillStruct._isAppliedToLoadout && (_newSkillStruct._loadoutIndex < -1 || _newSkillStruct._loadoutIndex >= _skillLoadoutSlots.Length)) { return; }
@@ -158,7 +165,7 @@ public partial class PlayerCasting : NetworkBehaviour
     [Command]
     public void Cmd_ClearSkillLoadout()
     {
-        if (_player._playerZoneType != PlayerZoneType.Safezone) { return; }
+        if (_player._playerZoneType != ZoneType.Safe) { return; }
 
         for (int i = 0; i < _syncSkills.Count; i++)
         {

@@ -87,6 +87,13 @@ public partial class PlayerStats : NetworkBehaviour
             OnAttributesUpdated(SyncList<AttributeStruct>.Operation.OP_ADD, i, new AttributeStruct(), _syncAttributes[i]);
         }
     }
+
+    void OnAttributesUpdated(SyncList<AttributeStruct>.Operation _op, int _index, AttributeStruct _oldAttribute, AttributeStruct _newAttribute)
+    {
+        if (_op == SyncList<AttributeStruct>.Operation.OP_ADD) _playerAttributes.Insert(_index, _newAttribute);
+        else if (_op == SyncList<AttributeStruct>.Operation.OP_SET) _playerAttributes[_index] = _newAttribute;
+        else _playerAttributes.RemoveAt(_index);
+    }
     #endregion
 
     #region - Update Logic -
@@ -597,8 +604,8 @@ public partial class PlayerStats : NetworkBehaviour
     public void Cmd_ApplyAttributePoints(int[] _attributeValues, int[] _pointsSpent)
     {
         NetworkWriterPooled writer = NetworkWriterPool.Get();
-        GeneratedNetworkCode._Write_Array_003CSystem_002EInt32_003E(writer, _attributeValues);
-        GeneratedNetworkCode._Write_Array_003CSystem_002EInt32_003E(writer, _pointsSpent);
+        GeneratedNetworkCode._Write_System_Int32_Array(writer, _attributeValues);
+        GeneratedNetworkCode._Write_System_Int32_Array(writer, _pointsSpent);
         SendCommandInternal("System.Void PlayerStats::Cmd_ApplyAttributePoints(System.Int32[],System.Int32[])", writer, 0, requiresAuthority: true);
         NetworkWriterPool.Return(writer);
     }
@@ -650,7 +657,7 @@ public partial class PlayerStats : NetworkBehaviour
         }
         else
         {
-            ((PlayerStats)obj).UserCode_Cmd_ApplyAttributePoints__Int32Array__Int32Array(GeneratedNetworkCode._Read_Array_003CSystem_002EInt32_003E(reader), GeneratedNetworkCode._Read_Array_003CSystem_002EInt32_003E(reader));
+            ((PlayerStats)obj).UserCode_Cmd_ApplyAttributePoints__Int32Array__Int32Array(GeneratedNetworkCode._Read_System_Int32_Array(reader), GeneratedNetworkCode._Read_System_Int32_Array(reader));
         }
     }
 

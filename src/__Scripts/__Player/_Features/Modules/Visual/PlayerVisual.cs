@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using Mirror;
 
@@ -36,6 +37,7 @@ public class PlayerVisual : NetworkBehaviour
 
     [Header("Player Visual Parameters")]
     [SyncVar] public PlayerAppearanceStruct _playerAppearanceStruct;
+    public PlayerAppearanceStruct Network_playerAppearanceStruct { get => _playerAppearanceStruct; [param: In] set => GeneratedSyncVarSetter(value, ref _playerAppearanceStruct, 1uL, null); }
     //\\ \\
 
     //// Animator Settings \\\\

@@ -8,7 +8,8 @@ public class PathfindController : NetworkBehaviour
     public Rigidbody _rb;
     [Header("Movement Params")]
     public float _baseMovSpeed;
-    float _currentMovSpeed;
+    public float _currentMovSpeed;
+    public float _turnSpeed = 25.5f;
     public bool _disablePathing = false;
 
     [Header("Gravity")]
@@ -27,6 +28,13 @@ public class PathfindController : NetworkBehaviour
 
     [Header("Pathfinding")]
     public Transform _target;
+    public Transform[] _pathFindNodes = new Transform[0];
+    public float _timeBetweenNodes = 7.5f;
+    public bool _canPatrolNodes = true;
+    int _currentNodeIndex = 0;
+    float _currentNodeTimer = 0f;
+    public Collider _pushCollider = null;
+    public bool _blocked = false;
 
     [Header("Target Stopping Distance")]
     public float _targetStoppingDistance = 6.5f;
@@ -68,7 +76,11 @@ public class PathfindController : NetworkBehaviour
         }
     }
 
-    void Update() => Handle_CalculatePathing();
+    void Update()
+    {
+        Handle_PatrolNodes();
+        Handle_CalculatePathing();
+    }
     void FixedUpdate() 
     {
         Handle_FollowPathing();
@@ -91,6 +103,22 @@ public class PathfindController : NetworkBehaviour
         }
 
         return false;
+    }
+
+    [ServerCallback]
+    void Handle_PatrolNodes()
+    {
+        if (!NetworkServer.active) return;
+        if (!_canPatrolNodes || _pathFindNodes.Length == 0)
+            return;
+
+        _currentNodeTimer += Time.deltaTime;
+        if (_currentNodeTimer < _timeBetweenNodes)
+            return;
+
+        _currentNodeTimer = 0f;
+        _currentNodeIndex = (_currentNodeIndex + 1) % _pathFindNodes.Length;
+        _target = _pathFindNodes[_currentNodeIndex];
     }
 
     [ServerCallback]
@@ -253,7 +281,7 @@ public class PathfindController : NetworkBehaviour
             }
 
             // The following applies a directionary rotation towards where the ik should face.
-            else transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(_dirDestination), 25.5f * Time.deltaTime);
+            else transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(_dirDestination), _turnSpeed * Time.deltaTime);
         }
 
         if (!_target && _distance <= _distanceToNextCorner)
@@ -267,6 +295,7 @@ public class PathfindController : NetworkBehaviour
 
         RaycastHit _hitObject;
         bool _castHit = Physics.SphereCast(_rayCaster_jumpCheck.position, 3.5f, Vector3.up, out _hitObject, float.PositiveInfinity, LayerMask.GetMask("PlayerObject"));
+        _blocked = _castHit;
         if (_castHit) 
             return;
 

@@ -76,7 +76,7 @@ public class Creep : NetworkBehaviour {
 
     public bool _suppressWandererBehavior = false;
 
-    [HideInInspector] public RaycastPathFinder _pathFindCtrl = null;
+    [HideInInspector] public PathfindController _pathFindCtrl = null;
     [HideInInspector] public WanderBehavior _wanderBehavior = null;
     [HideInInspector] public Rigidbody _creepRB = null;
     [HideInInspector] public ScriptableCombatElement _combatElement = null;
@@ -111,7 +111,7 @@ public class Creep : NetworkBehaviour {
         _statusEntity = GetComponent<StatusEntity>();
         _itemDropEntity = GetComponent<ItemDropEntity>();
         _rendModify = GetComponent<RenderModify>();
-        _pathFindCtrl = GetComponent<RaycastPathFinder>();
+        _pathFindCtrl = GetComponent<PathfindController>();
         _wanderBehavior = GetComponent<WanderBehavior>();
         _creepRB = GetComponent<Rigidbody>();
 
@@ -918,9 +918,9 @@ public class Creep : NetworkBehaviour {
         main1.startColor = _scriptCreep._creepGibColor;
         subEmit1.startColor = _scriptCreep._creepGibSubColor;
     }
-}
 
-public class CreepThreatSlot {
-    public NetworkIdentity _netObj;
-    public float _currentThreat;
+    public string Network_creepBaseName { get => _creepBaseName; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _creepBaseName, 1uL, null); }
+    public CreepCondition Network_currentCreepCondition { get => _currentCreepCondition; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentCreepCondition, 2uL, null); }
+    public StatStruct Network_creepStatStruct { get => _creepStatStruct; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _creepStatStruct, 4uL, null); }
+    public NetworkIdentity Network_aggroedNetObj { get => _aggroedNetObj; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _aggroedNetObj, 32uL, null); }
 }

@@ -1,0 +1,27 @@
+// The Unity player's part: registers the scenes (0: the bootstrap scene, 1: the main scene, and the map
+// scenes by path) and the prefabs, then loads scene 0 as the player does, so that AutoLoad brings up the main
+// scene. The tests start the game through this same code.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Launcher
+{
+    public static class Game
+    {
+        public static string ResourcesFolder => Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static string DefaultDataPath => Path.Combine(AppContext.BaseDirectory, "ATLYSS_Data");
+
+        public static void Start(string dataPath)
+        {
+            EngineHost.Start(dataPath, ResourcesFolder);
+            Prefabs.Build();
+            EngineHost.RegisterScene(0, "Assets/Scenes/bootstrap.unity", BuildBootstrap);
+            EngineHost.RegisterScene(1, "Assets/Scenes/main.unity", MainScene.Build);
+            MapScenes.Register();
+            EngineHost.LoadFirstScene();
+        }
+
+        static void BuildBootstrap() => Blanks.Set(new GameObject("_autoLoad").AddComponent<AutoLoad>(), "isBootStrapScene", true);
+    }
+}

@@ -1,0 +1,36 @@
+// The prefabs the game instantiates, as the project's prefab files would hold them (components and wiring;
+// the art is blank): list entries, the player, the creep, the item object and the pooled objects.
+using System;
+using UnityEngine;
+using Mirror;
+using static Launcher.Blanks;
+
+namespace Launcher
+{
+    public static class Prefabs
+    {
+        public static GameObject Player, Creep, ItemObject, Container, PeerListEntry, InstanceListEntry, CharacterSelectEntry;
+
+        public static void Build()
+        {
+            Container = Prefab("_container");
+            PeerListEntry = Prefab("_peerListEntry", typeof(RectTransform), typeof(HC_PeerListEntry));
+            InstanceListEntry = Prefab("_instanceListEntry", typeof(RectTransform), typeof(HC_InstanceListEntry));
+            CharacterSelectEntry = Prefab("_characterSelectEntry", typeof(RectTransform), typeof(CharacterSelectListDataEntry));
+            Player = Prefab("_player", typeof(NetworkIdentity), typeof(CharacterController), typeof(global::Player), typeof(StatusEntity),
+                typeof(PlayerStats), typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerCasting), typeof(PlayerCombat),
+                typeof(PlayerMove), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerInteract), typeof(PlayerTargeting),
+                typeof(PlayerClimbing), typeof(PlayerWater), typeof(PlayerGroundConstraint), typeof(PlayerDungeoneering),
+                typeof(PlayerLexicon), typeof(ChatBehaviour));
+            Creep = Prefab("_creep", typeof(NetworkIdentity), typeof(Rigidbody), typeof(StatusEntity), typeof(global::Creep), typeof(PathfindController));
+            ItemObject = Prefab("_itemObject", typeof(NetworkIdentity), typeof(Rigidbody), typeof(global::ItemObject), typeof(ItemObjectVisual));
+        }
+
+        static GameObject Prefab(string name, params Type[] components) => EngineHost.BuildPrefab(() =>
+        {
+            var go = new GameObject(name, components);
+            Fill(go);
+            return go;
+        });
+    }
+}

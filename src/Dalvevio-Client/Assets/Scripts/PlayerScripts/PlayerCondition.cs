@@ -1,0 +1,7 @@
+// A player's state: connecting, active, or dead.
+public enum PlayerCondition : byte
+{
+    Connecting,
+    Active,
+    Dead
+}

@@ -1,0 +1,6 @@
+// Whether a creep aggroes on players it sees (Hostile) or only when hit (Neutral).
+public enum CreepHostilityCondition
+{
+    Neutral,
+    Hostile
+}

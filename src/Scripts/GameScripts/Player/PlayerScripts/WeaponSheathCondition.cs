@@ -1,0 +1,6 @@
+// Whether a player's weapon is put away or drawn.
+public enum WeaponSheathCondition
+{
+    Sheathed,
+    Unsheathed
+}

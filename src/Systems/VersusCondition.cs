@@ -1,0 +1,6 @@
+// Whether a player can be hit by other players (Pvp) or not.
+public enum VersusCondition
+{
+    Pve,
+    Pvp
+}

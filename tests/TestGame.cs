@@ -1,0 +1,73 @@
+// Starts the game as the Launcher does, in a fresh data folder, with a terminal as standard input (as the
+// dedicated server's console expects) and the log's errors collected.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame
+{
+    public static readonly List<string> Errors = new List<string>();
+    public static string DataPath { get; private set; }
+    static int _terminal = -1;
+
+    static TestGame()
+    {
+        EngineHost.LogReceived += (message, type) => { if (type != LogType.Log && type != LogType.Warning) Errors.Add(message); };
+        OpenTerminal();
+    }
+
+    // A fresh game at its main menu; dataPath reuses a data folder (a restart of the program).
+    public static void Start(string dataPath = null)
+    {
+        DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "atlyss-tests", Guid.NewGuid().ToString("N"));
+        Errors.Clear();
+        Launcher.Game.Start(DataPath);
+        Assert.True(EngineHost.RunUntil(() => MainMenuManager._current != null && ProfileDataManager._current._hostSettingsProfile != null, 300));
+        EngineHost.Run(2);
+    }
+
+    public static void Frames(int count) => EngineHost.Run(count);
+    public static void Seconds(float seconds) => EngineHost.Run((int)(seconds * 60f) + 1);
+    public static bool Until(Func<bool> condition, float seconds = 10f) => EngineHost.RunUntil(condition, (int)(seconds * 60f));
+
+    public static T Field<T>(object target, string name) => (T)Launcher.Blanks.Get(target, name);
+
+    public static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    // Keys typed at the terminal, as a user types them at the dedicated server's console.
+    public static void Type(string line)
+    {
+        byte[] bytes = Encoding.ASCII.GetBytes(line + "\r");
+        write(_terminal, bytes, bytes.Length);
+        System.Threading.Thread.Sleep(50);
+        Frames(line.Length + 3);
+    }
+
+    static void OpenTerminal()
+    {
+        _terminal = posix_openpt(2 | 0x100);
+        grantpt(_terminal);
+        unlockpt(_terminal);
+        dup2(open(Marshal.PtrToStringAnsi(ptsname(_terminal)), 2 | 0x100), 0);
+    }
+    [DllImport("libc")] static extern int posix_openpt(int flags);
+    [DllImport("libc")] static extern int grantpt(int fd);
+    [DllImport("libc")] static extern int unlockpt(int fd);
+    [DllImport("libc")] static extern IntPtr ptsname(int fd);
+    [DllImport("libc")] static extern int open(string path, int flags);
+    [DllImport("libc")] static extern int dup2(int oldFd, int newFd);
+    [DllImport("libc")] static extern int write(int fd, byte[] buffer, int count);
+}
