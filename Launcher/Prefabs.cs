@@ -9,7 +9,8 @@ namespace Launcher
 {
     public static class Prefabs
     {
-        public static GameObject Player, Creep, ItemObject, Container, PeerListEntry, InstanceListEntry, CharacterSelectEntry;
+        public static GameObject Player, Creep, ItemObject, Container, PeerListEntry, InstanceListEntry, CharacterSelectEntry,
+            ConditionEntry, ItemEntry, AttributeEntry, SkillEntry;
 
         public static void Build()
         {
@@ -17,6 +18,10 @@ namespace Launcher
             PeerListEntry = Prefab("_peerListEntry", typeof(RectTransform), typeof(HC_PeerListEntry));
             InstanceListEntry = Prefab("_instanceListEntry", typeof(RectTransform), typeof(HC_InstanceListEntry));
             CharacterSelectEntry = Prefab("_characterSelectEntry", typeof(RectTransform), typeof(CharacterSelectListDataEntry));
+            ConditionEntry = Prefab("_conditionEntry", typeof(RectTransform), typeof(ConditionListDataEntry));
+            ItemEntry = Prefab("_itemEntry", typeof(RectTransform), typeof(ItemListDataEntry));
+            AttributeEntry = Prefab("_attributeEntry", typeof(RectTransform), typeof(AttributeListDataEntry));
+            SkillEntry = Prefab("_skillEntry", typeof(RectTransform), typeof(SkillListDataEntry));
             Player = Prefab("_player", typeof(NetworkIdentity), typeof(CharacterController), typeof(global::Player), typeof(StatusEntity),
                 typeof(PlayerStats), typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerCasting), typeof(PlayerCombat),
                 typeof(PlayerMove), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerInteract), typeof(PlayerTargeting),
