@@ -16,6 +16,7 @@ namespace Launcher
         {
             EngineHost.Start(dataPath, ResourcesFolder);
             Prefabs.Build();
+            RaceModels.Register();
             EngineHost.RegisterScene(0, "Assets/Scenes/bootstrap.unity", BuildBootstrap);
             EngineHost.RegisterScene(1, "Assets/Scenes/main.unity", MainScene.Build);
             MapScenes.Register();

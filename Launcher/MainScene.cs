@@ -49,7 +49,10 @@ namespace Launcher
             create._charSelectManager = menu.GetComponent<CharacterSelectManager>();
             create._scriptablePlayerRaces = Resources.LoadAll<ScriptablePlayerRace>("_RACE");
             create._raceDisplayModels = new PlayerRaceModel[create._scriptablePlayerRaces.Length];
-            var tabs = new MenuElement[3];
+            Transform stage = Make("_characterStage", menu.transform).transform;
+            for (int i = 0; i < create._raceDisplayModels.Length; i++)
+                create._raceDisplayModels[i] = Object.Instantiate(create._scriptablePlayerRaces[i]._raceModel, stage).GetComponent<PlayerRaceModel>();
+            var tabs = new MenuElement[4];
             for (int i = 0; i < tabs.Length; i++) tabs[i] = Element("_customizationTab" + i, menu.transform);
             Set(create, "_customizationTabs", tabs);
             return mainMenu;

@@ -1,10 +1,65 @@
-// The map scenes, registered by path as the build settings list them.
+// The map scenes, registered by path as the build settings list them, in their plainest form: a MapInstance
+// with its ground, tagged spawn points and the portals between the maps.
+using UnityEngine;
+using Mirror;
+using static Launcher.Blanks;
+
 namespace Launcher
 {
     public static class MapScenes
     {
         public const string Hub = "Assets/Scenes/map_hub.unity";
+        public const string Field = "Assets/Scenes/map_field.unity";
 
-        public static void Register() { }
+        public static void Register()
+        {
+            EngineHost.RegisterScene(2, Hub, () =>
+            {
+                MapInstance map = Map("Sanctum", ZoneType.Safe);
+                map._isHubMap = true;
+                map._unloadMapIfEmpty = false;
+                Spawn(map, "startPoint", new Vector3(0f, 1f, 0f));
+                Spawn(map, "fromField", new Vector3(0f, 1f, 20f));
+                Portal(map, new Vector3(0f, 1f, 25f), Field, "fromHub");
+                Fill(map.gameObject);
+            });
+            EngineHost.RegisterScene(3, Field, () =>
+            {
+                MapInstance map = Map("Outer Field", ZoneType.Field);
+                Spawn(map, "fromHub", new Vector3(0f, 1f, 0f));
+                Portal(map, new Vector3(0f, 1f, -5f), Hub, "fromField");
+                Fill(map.gameObject);
+            });
+        }
+
+        static MapInstance Map(string name, ZoneType zone)
+        {
+            GameObject root = Make("_mapInstance", null, typeof(NetworkIdentity), typeof(MapInstance));
+            var map = root.GetComponent<MapInstance>();
+            map._mapName = name;
+            map._zoneType = zone;
+            map._environmentGroup = Make("_environment", root.transform);
+            GameObject ground = Make("_ground", map._environmentGroup.transform, typeof(BoxCollider));
+            ground.layer = LayerMask.NameToLayer("Ground");
+            ground.GetComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            return map;
+        }
+
+        static void Spawn(MapInstance map, string tag, Vector3 position)
+        {
+            var spawn = Make<SpawnPoint>("_spawnPoint_" + tag, map.transform);
+            spawn._spawnPointTag = tag;
+            spawn.transform.position = position;
+        }
+
+        static void Portal(MapInstance map, Vector3 position, string scene, string spawnTag)
+        {
+            GameObject go = Make("_portal", map.transform, typeof(NetworkIdentity), typeof(SphereCollider), typeof(Portal), typeof(AudioSource));
+            go.layer = LayerMask.NameToLayer("Interactable");
+            go.transform.position = position;
+            go.GetComponent<SphereCollider>().isTrigger = true;
+            go.GetComponent<Portal>()._scenePortal = new ScenePortal { _subScene = scene, _spawnPointTag = spawnTag };
+        }
     }
 }

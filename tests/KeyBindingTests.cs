@@ -1,5 +1,6 @@
 // Key bindings (InputControlManager): the defaults of each axis type, saved to inputProfile.json and loaded back.
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class KeyBindingTests
@@ -23,5 +24,26 @@ public class KeyBindingTests
         TestGame.Start(TestGame.DataPath);
         Assert.Equal(AnalogAxisType.Axis_Playstation, InputControlManager.current.axisType);
         Assert.Equal("Joystick1Button8", InputControlManager.current.inputProfile.statMenuInput);
+    }
+
+    [Fact]
+    public void The_bound_keys_are_the_ones_the_input_reads()
+    {
+        TestGame.Start();
+        InputControlManager input = InputControlManager.current;
+        EngineHost.SetKey(KeyCode.W, true);
+        TestGame.Frames(2);
+        Assert.Equal(1f, input.vert_input);
+        EngineHost.SetKey(KeyCode.W, false);
+        input.inputProfile.forwardInput = KeyCode.UpArrow.ToString();
+        input.SaveInputData();
+        input.LoadInputData();
+        EngineHost.SetKey(KeyCode.UpArrow, true);
+        TestGame.Frames(2);
+        Assert.Equal(KeyCode.UpArrow, input.forward);
+        Assert.Equal(1f, input.vert_input);
+        EngineHost.SetKey(KeyCode.UpArrow, false);
+        TestGame.Frames(2);
+        Assert.Equal(0f, input.vert_input);
     }
 }

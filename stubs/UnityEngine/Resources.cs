@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using UnityEngine.Serialization;
 
@@ -18,7 +19,20 @@ namespace UnityEngine
         {
             var asset = (ScriptableObject)Activator.CreateInstance(type, true);
             Serializer.FillNulls(asset);
+            asset.Awaken();
             return asset;
+        }
+
+        // Unity's messages to a ScriptableObject once its fields are in: Awake, then OnEnable.
+        internal void Awaken()
+        {
+            foreach (string message in new[] { "Awake", "OnEnable" })
+                for (Type t = GetType(); t != typeof(ScriptableObject); t = t.BaseType)
+                    if (t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) is MethodInfo m)
+                    {
+                        m.Invoke(this, null);
+                        break;
+                    }
         }
     }
 
@@ -86,11 +100,13 @@ namespace UnityEngine
             if (!File.Exists(file)) return null;
             using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file));
             string typeName = doc.RootElement.GetProperty("$type").GetString();
-            ScriptableObject asset = ScriptableObject.CreateInstance(FindType(typeName) ?? throw new InvalidDataException($"{file}: unknown type {typeName}"));
+            Type type = FindType(typeName) ?? throw new InvalidDataException($"{file}: unknown type {typeName}");
+            var asset = (ScriptableObject)Activator.CreateInstance(type, true);
             asset.name = Path.GetFileName(path);
             _assets[path] = asset;
             Serializer.Read(asset, doc.RootElement, Resolve);
             Serializer.FillNulls(asset);
+            asset.Awaken();
             return asset;
         }
         static Object Resolve(JsonElement value, Type type)

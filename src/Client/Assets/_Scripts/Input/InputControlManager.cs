@@ -246,8 +246,34 @@ public class InputControlManager : MonoBehaviour
 
             axisType = inputProfile.axisType;
             altAxis_Sensitivity = inputProfile.altAxisSensitivity;
+
+            forward = Get_KeyCode(inputProfile.forwardInput);
+            backward = Get_KeyCode(inputProfile.backwardInput);
+            left = Get_KeyCode(inputProfile.leftInput);
+            right = Get_KeyCode(inputProfile.rightInput);
+            jump = Get_KeyCode(inputProfile.jumpInput);
+            dash = Get_KeyCode(inputProfile.dashInput);
+            lockDirection = Get_KeyCode(inputProfile.lockDirection);
+            interact = Get_KeyCode(inputProfile.interactInput);
+            attack = Get_KeyCode(inputProfile.attackInput);
+            actionBar_0 = Get_KeyCode(inputProfile.actionBarInput_0);
+            actionBar_1 = Get_KeyCode(inputProfile.actionBarInput_1);
+            actionBar_2 = Get_KeyCode(inputProfile.actionBarInput_2);
+            actionBar_3 = Get_KeyCode(inputProfile.actionBarInput_3);
+            actionBar_4 = Get_KeyCode(inputProfile.actionBarInput_4);
+            actionBar_5 = Get_KeyCode(inputProfile.actionBarInput_5);
+            gamepad_InitActionbar = Get_KeyCode(inputProfile.gamepad_actionBarInitializeInput);
+            healthPotion = Get_KeyCode(inputProfile.healthPotionInput);
+            manaPotion = Get_KeyCode(inputProfile.manaPotionInput);
+            statMenu = Get_KeyCode(inputProfile.statMenuInput);
+            disconnect = Get_KeyCode(inputProfile.disconnectInput);
+            enterChat = Get_KeyCode(inputProfile.enterChatInput);
+            hideChatbox = Get_KeyCode(inputProfile.hideChatInput);
+            scaleChatbox = Get_KeyCode(inputProfile.scaleChatInput);
         }
     }
+
+    KeyCode Get_KeyCode(string _input) => System.Enum.TryParse(_input, out KeyCode _key) ? _key : KeyCode.None;
     public void ChangeAxisType(int type)
     {
         axisType = (AnalogAxisType)(byte)type;
