@@ -22,11 +22,7 @@ namespace Launcher
             ItemEntry = Prefab("_itemEntry", typeof(RectTransform), typeof(ItemListDataEntry));
             AttributeEntry = Prefab("_attributeEntry", typeof(RectTransform), typeof(AttributeListDataEntry));
             SkillEntry = Prefab("_skillEntry", typeof(RectTransform), typeof(SkillListDataEntry));
-            Player = Prefab("_player", typeof(NetworkIdentity), typeof(CharacterController), typeof(global::Player), typeof(StatusEntity),
-                typeof(PlayerStats), typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerCasting), typeof(PlayerCombat),
-                typeof(PlayerMove), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerInteract), typeof(PlayerTargeting),
-                typeof(PlayerClimbing), typeof(PlayerWater), typeof(PlayerGroundConstraint), typeof(PlayerDungeoneering),
-                typeof(PlayerLexicon), typeof(ChatBehaviour));
+            Player = PlayerPrefab.Build();
             Creep = Prefab("_creep", typeof(NetworkIdentity), typeof(Rigidbody), typeof(StatusEntity), typeof(global::Creep), typeof(PathfindController));
             ItemObject = Prefab("_itemObject", typeof(NetworkIdentity), typeof(Rigidbody), typeof(global::ItemObject), typeof(ItemObjectVisual));
         }

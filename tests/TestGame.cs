@@ -32,9 +32,52 @@ public static class TestGame
         EngineHost.Run(2);
     }
 
+    // Creates a character in the slot through the character creation screen, as a user does, and returns to
+    // character select.
+    public static void CreateCharacter(int slot, string nickname, int race = 0)
+    {
+        MainMenuManager menu = MainMenuManager._current;
+        CharacterCreationManager creation = menu.GetComponent<CharacterCreationManager>();
+        menu.Set_MenuCondition(1);
+        ProfileDataManager._current.Set_FileIndex(slot);
+        menu.Set_MenuCondition(2);
+        creation.SelectRace(race);
+        Frames(30);
+        Field<UnityEngine.UI.InputField>(creation, "_characterNameInputField").text = nickname;
+        creation.CreateCharacter();
+        Frames(2);
+    }
+
+    // Enters the game with the character in the slot, in the given host mode (0 solo, 1 host), and waits until
+    // the player is in game.
+    public static Player EnterGame(int slot, int hostMode = 0)
+    {
+        MainMenuManager menu = MainMenuManager._current;
+        menu.Set_HostMode(hostMode);
+        menu.Set_MenuCondition(1);
+        ProfileDataManager._current.Set_FileIndex(slot);
+        Frames(2);
+        menu.GetComponent<CharacterSelectManager>().Select_CharacterFile();
+        Assert.True(Until(() => Player._mainPlayer != null && Player._mainPlayer._currentGameCondition == GameCondition.In_Game, 20));
+        return Player._mainPlayer;
+    }
+
     public static void Frames(int count) => EngineHost.Run(count);
     public static void Seconds(float seconds) => EngineHost.Run((int)(seconds * 60f) + 1);
     public static bool Until(Func<bool> condition, float seconds = 10f) => EngineHost.RunUntil(condition, (int)(seconds * 60f));
+
+    // Steps frames at their real pace (about 60 a second) until the condition holds: for waits on another process.
+    public static bool RealtimeUntil(Func<bool> condition, float seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            if (condition()) return true;
+            EngineHost.Step();
+            System.Threading.Thread.Sleep(16);
+        }
+        return condition();
+    }
 
     public static T Field<T>(object target, string name) => (T)Launcher.Blanks.Get(target, name);
 

@@ -1,7 +1,7 @@
 // Stand-in for Mirror's NetworkClient: the client's connection state (connecting, connected), ready state,
 // message handlers and, in host mode, the client's side of the server's objects. A remote client (over
-// TelepathyTransport) receives messages only: objects are not spawned on it. It pings the server every two
-// seconds for NetworkTime.rtt.
+// TelepathyTransport) receives messages and the spawn of its own player object, nothing of the objects' state
+// and no other object. It pings the server every two seconds for NetworkTime.rtt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,6 +46,26 @@ namespace Mirror
             _handlers.Clear();
             ReplaceHandler<SceneMessage>(msg => NetworkManager.singleton?.OnClientSceneMessage(msg));
             ReplaceHandler<NetworkPongMessage>(msg => NetworkTime.rtt = NetworkTime.localTime - msg.clientTime);
+            ReplaceHandler<SpawnMessage>(OnSpawnMessage);
+            ReplaceHandler<ObjectDestroyMessage>(msg => { if (spawned.Remove(msg.netId, out NetworkIdentity identity) && identity) UnityEngine.Object.Destroy(identity.gameObject); });
+        }
+
+        // A remote client's own player object: made from the player prefab, where the server put it, with the
+        // start callbacks of an owned local player; its state is not sent.
+        static void OnSpawnMessage(SpawnMessage msg)
+        {
+            if (isHostClient || !NetworkManager.singleton || !NetworkManager.singleton.playerPrefab) return;
+            GameObject player = UnityEngine.Object.Instantiate(NetworkManager.singleton.playerPrefab, msg.position, msg.rotation);
+            NetworkIdentity identity = player.GetComponent<NetworkIdentity>();
+            identity.netId = msg.netId;
+            identity.isRemoteOwner = msg.isOwner;
+            identity.RefreshBehaviours();
+            spawned[msg.netId] = identity;
+            if (msg.isLocalPlayer) localPlayer = identity;
+            NetworkBehaviour[] behaviours = identity.NetworkBehaviours;
+            foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartClient());
+            if (msg.isOwner) foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartAuthority());
+            if (msg.isLocalPlayer) foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartLocalPlayer());
         }
 
         // Ends the connection and goes through the NetworkManager's stop (OnStopClient) as a disconnect does.
@@ -119,7 +139,7 @@ namespace Mirror
             connection.Send(new NetworkPingMessage { clientTime = NetworkTime.localTime });
         }
 
-        // ---- prefabs: spawning is not replicated, so a prefab is only checked ----
+        // ---- prefabs: only a client's own player is spawned on it (from the manager's playerPrefab), so a prefab is only checked ----
         public static void RegisterPrefab(GameObject prefab)
         {
             if (!prefab) Debug.LogError("Could not register prefab because it was null");

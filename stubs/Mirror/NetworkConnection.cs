@@ -24,6 +24,7 @@ namespace Mirror
     public class NetworkConnectionToClient : NetworkConnection
     {
         public readonly string address;
+        internal bool spawnSent;
 
         internal NetworkConnectionToClient(int connectionId, string address) : base(connectionId) { this.address = address; }
 

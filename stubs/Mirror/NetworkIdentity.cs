@@ -25,7 +25,8 @@ namespace Mirror
         public bool isServer => netId != 0 && NetworkServer.spawned.TryGetValue(netId, out NetworkIdentity found) && ReferenceEquals(found, this);
         public bool isClient => netId != 0 && NetworkClient.spawned.TryGetValue(netId, out NetworkIdentity found) && ReferenceEquals(found, this);
         public bool isLocalPlayer => ReferenceEquals(NetworkClient.localPlayer, this);
-        public bool isOwned => isClient && connectionToClient is not null && connectionToClient == NetworkServer.localConnection;
+        public bool isOwned => isClient && (isRemoteOwner || connectionToClient is not null && connectionToClient == NetworkServer.localConnection);
+        internal bool isRemoteOwner;
         public bool isServerOnly => isServer && !isClient;
         public bool isClientOnly => isClient && !isServer;
 

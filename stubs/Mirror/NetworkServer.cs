@@ -144,6 +144,17 @@ namespace Mirror
             conn.isReady = true;
             if (conn == localConnection && NetworkClient.isHostClient)
                 foreach (NetworkIdentity identity in spawned.Values.ToArray()) NetworkClient.StartHostObject(identity);
+            else SendPlayerSpawn(conn);
+        }
+
+        // A remote client is sent the spawn of its own player object (not its state), once it is ready.
+        static void SendPlayerSpawn(NetworkConnectionToClient conn)
+        {
+            NetworkIdentity identity = conn.identity;
+            if (!identity || !conn.isReady || conn.spawnSent) return;
+            conn.spawnSent = true;
+            Transform t = identity.transform;
+            conn.Send(new SpawnMessage { netId = identity.netId, isLocalPlayer = true, isOwner = true, position = t.position, rotation = t.rotation, scale = t.localScale });
         }
 
         public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
@@ -161,6 +172,7 @@ namespace Mirror
             }
             conn.identity = identity;
             Spawn(player, conn);
+            if (conn != localConnection) SendPlayerSpawn(conn);
             return true;
         }
 
@@ -221,7 +233,8 @@ namespace Mirror
             if (owner is not null)
             {
                 owner.owned.Remove(identity);
-                if (owner.identity == identity) owner.identity = null;
+                if (owner.spawnSent && owner.identity == identity && connections.ContainsKey(owner.connectionId)) owner.Send(new ObjectDestroyMessage { netId = identity.netId });
+                if (owner.identity == identity) { owner.identity = null; owner.spawnSent = false; }
             }
             identity.connectionToClient = null;
         }

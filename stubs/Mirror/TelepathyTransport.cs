@@ -3,7 +3,8 @@
 // big-endian length, then the payload (the message id and its fields). Sockets are read on background
 // threads; their connects, messages and disconnects are queued and handed to NetworkServer/NetworkClient on
 // the main thread by Poll (called each frame by the NetworkManager). Kicking a connection closes its socket.
-// Only messages cross: object spawning and SyncVar state are NOT replicated to a remote client.
+// Messages cross, and a client is sent the spawn of its own player object; the state of spawned objects
+// (SyncVars, sync lists) and the other objects are NOT replicated to a remote client.
 using System;
 using System.Collections.Concurrent;
 using System.Net;
