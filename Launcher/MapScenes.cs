@@ -21,6 +21,7 @@ namespace Launcher
                 Spawn(map, "startPoint", new Vector3(0f, 1f, 0f));
                 Spawn(map, "fromField", new Vector3(0f, 1f, 20f));
                 Portal(map, new Vector3(0f, 1f, 25f), Field, "fromHub");
+                Teleporter(map, new Vector3(10f, 1f, 0f), new Vector3(10f, 1f, 12f));
                 Fill(map.gameObject);
             });
             EngineHost.RegisterScene(3, Field, () =>
@@ -51,6 +52,16 @@ namespace Launcher
             var spawn = Make<SpawnPoint>("_spawnPoint_" + tag, map.transform);
             spawn._spawnPointTag = tag;
             spawn.transform.position = position;
+        }
+
+        static void Teleporter(MapInstance map, Vector3 position, Vector3 destination)
+        {
+            GameObject go = Make("_teleporter", map.transform, typeof(BoxCollider), typeof(AudioSource), typeof(Teleporter));
+            go.transform.position = position;
+            go.GetComponent<BoxCollider>().isTrigger = true;
+            Set(go.GetComponent<Teleporter>(), "_isEnabled", true);
+            Set(go.GetComponent<Teleporter>(), "_teleportPoint", Make("_teleportPoint", map.transform).transform);
+            ((Transform)Get(go.GetComponent<Teleporter>(), "_teleportPoint")).position = destination;
         }
 
         static void Portal(MapInstance map, Vector3 position, string scene, string spawnTag)

@@ -21,6 +21,8 @@ namespace Launcher
 
             var visual = player.GetComponent<PlayerVisual>();
             visual._raceModelRotater = Make<RotateObject>("_raceModelRotater", player.transform);
+            visual._levelupEffect = Make<ParticleSystem>("_levelupEffect", player.transform);
+            Make<LerpScale>("_levelupRing", visual._levelupEffect.transform);
             Set(visual, "_raceModelContainer", Make("_raceModelContainer", visual._raceModelRotater.transform).transform);
 
             var combat = player.GetComponent<PlayerCombat>();

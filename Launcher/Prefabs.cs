@@ -22,10 +22,23 @@ namespace Launcher
             ItemEntry = Prefab("_itemEntry", typeof(RectTransform), typeof(ItemListDataEntry));
             AttributeEntry = Prefab("_attributeEntry", typeof(RectTransform), typeof(AttributeListDataEntry));
             SkillEntry = Prefab("_skillEntry", typeof(RectTransform), typeof(SkillListDataEntry));
+            EngineHost.RegisterPrefab("_COMBATELEMENT/damageNumber", DamageNumber());
             Player = PlayerPrefab.Build();
             Creep = Prefab("_creep", typeof(NetworkIdentity), typeof(Rigidbody), typeof(StatusEntity), typeof(global::Creep), typeof(PathfindController));
             ItemObject = Prefab("_itemObject", typeof(NetworkIdentity), typeof(Rigidbody), typeof(global::ItemObject), typeof(ItemObjectVisual));
         }
+
+        // The floating number GameManager.Spawn_FloatingText takes from the pool: a gradient for each FloatTextColor.
+        static GameObject DamageNumber() => EngineHost.BuildPrefab(() =>
+        {
+            GameObject number = Make("damageNumber", null, typeof(FloatingValue));
+            Transform container = Make("_numberContainer", number.transform, typeof(LerpScale)).transform;
+            Make("_text", container, typeof(TMPro.TextMeshPro));
+            Set(number.GetComponent<FloatingValue>(), "_setNumberContainer", container);
+            number.GetComponent<FloatingValue>()._floatGradients = new TMPro.TMP_ColorGradient[Enum.GetValues(typeof(FloatTextColor)).Length];
+            Fill(number);
+            return number;
+        });
 
         static GameObject Prefab(string name, params Type[] components) => EngineHost.BuildPrefab(() =>
         {

@@ -17,6 +17,7 @@ public class PlayTests
         TestGame.CreateCharacter(0, nickname);
         Player player = TestGame.EnterGame(0, hostMode);
         Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active, 5));
+        TestGame.Frames(2);
         return player;
     }
 
@@ -99,5 +100,85 @@ public class PlayTests
         Assert.True(server.WaitFor("connection ID 1 disconnected, incorrect password was recieved.", 20), server.Output);
         Assert.True(TestGame.RealtimeUntil(() => !NetworkClient.active, 10));
         Assert.DoesNotContain("Visitor connected", server.Output);
+    }
+
+    static void Move(Player player, Vector3 position)
+    {
+        player.GetComponent<CharacterController>().enabled = false;
+        player.transform.position = position;
+        player.GetComponent<CharacterController>().enabled = true;
+    }
+
+    [Fact]
+    public void A_portal_sends_the_player_to_another_instance_and_the_recall_brings_it_back()
+    {
+        Player player = Solo();
+        Move(player, new Vector3(0f, 1f, 23.5f));
+        TestGame.Frames(3);
+        EngineHost.SetKey(InputControlManager.current.interact, true);
+        TestGame.Frames(2);
+        EngineHost.SetKey(InputControlManager.current.interact, false);
+        Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Field && player._currentGameCondition == GameCondition.In_Game, 10));
+        Assert.Equal(ZoneType.Field, player._playerZoneType);
+        Assert.Contains("Instance Outer Field [ID: 0] loaded.", Log);
+        Assert.Equal(2, HostConsole._current._instanceListEntries.Count);
+        player.Cmd_Recall_ToHubMap();
+        Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Hub && player._currentGameCondition == GameCondition.In_Game, 10));
+        Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), player.transform.position) < 1.5f);
+        Assert.True(TestGame.Until(() => HostConsole._current._instanceListEntries.Count == 1, 15));
+        Assert.Contains("Outer Field [ID: 0] is empty. Unloading instance.", Log);
+        Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void A_teleporter_moves_a_player_that_enters_it()
+    {
+        Player player = Solo();
+        Move(player, new Vector3(10f, 1f, -0.5f));
+        Assert.True(TestGame.Until(() => Vector3.Distance(player.transform.position, new Vector3(10f, 1f, 12f)) < 0.5f, 2));
+    }
+
+    [Fact]
+    public void Chat_reaches_the_players_with_the_senders_name_and_game_messages_reach_one()
+    {
+        Player player = Solo("Talker", 1);
+        ChatBehaviour chat = player.GetComponent<ChatBehaviour>();
+        EngineHost.SetKey(KeyCode.Return, true);
+        TestGame.Frames(1);
+        chat.Send("well met");
+        EngineHost.SetKey(KeyCode.Return, false);
+        TestGame.Frames(2);
+        Assert.Contains("Talker: <color=yellow>well met</color>", chat._chatMessages);
+        Assert.Contains("Talker: well met", Log);
+        Assert.Equal("<color=yellow>well met</color>", TestGame.Field<TextMesh>(chat, "_chatTm").text);
+        TestGame.Seconds(4);
+        Assert.Equal(string.Empty, TestGame.Field<TextMesh>(chat, "_chatTm").text);
+        chat.Target_GameLogicMessage("You found a key.");
+        Assert.Equal("You found a key.", chat._gameLogicMessages[^1]);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void Leaving_returns_to_the_main_menu_with_the_progress_saved()
+    {
+        Player player = Solo();
+        PlayerStats stats = player.GetComponent<PlayerStats>();
+        stats.GainExp(stats._statStruct._maxExp, 1);
+        Assert.Equal(2, stats._currentLevel);
+        EngineHost.SetKey(KeyCode.F12, true);
+        TestGame.Frames(2);
+        EngineHost.SetKey(KeyCode.F12, false);
+        Assert.True(TestGame.Until(() => MainMenuManager._current != null && MainMenuManager._current._mainMenuCondition == MainMenuCondition.MainMenu, 5));
+        Assert.False(NetworkServer.active || NetworkClient.active);
+        Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.sceneCount);
+        Assert.Equal(string.Empty, Log);
+        Assert.Equal(2, ProfileDataManager._current._characterFiles[0]._statsProfile._currentLevel);
+
+        player = TestGame.EnterGame(0, 1);
+        Assert.True(TestGame.Until(() => player.GetComponent<PlayerStats>()._currentLevel == 2, 5));
+        MainMenuManager._current.GetComponent<CharacterSelectManager>().Init_DisconnectClient();
+        Assert.True(TestGame.Until(() => MainMenuManager._current != null && MainMenuManager._current._mainMenuCondition == MainMenuCondition.MainMenu && !NetworkServer.active, 5));
+        Assert.Empty(TestGame.Errors);
     }
 }

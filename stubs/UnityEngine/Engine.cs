@@ -168,7 +168,7 @@ namespace UnityEngine
         static void RunStarts()
         {
             foreach (MonoBehaviour mb in Running())
-                if (!mb._startCalled && !mb._destroyed && mb.isActiveAndEnabled)
+                if (!mb._startCalled && !mb._destroyed && mb.isActiveAndEnabled && !DestroyPending(mb))
                 {
                     mb._startCalled = true;
                     Call(mb, "Start");
@@ -287,7 +287,18 @@ namespace UnityEngine
         }
 
         // ---- destroy ----
-        internal static void ScheduleDestroy(Object target, float t) => _destroyQueue.Add((target, Time.time + t));
+        internal static void ScheduleDestroy(Object target, float t)
+        {
+            target._destroyPending |= t <= 0f;
+            _destroyQueue.Add((target, Time.time + t));
+        }
+        // An object destroyed in the frame it was made (a duplicate singleton destroying itself in Awake) never starts.
+        static bool DestroyPending(MonoBehaviour mb)
+        {
+            if (mb._destroyPending) return true;
+            for (Transform t = mb.transform; t is not null; t = t._parent) if (t.gameObject._destroyPending) return true;
+            return false;
+        }
         static void ProcessDestroyQueue()
         {
             foreach (var entry in _destroyQueue.ToArray())

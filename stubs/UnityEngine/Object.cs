@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         static int _nextInstanceId;
         internal readonly int _instanceId = ++_nextInstanceId;
-        internal bool _destroyed;
+        internal bool _destroyed, _destroyPending;
         string _name;
 
         public virtual string name { get => _name ?? string.Empty; set => _name = value; }
