@@ -16,7 +16,7 @@ namespace Launcher
             Set(inGame, "_contextPromptElement", Element("_contextPromptElement", inGame.transform));
             Set(inGame, "_conditionIconPrefab", Prefabs.ConditionEntry);
             Set(inGame, "_zoneTypeGradients", new TMPro.TMP_ColorGradient[System.Enum.GetValues(typeof(ZoneType)).Length]);
-            Make("_actionBar", hud.transform, typeof(ActionBarManager));
+            var actionBar = Make<ActionBarManager>("_actionBar", hud.transform);
             var quickItems = Make<QuickItemActionBarGUI>("_quickItemBar", hud.transform);
             for (int i = 0; i < quickItems._quickItemSlots.Length; i++) quickItems._quickItemSlots[i] = Make<QuickItemSlot>("_quickItemSlot" + i, quickItems.transform);
             var quickSwap = Make<QuickSwapWeaponGUI>("_quickSwapWeapon", hud.transform);
@@ -50,6 +50,8 @@ namespace Launcher
             Set(tips, "_skillToolTip", Tooltip<SkillToolTip>("_skillToolTip", tips.transform));
             Set(tips, "_itemToolTip", Tooltip<ItemToolTip>("_itemToolTip", tips.transform));
             Set(tips, "_equipToolTip", Tooltip<EquipToolTip>("_equipToolTip", tips.transform));
+            Items.Menu(itemCell, equipCell, quickItems, quickSwap, tips);
+            Skills.Menu(statsCell, skillsCell, actionBar);
         }
 
         static T Cell<T>(string name, Transform parent, GameObject listEntry) where T : TabMenuCell

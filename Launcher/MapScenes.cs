@@ -22,6 +22,8 @@ namespace Launcher
                 Spawn(map, "fromField", new Vector3(0f, 1f, 20f));
                 Portal(map, new Vector3(0f, 1f, 25f), Field, "fromHub");
                 Teleporter(map, new Vector3(10f, 1f, 0f), new Vector3(10f, 1f, 12f));
+                World.Hub(map);
+                Combat.Hub(map);
                 Fill(map.gameObject);
             });
             EngineHost.RegisterScene(3, Field, () =>
@@ -29,6 +31,8 @@ namespace Launcher
                 MapInstance map = Map("Outer Field", ZoneType.Field);
                 Spawn(map, "fromHub", new Vector3(0f, 1f, 0f));
                 Portal(map, new Vector3(0f, 1f, -5f), Hub, "fromField");
+                World.Field(map);
+                Combat.Field(map);
                 Fill(map.gameObject);
             });
         }

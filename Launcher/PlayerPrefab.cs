@@ -38,6 +38,10 @@ namespace Launcher
             player.GetComponent<PlayerCasting>()._playerCastEffect = Make<PlayerCastEffect>("_playerCastEffect", player.transform);
             Set(player.GetComponent<ChatBehaviour>(), "_chatTextGroups", new CanvasGroup[1]);
 
+            World.Player(player);
+            Items.Player(player);
+            Skills.Player(player);
+            Combat.Player(player);
             Fill(player);
             return player;
         });

@@ -24,8 +24,8 @@ namespace Launcher
             SkillEntry = Prefab("_skillEntry", typeof(RectTransform), typeof(SkillListDataEntry));
             EngineHost.RegisterPrefab("_COMBATELEMENT/damageNumber", DamageNumber());
             Player = PlayerPrefab.Build();
-            Creep = Prefab("_creep", typeof(NetworkIdentity), typeof(Rigidbody), typeof(StatusEntity), typeof(global::Creep), typeof(PathfindController));
-            ItemObject = Prefab("_itemObject", typeof(NetworkIdentity), typeof(Rigidbody), typeof(global::ItemObject), typeof(ItemObjectVisual));
+            ItemObject = Items.ItemObject();
+            Creep = Combat.Creep();
         }
 
         // The floating number GameManager.Spawn_FloatingText takes from the pool: a gradient for each FloatTextColor.
