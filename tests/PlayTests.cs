@@ -15,6 +15,7 @@ public class PlayTests
     {
         TestGame.Start();
         TestGame.CreateCharacter(0, nickname);
+        AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)TestGame.FreePort();
         Player player = TestGame.EnterGame(0, hostMode);
         Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active, 5));
         TestGame.Frames(2);
