@@ -42,11 +42,15 @@ namespace Launcher
 
         // Fills every still-empty engine-typed serialized field of the game's components under root with a blank
         // object: a child object with that component, a blank GameObject or Transform, or a blank asset.
-        public static void Fill(GameObject root)
+        // leaveEmpty names the fields ("Type.field") the prefab holds empty, for the code to fill at run time.
+        public static void Fill(GameObject root, params string[] leaveEmpty)
         {
+            _leaveEmpty = leaveEmpty;
             foreach (Component c in root.GetComponentsInChildren<Component>(true))
                 if (c != null && c.GetType().Assembly != _engine) FillObject(c, c.gameObject, 0);
+            _leaveEmpty = Array.Empty<string>();
         }
+        static string[] _leaveEmpty = Array.Empty<string>();
 
         static void FillObject(object target, GameObject owner, int depth)
         {
@@ -54,7 +58,7 @@ namespace Launcher
             for (Type t = target.GetType(); t != null && t.Assembly != _engine; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || Array.IndexOf(_leaveEmpty, t.Name + "." + f.Name) >= 0) continue;
                     Type type = f.FieldType;
                     object value = f.GetValue(target);
                     if (IsEngineObject(type))

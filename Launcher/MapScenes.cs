@@ -18,6 +18,9 @@ namespace Launcher
                 MapInstance map = Map("Sanctum", ZoneType.Safe);
                 map._isHubMap = true;
                 map._unloadMapIfEmpty = false;
+                var visuals = (MapInstanceVisuals)Get(map, "_mapVisuals");
+                visuals._allowDayNightCycle = true;
+                visuals._dayNightCycleIntervalBuffer = 12f;
                 Spawn(map, "startPoint", new Vector3(0f, 1f, 0f));
                 Spawn(map, "fromField", new Vector3(0f, 1f, 20f));
                 Portal(map, new Vector3(0f, 1f, 25f), Field, "fromHub");

@@ -42,7 +42,7 @@ namespace Launcher
             Items.Player(player);
             Skills.Player(player);
             Combat.Player(player);
-            Fill(player);
+            Fill(player, "PlayerVisual._raceModelObject");
             return player;
         });
 
