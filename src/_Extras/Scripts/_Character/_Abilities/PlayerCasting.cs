@@ -61,8 +61,16 @@ public partial class PlayerCasting : NetworkBehaviour
 
     void OnSkillsUpdated(SyncList<SkillStruct>.Operation _op, int _index, SkillStruct _oldSkill, SkillStruct _newSkill)
     {
-        if (_op == SyncList<SkillStruct>.Operation.OP_ADD) { _playerSkillStructs.Insert(_index, _newSkill); }
-        else if (_op == SyncList<SkillStruct>.Operation.OP_SET) { _playerSkillStructs[_index] = _newSkill; }
+        if (_op == SyncList<SkillStruct>.Operation.OP_ADD)
+        {
+            _playerSkillStructs.Insert(_index, _newSkill);
+            if (isLocalPlayer) { TabMenu._current._skillsCell.Create_SkillListData(_skillLibrary[_newSkill._skillLibraryIndex], _newSkill); }
+        }
+        else if (_op == SyncList<SkillStruct>.Operation.OP_SET)
+        {
+            _playerSkillStructs[_index] = _newSkill;
+            if (isLocalPlayer && _index < TabMenu._current._skillsCell._listDataEntries.Count) { ((SkillListDataEntry)TabMenu._current._skillsCell._listDataEntries[_index])._skillStruct = _newSkill; }
+        }
         else { _playerSkillStructs.RemoveAt(_index); }
     }
 

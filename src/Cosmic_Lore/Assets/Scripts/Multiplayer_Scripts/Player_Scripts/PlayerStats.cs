@@ -90,7 +90,11 @@ public partial class PlayerStats : NetworkBehaviour
 
     void OnAttributesUpdated(SyncList<AttributeStruct>.Operation _op, int _index, AttributeStruct _oldAttribute, AttributeStruct _newAttribute)
     {
-        if (_op == SyncList<AttributeStruct>.Operation.OP_ADD) _playerAttributes.Insert(_index, _newAttribute);
+        if (_op == SyncList<AttributeStruct>.Operation.OP_ADD)
+        {
+            _playerAttributes.Insert(_index, _newAttribute);
+            if (isLocalPlayer) TabMenu._current._statsCell.Create_StatListData(_newAttribute);
+        }
         else if (_op == SyncList<AttributeStruct>.Operation.OP_SET) _playerAttributes[_index] = _newAttribute;
         else _playerAttributes.RemoveAt(_index);
     }
@@ -647,6 +651,7 @@ public partial class PlayerStats : NetworkBehaviour
             _syncAttributes[i] = item;
             Network_currentAttributePoints -= spent;
         }
+        Apply_StatCalculations();
     }
 
     protected static void InvokeUserCode_Cmd_ApplyAttributePoints__Int32Array__Int32Array(NetworkBehaviour obj, NetworkReader reader, NetworkConnectionToClient senderConnection)
