@@ -174,11 +174,14 @@ public class SkillTests
         Assert.Equal(65 - 8, status._currentMana);
         Assert.True(TestGame.Field<GameObject>(bar, "_castBarObject").activeSelf);
         Assert.Equal("Mend", Text(bar, "_castBarTag"));
+        ParticleSystem Effect(string name) => TestGame.Field<ParticleSystem>(casting._playerCastEffect, name);
+        Assert.True(Effect("_channelEffect").isEmitting);
         TestGame.Seconds(0.5f);
         Assert.True(casting._isCasting);
         TestGame.Seconds(0.6f);
         Assert.False(casting._isCasting);
         Assert.False(TestGame.Field<GameObject>(bar, "_castBarObject").activeSelf);
+        Assert.Equal((false, true), (Effect("_channelEffect").isEmitting, Effect("_castEffect").isEmitting));
         Assert.Contains(status._appliedConditions, c => c._scriptableCondition._conditionName == "Mend");
         Assert.InRange(casting._skillCoolDowns[0], 11f, 12f);
         Image cooldown = TestGame.Field<Image[]>(bar, "_skillCoolDowns")[0];
