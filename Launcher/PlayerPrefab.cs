@@ -35,6 +35,9 @@ namespace Launcher
             for (int i = 0; i < equips.Length; i++) equips[i] = new EquipData { _equipTag = EquipTags[i] };
             player.GetComponent<PlayerEquipment>()._equips = equips;
 
+            var sound = player.GetComponent<PlayerSound>();
+            sound._generalSounds = new AudioClip[7];
+            sound._footstepSounds = new AudioClip[System.Enum.GetValues(typeof(GroundMaterial)).Length];
             player.GetComponent<PlayerCasting>()._playerCastEffect = Make<PlayerCastEffect>("_playerCastEffect", player.transform);
             Set(player.GetComponent<ChatBehaviour>(), "_chatTextGroups", new CanvasGroup[1]);
 
