@@ -35,6 +35,7 @@ namespace Launcher
             Hud.Build(Menu.Build());
             var cameraRig = Make<CameraFunction>("_cameraRig", null);
             cameraRig._mainCamera = Make("_mainCamera", cameraRig.transform, typeof(Camera), typeof(CameraCollision), typeof(WaterCamera), typeof(AudioLowPassFilter)).GetComponent<Camera>();
+            World.Camera(cameraRig);
             Make("_underwaterAudio", cameraRig._mainCamera.transform, typeof(AudioSource));
             Make("_cameraWaterDetector", null, typeof(SphereCollider), typeof(CameraWaterDetector)).GetComponent<SphereCollider>().isTrigger = true;
             Make("_mouseWorldPosition", null, typeof(MouseWorldPosition));

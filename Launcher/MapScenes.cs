@@ -35,6 +35,7 @@ namespace Launcher
                 Combat.Field(map);
                 Fill(map.gameObject);
             });
+            World.Register();
         }
 
         static MapInstance Map(string name, ZoneType zone)

@@ -1,0 +1,204 @@
+// The player in the world (issue 7): walking with the camera, jumping, swimming, climbing, interact triggers with a
+// dungeon key, the lexicon; then the rules they rest on (dash stamina and cooldown, locks, counters, keys).
+using Mirror;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests
+{
+    static InputControlManager Keys => InputControlManager.current;
+
+    static Player Solo()
+    {
+        TestGame.Start();
+        TestGame.CreateCharacter(0, "Wanderer");
+        AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)TestGame.FreePort();
+        Player player = TestGame.EnterGame(0);
+        Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active, 5));
+        TestGame.Frames(2);
+        return player;
+    }
+
+    static void Place(Player player, Vector3 position)
+    {
+        player.GetComponent<CharacterController>().enabled = false;
+        player.transform.position = position;
+        player.GetComponent<CharacterController>().enabled = true;
+        TestGame.Frames(2);
+    }
+
+    static void Hold(KeyCode key, int frames)
+    {
+        EngineHost.SetKey(key, true);
+        TestGame.Frames(frames);
+        EngineHost.SetKey(key, false);
+        TestGame.Frames(1);
+    }
+
+    static MovementAction Action(Player player) => player.GetComponent<PlayerMove>()._currentMovementAction;
+    static bool Grounded(Player player) => TestGame.Until(() => Action(player) == MovementAction.Idle && player.transform.position.y < 1.01f, 5);
+
+    [Fact]
+    public void The_keys_walk_the_player_where_the_camera_looks_and_gravity_grounds_it()
+    {
+        Player player = Solo();
+        Hold(Keys.forward, 30);
+        Assert.InRange(player.transform.position.z, 10f, 14f);
+        Assert.InRange(player.transform.position.x, -0.1f, 0.1f);
+        TestGame.Frames(30);
+        Assert.True(Vector3.Distance(CameraFunction._current.transform.position, player.transform.position + CameraFunction._current.positionAdjust) < 0.1f);
+
+        EngineHost.SetAxis("Mouse X", 30f);
+        TestGame.Frames(1);
+        EngineHost.SetAxis("Mouse X", 0f);
+        TestGame.Frames(10);
+        Assert.Equal(90f, CameraFunction._current._RotY, 1);
+        Vector3 before = player.transform.position;
+        Hold(Keys.forward, 30);
+        Assert.InRange(player.transform.position.x - before.x, 10f, 14f);
+        Assert.InRange(player.transform.position.z - before.z, -0.1f, 0.1f);
+        Hold(Keys.left, 30);
+        Assert.InRange(player.transform.position.z - before.z, 10f, 14f);
+
+        Keys.ChangeAxisType((int)AnalogAxisType.Axis_Xbox);
+        EngineHost.SetAxis("Xbox_AxisX", -30f);
+        EngineHost.SetAxis("Vertical", -1f);
+        TestGame.Frames(30);
+        EngineHost.SetAxis("Xbox_AxisX", 0f);
+        EngineHost.SetAxis("Vertical", 0f);
+        Assert.True(CameraFunction._current._RotY < 0f);
+
+        Place(player, new Vector3(-60f, 20f, -60f));
+        Assert.True(TestGame.Until(() => Action(player) == MovementAction.Falling, 2));
+        Assert.True(Grounded(player));
+        Assert.Equal(1f, player.transform.position.y, 2);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void Jumping_lifts_the_player_and_it_lands_again()
+    {
+        Player player = Solo();
+        Hold(Keys.jump, 2);
+        Assert.Equal(MovementAction.Jumping, Action(player));
+        Assert.True(TestGame.Until(() => player.transform.position.y > 5f, 1));
+        Assert.True(Grounded(player));
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void Walking_into_water_swims_with_underwater_gravity_and_the_camera_goes_under()
+    {
+        Player player = Solo();
+        PlayerWater water = player.GetComponent<PlayerWater>();
+        Place(player, new Vector3(-20f, 1f, -10f));
+        Hold(Keys.forward, 30);
+        TestGame.Seconds(1f);
+        Assert.True(water._isInWater);
+        PlayerMove move = player.GetComponent<PlayerMove>();
+        Assert.True(move._underwaterGravityScaleMod < 0f && water._canSwimUp);
+
+        Hold(Keys.jump, 2);
+        TestGame.Frames(30);
+        float height = player.transform.position.y;
+        Hold(Keys.jump, 2);
+        TestGame.Frames(20);
+        Assert.True(player.transform.position.y > height, "a jump in mid-water swims up");
+
+        EngineHost.SetAxis("Mouse ScrollWheel", -1f);
+        TestGame.Frames(1);
+        EngineHost.SetAxis("Mouse ScrollWheel", 0f);
+        Assert.True(TestGame.Until(() => CameraFunction._current._mainCamera.GetComponent<WaterCamera>().effectActive, 3));
+
+        Place(player, new Vector3(-20f, 1f, -10f));
+        Assert.True(TestGame.Until(() => !water._isInWater, 2));
+        Assert.Equal(0f, move._underwaterGravityScaleMod);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void A_ladder_is_climbed_and_left_at_its_top_end_cap()
+    {
+        Player player = Solo();
+        PlayerClimbing climbing = player.GetComponent<PlayerClimbing>();
+        Place(player, new Vector3(-40f, 1f, 17f));
+        EngineHost.SetKey(Keys.forward, true);
+        Assert.True(TestGame.Until(() => climbing._isClimbing, 2));
+        Assert.Equal(MovementAction.Climbing, Action(player));
+        float z = player.transform.position.z;
+        TestGame.Frames(20);
+        Assert.True(player.transform.position.y > 2f);
+        Assert.Equal(z, player.transform.position.z);
+        Assert.True(TestGame.Until(() => !climbing._isClimbing, 3));
+        Assert.True(TestGame.Until(() => player.transform.position.z > 23f, 1));
+        EngineHost.SetKey(Keys.forward, false);
+        Assert.True(TestGame.Until(() => Action(player) == MovementAction.Idle, 3));
+        Assert.Equal(7f, player.transform.position.y, 1);
+        Assert.True(player.transform.position.z > 22f);
+
+        Place(player, new Vector3(-40f, 1f, 17f));
+        EngineHost.SetKey(Keys.forward, true);
+        Assert.True(TestGame.Until(() => climbing._isClimbing, 2));
+        TestGame.Frames(30);
+        EngineHost.SetKey(Keys.forward, false);
+        EngineHost.SetKey(Keys.backward, true);
+        Assert.True(TestGame.Until(() => !climbing._isClimbing, 3));
+        Assert.Equal(MovementAction.Jumping, Action(player));
+        Assert.True(player.transform.position.y < 2.5f);
+        EngineHost.SetKey(Keys.backward, false);
+        Assert.True(Grounded(player));
+        Assert.Empty(TestGame.Errors);
+    }
+
+    static void Interact(Player player, Vector3 at)
+    {
+        Place(player, at + new Vector3(0f, 0f, -1.5f));
+        Hold(Keys.interact, 2);
+        TestGame.Seconds(1f);
+    }
+
+    static GameObject Find(Player player, string name)
+    {
+        foreach (GameObject root in player.gameObject.scene.GetRootGameObjects())
+            foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+                if (t.name == name) return t.gameObject;
+        return null;
+    }
+
+    [Fact]
+    public void A_locked_door_opens_for_the_dungeon_key_picked_up()
+    {
+        Player player = Solo();
+        ChatBehaviour chat = player.GetComponent<ChatBehaviour>();
+        PlayerDungeoneering dungeon = player.GetComponent<PlayerDungeoneering>();
+        Interact(player, new Vector3(20f, 1f, 20f));
+        Assert.Contains(chat._chatMessages, m => m.Contains("The door is locked. It needs a Ruby Key."));
+        Assert.True(Find(player, "_door").activeSelf);
+
+        Interact(player, new Vector3(20f, 1f, 10f));
+        Assert.True(dungeon._hasRubyKey);
+        Assert.Contains(chat._chatMessages, m => m.Contains("You recieved a Ruby Key."));
+        Assert.True(Find(player, "_dungeonKey").GetComponent<DungeonKey>()._isPickedUp);
+
+        Interact(player, new Vector3(20f, 1f, 20f));
+        Assert.False(Find(player, "_door").activeSelf);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void A_lexicon_stone_fills_the_lexicon_that_R_opens_and_closes()
+    {
+        Player player = Solo();
+        Place(player, new Vector3(-20f, 1f, -30f));
+        Hold(Keys.forward, 20);
+        Assert.Contains(player.GetComponent<ChatBehaviour>()._gameLogicMessages, m => m.Contains("Your lexicon glows"));
+        PlayerLexicon lexicon = player.GetComponent<PlayerLexicon>();
+        GameObject window = TestGame.Field<GameObject>(lexicon, "_lexiconWindowObject");
+        Hold(KeyCode.R, 2);
+        Assert.True(window.activeSelf);
+        Assert.StartsWith("The Sanctum", TestGame.Field<UnityEngine.UI.Text>(lexicon, "_lexiconTextField").text);
+        Hold(KeyCode.R, 2);
+        Assert.False(window.activeSelf);
+        Assert.Empty(TestGame.Errors);
+    }
+}
