@@ -40,14 +40,14 @@ namespace Launcher
 
         public static void Hub(MapInstance map)
         {
-            Box(map, "_water", new Vector3(-20f, 6f, 0f), new Vector3(10f, 14f, 10f), "Water", true);
+            Box(map, "_water", new Vector3(-20f, 6f, 0f), new Vector3(10f, 14f, 10f), true).AddComponent<GroundType>().groundMaterial = GroundMaterial.Water;
             Ladder(map, new Vector3(-40f, 0f, 21.5f), 7f);
-            Box(map, "_ladderPlatform", new Vector3(-40f, 3f, 25f), new Vector3(6f, 6f, 6f), "Ground", false);
+            Box(map, "_ladderPlatform", new Vector3(-40f, 3f, 25f), new Vector3(6f, 6f, 6f), false).AddComponent<GroundType>();
 
             GameObject door = Make("_door", map.transform);
-            var key = Trigger(map, "_dungeonKey", new Vector3(20f, 1f, 10f), true).gameObject.AddComponent<DungeonKey>();
+            var key = Trigger(map, "_dungeonKey", new Vector3(20f, 1f, 10f)).gameObject.AddComponent<DungeonKey>();
             Event(key.GetComponent<InteractTrigger>(), key.Init_PickupKey);
-            InteractTrigger lockedDoor = Trigger(map, "_lockedDoor", new Vector3(20f, 1f, 20f), true);
+            InteractTrigger lockedDoor = Trigger(map, "_lockedDoor", new Vector3(20f, 1f, 20f));
             lockedDoor._requireDungeonKey = true;
             Event(lockedDoor, () => door.SetActive(false));
 
@@ -58,8 +58,8 @@ namespace Launcher
             Set(counter, "_triggerAtMaxCounterOnly", true);
             Set(counter, "_timeBeforeEventInvoke", 1f);
             Event(counter, () => gate.SetActive(false));
-            Event(Trigger(map, "_leverLeft", new Vector3(26f, 1f, 15f), true), counter.Add_Counter);
-            Event(Trigger(map, "_leverRight", new Vector3(34f, 1f, 15f), true), counter.Add_Counter);
+            Event(Trigger(map, "_leverLeft", new Vector3(26f, 1f, 15f)), counter.Add_Counter);
+            Event(Trigger(map, "_leverRight", new Vector3(34f, 1f, 15f)), counter.Add_Counter);
 
             Lexicon(map, new Vector3(-20f, 1f, -25f), "The Sanctum: a haven where no harm befalls the weary.");
             Portal(map, new Vector3(20f, 1f, 35f), Dungeon, "fromHub");
@@ -75,7 +75,7 @@ namespace Launcher
             map._mapName = "Crypt";
             map._zoneType = ZoneType.Dungeon;
             map._environmentGroup = Make("_environment", root.transform);
-            Box(map, "_ground", new Vector3(0f, -0.5f, 0f), new Vector3(100f, 1f, 100f), "Ground", false).transform.SetParent(map._environmentGroup.transform);
+            Box(map, "_ground", new Vector3(0f, -0.5f, 0f), new Vector3(100f, 1f, 100f), false).AddComponent<GroundType>();
             var spawn = Make<SpawnPoint>("_spawnPoint_fromHub", root.transform);
             spawn._spawnPointTag = "fromHub";
             spawn.transform.position = new Vector3(0f, 1f, 0f);
@@ -83,10 +83,9 @@ namespace Launcher
             Fill(root);
         });
 
-        static GameObject Box(MapInstance map, string name, Vector3 position, Vector3 size, string layer, bool trigger)
+        static GameObject Box(MapInstance map, string name, Vector3 position, Vector3 size, bool trigger)
         {
-            GameObject go = Make(name, map.transform, typeof(BoxCollider));
-            go.layer = LayerMask.NameToLayer(layer);
+            GameObject go = Make(name, map._environmentGroup.transform, typeof(BoxCollider));
             go.transform.position = position;
             go.GetComponent<BoxCollider>().size = size;
             go.GetComponent<BoxCollider>().isTrigger = trigger;
@@ -96,7 +95,7 @@ namespace Launcher
         // A ladder facing +z from its foot, with an end cap at each end.
         static void Ladder(MapInstance map, Vector3 foot, float height)
         {
-            GameObject ladder = Box(map, "_ladder", foot + Vector3.up * height / 2f, new Vector3(2f, height, 1f), "Default", true);
+            GameObject ladder = Box(map, "_ladder", foot + Vector3.up * height / 2f, new Vector3(2f, height, 1f), true);
             ladder.tag = "Ladder";
             GameObject bottom = Make("_endCapBottom", ladder.transform, typeof(BoxCollider), typeof(LadderEndCap));
             bottom.transform.position = foot + Vector3.up * 0.5f;
@@ -105,13 +104,14 @@ namespace Launcher
             foreach (BoxCollider cap in ladder.GetComponentsInChildren<BoxCollider>()) if (cap.gameObject != ladder) { cap.isTrigger = true; cap.size = new Vector3(2f, 1f, 1f); }
         }
 
-        static InteractTrigger Trigger(MapInstance map, string name, Vector3 position, bool oneTimeOnly)
+        // An interact trigger that the interact key runs once.
+        static InteractTrigger Trigger(MapInstance map, string name, Vector3 position)
         {
             GameObject go = Make(name, map.transform, typeof(NetworkIdentity), typeof(SphereCollider), typeof(InteractTrigger));
             go.transform.position = position;
             var trigger = go.GetComponent<InteractTrigger>();
             trigger._requireInteractionKey = true;
-            Set(trigger, "_oneTimeOnly", oneTimeOnly);
+            Set(trigger, "_oneTimeOnly", true);
             return trigger;
         }
 

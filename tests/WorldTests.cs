@@ -62,15 +62,20 @@ public class WorldTests
 
         Keys.ChangeAxisType((int)AnalogAxisType.Axis_Xbox);
         EngineHost.SetAxis("Xbox_AxisX", -30f);
-        EngineHost.SetAxis("Vertical", -1f);
-        TestGame.Frames(30);
+        TestGame.Frames(1);
         EngineHost.SetAxis("Xbox_AxisX", 0f);
+        TestGame.Frames(10);
+        Assert.Equal(0f, CameraFunction._current._RotY, 1);
+        before = player.transform.position;
+        EngineHost.SetAxis("Vertical", 1f);
+        TestGame.Frames(30);
         EngineHost.SetAxis("Vertical", 0f);
-        Assert.True(CameraFunction._current._RotY < 0f);
+        Assert.InRange(player.transform.position.z - before.z, 10f, 14f);
 
-        Place(player, new Vector3(-60f, 20f, -60f));
+        Place(player, new Vector3(-60f, -260f, -60f));
+        Assert.True(Vector3.Distance(new Vector3(0f, 150f, 0f), player.transform.position) < 1f);
         Assert.True(TestGame.Until(() => Action(player) == MovementAction.Falling, 2));
-        Assert.True(Grounded(player));
+        Assert.True(TestGame.Until(() => Action(player) == MovementAction.Idle, 5));
         Assert.Equal(1f, player.transform.position.y, 2);
         Assert.Empty(TestGame.Errors);
     }
@@ -117,7 +122,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void A_ladder_is_climbed_and_left_at_its_top_end_cap()
+    public void A_ladder_is_climbed_and_left_at_either_end_cap()
     {
         Player player = Solo();
         PlayerClimbing climbing = player.GetComponent<PlayerClimbing>();
@@ -199,6 +204,129 @@ public class WorldTests
         Assert.StartsWith("The Sanctum", TestGame.Field<UnityEngine.UI.Text>(lexicon, "_lexiconTextField").text);
         Hold(KeyCode.R, 2);
         Assert.False(window.activeSelf);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void A_dash_needs_stamina_a_direction_and_its_cooldown_and_a_jump_needs_the_ground()
+    {
+        Player player = Solo();
+        StatusEntity status = player.GetComponent<StatusEntity>();
+        Hold(Keys.dash, 2);
+        Assert.Equal(MovementAction.Idle, Action(player));
+
+        EngineHost.SetKey(Keys.forward, true);
+        TestGame.Frames(5);
+        status._currentStamina = 0;
+        Hold(Keys.dash, 2);
+        Assert.Equal(MovementAction.Moving, Action(player));
+        Assert.Equal("Fatigued", TestGame.Field<UnityEngine.UI.Text>(ErrorPromptTextManager.current, "errorPromptText").text);
+        Hold(Keys.jump, 2);
+        Assert.Equal(MovementAction.Jumping, Action(player));
+        Assert.True(Grounded(player));
+
+        status._currentStamina = 10;
+        float start = player.transform.position.z;
+        Hold(Keys.dash, 2);
+        Assert.Equal(MovementAction.Dashing, Action(player));
+        Assert.True(TestGame.Until(() => Action(player) == MovementAction.Moving, 1));
+        float dashed = player.transform.position.z - start;
+        Assert.InRange(dashed, 20f, 40f);
+        Hold(Keys.dash, 2);
+        Assert.Equal(MovementAction.Moving, Action(player));
+        TestGame.Seconds(0.7f);
+        Hold(Keys.dash, 2);
+        Assert.Equal(MovementAction.Dashing, Action(player));
+        EngineHost.SetKey(Keys.forward, false);
+
+        Assert.True(Grounded(player));
+        Hold(Keys.jump, 2);
+        TestGame.Frames(20);
+        float height = player.transform.position.y;
+        Hold(Keys.jump, 2);
+        TestGame.Frames(10);
+        Assert.True(player.transform.position.y < height + 1f, "no second jump in mid-air");
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void Movement_locks_chat_and_menus_hold_the_player_as_written()
+    {
+        Player player = Solo();
+        PlayerMove move = player.GetComponent<PlayerMove>();
+        move.Apply_MovementLockCondition(MovementLockType.Soft_lock, 0.5f);
+        Hold(Keys.forward, 20);
+        Assert.Equal(0f, player.transform.position.z, 2);
+        Hold(Keys.jump, 2);
+        Assert.Equal(MovementAction.Idle, Action(player));
+        TestGame.Seconds(0.5f);
+        Assert.Equal(MovementLockType.None, move._movementLockType);
+        Hold(Keys.forward, 20);
+        Assert.True(player.transform.position.z > 5f);
+
+        move.Apply_MovementLockCondition(MovementLockType.Hard_lock, 0f);
+        Place(player, new Vector3(0f, 10f, 0f));
+        Hold(Keys.forward, 20);
+        Assert.Equal(new Vector3(0f, 10f, 0f), player.transform.position);
+        move.Apply_MovementLockCondition(MovementLockType.None, 0f);
+        Assert.True(Grounded(player));
+
+        Hold(KeyCode.Return, 2);
+        Assert.True(player._inChat);
+        Vector3 before = player.transform.position;
+        Hold(Keys.forward, 20);
+        Hold(Keys.jump, 2);
+        Assert.Equal(before, player.transform.position);
+        Hold(KeyCode.Return, 2);
+        Assert.False(player._inChat);
+
+        Hold(Keys.statMenu, 2);
+        Assert.True(player._inUI);
+        EngineHost.SetKey(Keys.forward, true);
+        TestGame.Frames(5);
+        Hold(Keys.dash, 2);
+        EngineHost.SetKey(Keys.forward, false);
+        Assert.NotEqual(MovementAction.Dashing, Action(player));
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void Both_levers_count_up_to_the_gate_which_opens_after_its_delay()
+    {
+        Player player = Solo();
+        GameObject gate = Find(player, "_gate");
+        Interact(player, new Vector3(26f, 1f, 15f));
+        Interact(player, new Vector3(26f, 1f, 15f));
+        Assert.Equal(1, Find(player, "_gateCounter").GetComponent<InteractTrigger>()._CurrentCounter);
+        Assert.True(gate.activeSelf);
+        Place(player, new Vector3(34f, 1f, 13.5f));
+        Hold(Keys.interact, 2);
+        TestGame.Seconds(0.5f);
+        Assert.True(gate.activeSelf);
+        TestGame.Seconds(0.6f);
+        Assert.False(gate.activeSelf);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
+    public void Dungeon_keys_are_kept_into_a_dungeon_and_cleared_on_leaving_it()
+    {
+        Player player = Solo();
+        PlayerDungeoneering dungeon = player.GetComponent<PlayerDungeoneering>();
+        Interact(player, new Vector3(20f, 1f, 10f));
+        Assert.True(dungeon._hasRubyKey);
+        Interact(player, new Vector3(20f, 1f, 10f));
+        Assert.Single(player.GetComponent<ChatBehaviour>()._chatMessages.FindAll(m => m.Contains("You recieved a Ruby Key.")));
+
+        Interact(player, new Vector3(20f, 1f, 35f));
+        Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.World.Dungeon && player._currentGameCondition == GameCondition.In_Game, 10));
+        Assert.Equal(ZoneType.Dungeon, player._playerZoneType);
+        Assert.True(dungeon._hasRubyKey);
+        TestGame.Seconds(2.4f);
+        Interact(player, new Vector3(0f, 1f, -10f));
+        Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Hub && player._currentGameCondition == GameCondition.In_Game, 10));
+        Assert.False(dungeon._hasRubyKey);
+        Assert.Contains(player.GetComponent<ChatBehaviour>()._chatMessages, m => m.Contains("Your dungeon key holder dissipates."));
         Assert.Empty(TestGame.Errors);
     }
 }
