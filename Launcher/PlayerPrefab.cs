@@ -43,6 +43,10 @@ namespace Launcher
             Skills.Player(player);
             Combat.Player(player);
             Fill(player);
+            // the race model (which shows the gear) is made at run time once the appearance's race tag, empty as Unity's
+            // serializer leaves a string, names a race: no blank stands in for it
+            visual._raceModelObject = null;
+            visual._playerAppearanceStruct._setRaceTag = string.Empty;
             return player;
         });
 

@@ -218,6 +218,7 @@ public class ItemListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerEx
 
             if (!validSlot && !nothingHappened && !insertSlot)
             {
+                Relocate_DataEntryToEmptySlot();
                 TabMenu._current._selectedListID = this._dataID;
                 TabMenu._current._itemCell.PromptCmd_DropItem(0, this._dataID); // 0 to spawn at player
                 ToolTipManager._current._itemToolTip.Disable_ToolTip();

@@ -252,36 +252,62 @@ public partial class PlayerInventory : NetworkBehaviour
         }
     }
 
+    // Mirrors the synced list into the held items (kept as the same objects, which the equip slots and the item
+    // menu's entries hold), equips and unequips as the equip state changes, and keeps the item menu and the used
+    // slot counts up to date.
     void OnInventoryUpdated(SyncList<ItemStruct>.Operation _op, int _index, ItemStruct _oldItem, ItemStruct _newItem)
     {
         if (_op == SyncList<ItemStruct>.Operation.OP_REMOVEAT)
         {
+            if (_heldItems[_index]._isEquipped) _pEquipment.Apply_UnEquipItem(_index);
+            if (isLocalPlayer) TabMenu._current.Destroy_ItemCells_SingleListData(_index);
             _heldItems.RemoveAt(_index);
             _scriptableItems.RemoveAt(_index);
+            Count_UsedSlots();
             return;
         }
 
-        ItemData _itemData = new ItemData
-        {
-            _itemName = _newItem._itemName,
-            _statStruct = _newItem._statStruct,
-            _quantity = _newItem._quantity,
-            _maxQuantity = _newItem._maxQuantity,
-            _isEquipped = _newItem._isEquipped,
-            _isAltWeapon = _newItem._isAltWeapon,
-            _slotNumber = _newItem._slotNumber
-        };
+        ItemData _itemData = _op == SyncList<ItemStruct>.Operation.OP_ADD ? new ItemData() : _heldItems[_index];
+        _itemData._itemName = _newItem._itemName;
+        _itemData._statStruct = _newItem._statStruct;
+        _itemData._quantity = _newItem._quantity;
+        _itemData._maxQuantity = _newItem._maxQuantity;
+        _itemData._isAltWeapon = _newItem._isAltWeapon;
+        _itemData._slotNumber = _newItem._slotNumber;
 
         if (_op == SyncList<ItemStruct>.Operation.OP_ADD)
         {
             _heldItems.Insert(_index, _itemData);
             _scriptableItems.Insert(_index, GameManager._current.LocateItem(_newItem._itemName));
+            if (isLocalPlayer && _scriptableItems[_index] != null) TabMenu._current.Create_ItemListData(_index);
         }
         else
         {
-            _heldItems[_index] = _itemData;
             _scriptableItems[_index] = GameManager._current.LocateItem(_newItem._itemName);
         }
+        Count_UsedSlots();
+
+        bool _wasEquipped = _itemData._isEquipped;
+        _itemData._isEquipped = _newItem._isEquipped;
+        if (_newItem._isEquipped && !_wasEquipped) _pEquipment.Apply_EquipItem(_index);
+        if (!_newItem._isEquipped && _wasEquipped) _pEquipment.Apply_UnEquipItem(_index);
+    }
+
+    [ServerCallback]
+    void Count_UsedSlots()
+    {
+        if (!NetworkServer.active) return;
+        int _gear = 0, _consumable = 0, _trade = 0;
+        foreach (ScriptableItem _item in _scriptableItems)
+        {
+            if (!_item) continue;
+            if (_item._isEquipmentItem) _gear++;
+            else if (_item._isConsumableItem) _consumable++;
+            else _trade++;
+        }
+        _usedEquipmentSlots = _gear;
+        _usedConsumableItemSlots = _consumable;
+        _usedTradeItemSlots = _trade;
     }
 
     // Update is called once per frame
