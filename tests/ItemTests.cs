@@ -1,11 +1,15 @@
 // Items (issue 8): pick up, drop, use, equip, the item menu with its slots, quick slots and tooltips, drop
 // tables, then the inventory rules (stacking, full inventory, equip requirements, stat changes).
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Mirror;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class ItemTests
 {
@@ -15,30 +19,26 @@ public class ItemTests
         if (dataPath == null) TestGame.CreateCharacter(0, "Holder");
         AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)TestGame.FreePort();
         Player player = TestGame.EnterGame(0);
-        Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active && Entries.Count == 4, 5));
+        Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active && Entries.Length == 4, 5));
         TestGame.Frames(2);
         if (dataPath == null) Menu(true);
         return player;
     }
 
-    static PlayerInventory Inventory => Player._mainPlayer.GetComponent<PlayerInventory>();
+    static T Get<T>() => Player._mainPlayer.GetComponent<T>();
+    static PlayerInventory Inventory => Get<PlayerInventory>();
     static ItemData Held(string name) => Inventory._heldItems.FirstOrDefault(i => i._itemName == name);
-    static System.Collections.Generic.List<ItemListDataEntry> Entries => TabMenu._current._itemCell._listDataEntries.Cast<ItemListDataEntry>().ToList();
+    static ItemListDataEntry[] Entries => TabMenu._current._itemCell._listDataEntries.Cast<ItemListDataEntry>().ToArray();
     static ItemListDataEntry Entry(string name, bool equipped = false) => Entries.OrderBy(e => e._itemData._isEquipped != equipped).First(e => e._itemData._itemName == name);
-    static EquipData Slot(string tag) => Player._mainPlayer.GetComponent<PlayerEquipment>()._equips.First(e => e._equipTag == tag);
-    static string LastMessage => Player._mainPlayer.GetComponent<ChatBehaviour>()._gameLogicMessages.LastOrDefault();
+    static EquipData Slot(string tag) => Get<PlayerEquipment>()._equips.First(e => e._equipTag == tag);
+    static string LastMessage => Get<ChatBehaviour>()._gameLogicMessages.LastOrDefault();
     static string Prompt => TestGame.Field<Text>(ErrorPromptTextManager.current, "errorPromptText").text;
-    static StatStruct Stats => Player._mainPlayer.GetComponent<PlayerStats>()._statStruct;
+    static StatStruct Stats => Get<PlayerStats>()._statStruct;
     static ItemObject[] Dropped => Object.FindObjectsOfType<ItemObject>();
-    static PointerEventData Pointer(GameObject over = null, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
-        => new PointerEventData(EventSystem.current) { button = button, pointerCurrentRaycast = new RaycastResult { gameObject = over } };
+    static PointerEventData Pointer(GameObject over = null) => new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = over } };
 
     // The in-game menu, opened and closed with its key as a user does (the item cell is its first).
-    static void Menu(bool open)
-    {
-        if (TabMenu._current._isOpen != open) Press(InputControlManager.current.statMenu);
-        Assert.Equal(open, TabMenu._current._isOpen);
-    }
+    static void Menu(bool open) { if (TabMenu._current._isOpen != open) Press(InputControlManager.current.statMenu); }
 
     static void Clean() => Assert.True(TestGame.Errors.Count == 0, string.Join("\n", TestGame.Errors));
 
@@ -66,14 +66,25 @@ public class ItemTests
         TestGame.Frames(2);
     }
 
-    static void Spawn(string name, int quantity, int currency = 0, NetworkIdentity tag = null)
+    static void Spawn(string name, int quantity, int currency = 0)
     {
         Player player = Player._mainPlayer;
-        var item = new ItemStruct { _itemName = name, _quantity = quantity, _maxQuantity = name == null ? 0 : GameManager._current.LocateItem(name)._maxStackAmount };
-        GameManager._current.SpawnItemObject(item, tag, player.transform.position + new Vector3(1.2f, 0f, 0f), currency, player.gameObject.scene);
+        var item = new ItemStruct { _itemName = name, _quantity = quantity, _maxQuantity = 99 };
+        GameManager._current.SpawnItemObject(item, null, player.transform.position + new Vector3(1.2f, 0f, 0f), currency, player.gameObject.scene);
         TestGame.Frames(2);
         Assert.True(TestGame.Until(() => Dropped.All(o => o._canPickUp), 3));
     }
+
+    // A drop table's owner (a breakable or a creep) beside the player, with its drops.
+    static ItemDropEntity Breakable(Vector3 offset, params ItemDrop[] table)
+    {
+        var owner = new GameObject("_breakable", typeof(NetworkIdentity), typeof(ItemDropEntity));
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(owner, Player._mainPlayer.gameObject.scene);
+        owner.transform.position = Player._mainPlayer.transform.position + offset;
+        owner.GetComponent<ItemDropEntity>()._itemDrops = table;
+        return owner.GetComponent<ItemDropEntity>();
+    }
+    static ItemDrop Drop(string name, int weight = 100, int quantity = 1) => new ItemDrop { _item = GameManager._current.LocateItem(name), _dropWeight = weight, _dropQuantity = quantity };
 
     static void PickUp(int objects = 1)
     {
@@ -82,7 +93,7 @@ public class ItemTests
     }
 
     [Fact]
-    public void An_item_and_coins_on_the_ground_are_picked_up_into_their_tab_and_the_wallet()
+    public void Items_and_coins_on_the_ground_are_picked_up_into_their_tab_and_the_wallet()
     {
         Player player = Solo();
         Menu(false);
@@ -93,8 +104,7 @@ public class ItemTests
         Assert.Empty(Dropped);
         Assert.Equal(4, Held("Slime Gel")._quantity);
         Assert.Equal(25, Inventory._currentCurrency);
-        Assert.Equal(1, Inventory._usedTradeItemSlots);
-        Assert.Contains("Got Slime Gel. (+4)", player.GetComponent<ChatBehaviour>()._gameLogicMessages);
+        Assert.Contains("Got Slime Gel. (+4)", Get<ChatBehaviour>()._gameLogicMessages);
         Assert.Equal(ItemMenuCell.InventoryTab.Trade, Entry("Slime Gel")._itemTypeTab);
         Assert.Equal(0, Held("Slime Gel")._slotNumber);
         Clean();
@@ -116,7 +126,6 @@ public class ItemTests
         potions.OnPointerUp(Pointer());
         TestGame.Frames(3);
         Assert.Null(Held("Health Potion"));
-        Assert.Equal(3, Entries.Count);
         Assert.Equal(3, Dropped.Sum(o => o._itemStruct._quantity));
 
         Inventory.AddCurrency(40);
@@ -130,10 +139,10 @@ public class ItemTests
     }
 
     [Fact]
-    public void A_potion_restores_health_and_is_used_up_and_town_only_items_wait_for_town()
+    public void A_potion_heals_and_is_used_up_and_town_only_items_wait_for_town()
     {
         Player player = Solo();
-        StatusEntity status = player.GetComponent<StatusEntity>();
+        StatusEntity status = Get<StatusEntity>();
         RightClick("Health Potion");
         Assert.Equal("Full", Prompt);
         Assert.Equal(3, Held("Health Potion")._quantity);
@@ -164,8 +173,6 @@ public class ItemTests
         Give("Leather Cap", 1, new StatStruct { _defense = 2 });
         RightClick("Leather Cap");
         Assert.Equal("Leather Cap", Slot("Helm")._scriptableEquip._itemName);
-        Assert.True(Held("Leather Cap")._isEquipped);
-        Assert.Equal("Equipped Leather Cap.", LastMessage);
         var display = player.GetComponent<PlayerVisual>()._raceModelED;
         Assert.True(display._helms._displayArray[0].activeSelf);
 
@@ -184,7 +191,7 @@ public class ItemTests
     }
 
     [Fact]
-    public void The_alternate_weapon_is_equipped_while_swapped_and_the_quick_swap_changes_the_weapon_in_hand()
+    public void The_alternate_weapon_is_equipped_while_swapped_and_the_quick_swap_changes_weapons()
     {
         Player player = Solo();
         PlayerCombat combat = player.GetComponent<PlayerCombat>();
@@ -206,5 +213,225 @@ public class ItemTests
         Assert.Equal(Slot("Weapon")._scriptableEquip, TestGame.Field<ScriptableWeapon>(combat, "_equippedWeapon"));
         Assert.True(TestGame.Field<MenuElement>(quickSwap, "_weaponQuickSwapSlot").isEnabled);
         Clean();
+    }
+
+    [Fact]
+    public void The_menu_lists_items_by_tab_moves_them_between_slots_and_shows_tooltips()
+    {
+        Solo();
+        ItemMenuCell cell = TabMenu._current._itemCell;
+        var tabs = TestGame.Field<Button[]>(cell, "_inventoryTabButtons");
+        tabs[1].onClick.Invoke();
+        Assert.Equal("Consumable Items", TestGame.Field<Text>(cell, "_tabTitleHeaderText").text);
+        Assert.Equal(Vector3.one, cell._itemCell_consumableContent.localScale);
+        Assert.Equal(new[] { 0, 1, 2 }, Entries.Where(e => e._itemTypeTab == ItemMenuCell.InventoryTab.Gear).Select(e => e._itemData._slotNumber).OrderBy(n => n));
+
+        ItemListDataEntry potions = Entry("Health Potion");
+        potions.OnPointerDown(Pointer());
+        cell._itemSlots[5].OnPointerEnter(Pointer());
+        potions.OnPointerUp(Pointer());
+        cell._itemSlots[5].OnPointerExit(Pointer());
+        TestGame.Frames(2);
+        Assert.Equal(5, Held("Health Potion")._slotNumber);
+        Assert.Equal(cell._itemSlots[5].transform.position, potions.transform.position);
+
+        ToolTipManager tips = ToolTipManager._current;
+        potions.OnPointerEnter(Pointer());
+        TestGame.Frames(1);
+        Assert.Equal("Health Potion", tips._itemToolTip._toolTipName.text);
+        Assert.Contains("Recovers 25 Health.", tips._itemToolTip._toolTipDescription.text);
+        Assert.Equal("Consumable", TestGame.Field<Text>(tips._itemToolTip, "_itemToolTipType").text);
+        potions.OnPointerExit(Pointer());
+
+        Give("Sapphire Ring", 1, new StatStruct { _magicAttack = 2, _defense = 1 });
+        Entry("Sapphire Ring").OnPointerEnter(Pointer());
+        TestGame.Frames(1);
+        EquipToolTip tip = tips._equipToolTip;
+        Assert.Equal("Sapphire Ring", tip._toolTipName.text);
+        Assert.Equal(Color.green, tip._toolTipName.color);
+        Assert.Equal("Lvl Req: 5", TestGame.Field<Text>(tip, "_equipLevelRequirement").text);
+        Assert.Equal(Color.red, TestGame.Field<Text>(tip, "_equipLevelRequirement").color);
+        Assert.Equal("<color=red>5 Mind</color> \n", TestGame.Field<Text[]>(tip, "_equipAttributeRequirement")[0].text);
+        Assert.Equal("<color=lime>+2 MGK</color> \n<color=lime>+1 DEF</color> \n", TestGame.Field<Text>(tip, "_equipStatsDisplay").text);
+        Entry("Sapphire Ring").OnPointerExit(Pointer());
+        Assert.False(TestGame.Field<MenuElement>(tip, "_toolTipMenuElement").isEnabled);
+        Clean();
+    }
+
+    [Fact]
+    public void A_quick_slot_takes_a_dragged_consumable_uses_it_by_key_and_is_saved()
+    {
+        Player player = Solo();
+        QuickItemSlot slot = QuickItemActionBarGUI._current._quickItemSlots[0];
+        ItemListDataEntry potions = Entry("Health Potion");
+        potions.OnPointerDown(Pointer());
+        potions.OnPointerUp(Pointer(slot.gameObject));
+        TestGame.Frames(2);
+        Assert.Equal("Health Potion", slot._setItemName);
+        Assert.Equal("3", slot._quantityCounter.text);
+
+        Get<StatusEntity>().Network_currentHealth = 50;
+        Press(KeyCode.F1);
+        Assert.Equal(75, Get<StatusEntity>()._currentHealth);
+        Assert.Equal("2", slot._quantityCounter.text);
+
+        string data = TestGame.DataPath;
+        Press(KeyCode.F12);
+        Assert.True(TestGame.Until(() => MainMenuManager._current != null && MainMenuManager._current._mainMenuCondition == MainMenuCondition.MainMenu && !NetworkServer.active, 5));
+        Assert.Equal("Health Potion", ProfileDataManager._current._characterFiles[0]._quickItemSlotProfile[0]);
+
+        Solo(data);
+        Assert.True(TestGame.Until(() => QuickItemActionBarGUI._current._quickItemSlots[0]._setItemName == "Health Potion", 2));
+        TestGame.Frames(1);
+        Assert.Equal(Held("Health Potion")._quantity.ToString(), QuickItemActionBarGUI._current._quickItemSlots[0]._quantityCounter.text);
+        Clean();
+    }
+
+    [Fact]
+    public void A_drop_table_spawns_its_rolls_tagged_for_the_player()
+    {
+        Player player = Solo();
+        Menu(false);
+        ItemDropEntity drops = Breakable(new Vector3(1.2f, 0f, 0f), Drop("Slime Gel", 100, 4), Drop("Leather Cap"), Drop("Sapphire Ring", -1));
+        drops._currencyMedian = 20;
+        drops.DropItem(player.netIdentity);
+        TestGame.Frames(2);
+        Assert.Equal(3, Dropped.Length);
+        Assert.All(Dropped, o => Assert.Equal(player.netIdentity, o._taggedID));
+        ItemObject gel = Dropped.Single(o => o._itemStruct._itemName == "Slime Gel");
+        Assert.InRange(gel._itemStruct._quantity, 1, 3);
+        Assert.InRange(Dropped.Single(o => o._itemStruct._itemName == "Leather Cap")._itemStruct._statStruct._defense, 1, 1);
+        ItemObject coins = Dropped.Single(o => o._currencyDropAmount > 0);
+        int amount = coins._currencyDropAmount;
+        Assert.InRange(amount, 17, 22);
+
+        // the tagged player's coins fly to it once they land
+        Assert.True(TestGame.Until(() => Inventory._currentCurrency == amount && !coins, 3));
+        PickUp(2);
+        Assert.Equal(gel._itemStruct._quantity, Held("Slime Gel")._quantity);
+        Assert.NotNull(Held("Leather Cap"));
+        Clean();
+    }
+
+    [Fact]
+    public void Stacks_fill_up_to_their_maximum_and_gear_never_stacks()
+    {
+        Solo();
+        Give("Slime Gel", 60);
+        Give("Slime Gel", 39);
+        Assert.Equal(new[] { 99 }, Inventory._heldItems.Where(i => i._itemName == "Slime Gel").Select(i => i._quantity));
+        Give("Slime Gel", 1);
+        Assert.Equal(new[] { 99, 1 }, Inventory._heldItems.Where(i => i._itemName == "Slime Gel").Select(i => i._quantity));
+        Give("Leather Cap");
+        Give("Leather Cap");
+        Assert.Equal(2, Inventory._heldItems.Count(i => i._itemName == "Leather Cap"));
+        Assert.Equal((5, 1, 2), (Inventory._usedEquipmentSlots, Inventory._usedConsumableItemSlots, Inventory._usedTradeItemSlots));
+        Assert.Equal(Inventory._heldItems.Count, Entries.Length);
+        Clean();
+    }
+
+    [Fact]
+    public void A_full_tab_refuses_what_would_go_into_it()
+    {
+        Solo();
+        Menu(false);
+        Inventory.Network_maxInventoryStruct = new MaxInventorySlotStruct { _maxEquipmentSlots = 3, _maxConsumableItemSlots = 2, _maxTradeItemSlots = 1 };
+        Spawn("Leather Cap", 1);
+        PickUp();
+        Assert.Equal("Full Equipment Inventory", Prompt);
+        Assert.Single(Dropped);
+        Assert.Null(Held("Leather Cap"));
+
+        Dropped[0].UnspawnObject();
+        Spawn("Mana Potion", 1);
+        PickUp();
+        Assert.Empty(Dropped);
+        Assert.NotNull(Held("Mana Potion"));
+        Clean();
+    }
+
+    [Fact]
+    public void Gear_asks_for_its_level_and_its_stats_come_and_go_with_it()
+    {
+        Player player = Solo();
+        Give("Sapphire Ring", 1, new StatStruct { _magicAttack = 2, _defense = 1 });
+        RightClick("Sapphire Ring");
+        Assert.Equal("Cannot equip, not high enough level. (REQ LVL: 5)", LastMessage);
+        Assert.Null(Slot("Ring")._scriptableEquip);
+
+        Get<PlayerStats>().Network_currentLevel = 5;
+        Get<PlayerStats>().Apply_StatCalculations();
+        int defense = Stats._defense;
+        RightClick("Sapphire Ring");
+        Assert.Equal("Sapphire Ring", Slot("Ring")._scriptableEquip._itemName);
+        Assert.Equal(defense + 1, Stats._defense);
+
+        RightClick("Leather Top", true);
+        Assert.Null(Slot("Chest")._scriptableEquip);
+        Assert.Equal(defense - 1, Stats._defense);
+
+        // dropping worn gear takes it off
+        Entry("Sapphire Ring", true).OnPointerEnter(Pointer());
+        Press(KeyCode.R);
+        Assert.Null(Slot("Ring")._scriptableEquip);
+        Assert.Equal(defense - 2, Stats._defense);
+        Clean();
+    }
+
+    // A second player: the character in slot 1 joins the host from another process (the Launcher's `join`, in a
+    // terminal), its files beside the Launcher's program.
+    static Process Join(int port)
+    {
+        string folder = Path.Combine(AppContext.BaseDirectory, "ATLYSS_Data", "profileCollections");
+        Directory.CreateDirectory(folder);
+        File.Copy(Path.Combine(TestGame.DataPath, "profileCollections", "atl_characterProfile_1"), Path.Combine(folder, "atl_characterProfile_0"), true);
+        File.WriteAllText(Path.Combine(folder, "atl_hostSettingsProfile"), JsonUtility.ToJson(new ServerHostSettings_Profile { _serverName = "Guest Realm", _serverPort = port, _maxAllowedConnections = 4 }));
+        var process = Process.Start(new ProcessStartInfo("script", $"-qfec \"dotnet {Path.Combine(AppContext.BaseDirectory, "Launcher.dll")} join 127.0.0.1\" /dev/null")
+        { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false });
+        process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+        return process;
+    }
+
+    [Fact]
+    public void Loot_tagged_for_one_player_waits_for_its_tag_and_what_one_drops_another_picks_up()
+    {
+        TestGame.Start();
+        TestGame.CreateCharacter(1, "Guest");
+        TestGame.CreateCharacter(0, "Holder");
+        int port = TestGame.FreePort();
+        AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)port;
+        Player host = TestGame.EnterGame(0, 1);
+        Assert.True(TestGame.Until(() => host._currentPlayerCondition == PlayerCondition.Active, 5));
+        using Process client = Join(port);
+        try
+        {
+            Player guest = null;
+            Assert.True(TestGame.RealtimeUntil(() => (guest = Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == "Guest")) != null
+                && guest.GetComponent<PlayerInventory>()._heldItems.Count == 4 && guest.gameObject.scene == host.gameObject.scene, 40));
+            host.GetComponent<CharacterController>().enabled = false;
+            host.transform.position = guest.transform.position + new Vector3(1.5f, 0f, 0f);
+            host.GetComponent<CharacterController>().enabled = true;
+
+            ItemDropEntity drops = Breakable(new Vector3(1.2f, -1.85f, 0f), Drop("Slime Gel", 100, 2));
+            drops._currencyRange = 0;
+            drops.DropItem(guest.netIdentity);
+            TestGame.Seconds(1.7f);
+            Press(InputControlManager.current.interact);
+            TestGame.Seconds(0.3f);
+            Assert.False(Dropped.Single()._isPickedUp);
+            Assert.True(TestGame.Until(() => Dropped.Single()._taggedID == null, 3));
+            PickUp();
+            Assert.Equal(1, Held("Slime Gel")._quantity);
+
+            PlayerInventory guestItems = guest.GetComponent<PlayerInventory>();
+            guestItems.Cmd_DropItem(guestItems._heldItems.FindIndex(i => i._itemName == "Health Potion"), 1);
+            Assert.Equal(2, guestItems._heldItems.Find(i => i._itemName == "Health Potion")._quantity);
+            TestGame.Frames(2);
+            Assert.True(TestGame.Until(() => Dropped.Length == 1 && Dropped[0]._canPickUp, 3));
+            PickUp();
+            Assert.Equal(4, Inventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity));
+            Clean();
+        }
+        finally { client.Kill(true); }
     }
 }

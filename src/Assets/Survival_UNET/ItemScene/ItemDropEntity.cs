@@ -60,7 +60,7 @@ public class ItemDropEntity : NetworkBehaviour
             {
                 _itemStruct._itemName = _itemDrops[i]._item._itemName;
                 bool _isEquipment = _itemDrops[i]._item.GetType() == typeof(ScriptableWeapon)
-                                    || _itemDrops[i]._item.GetType() == typeof(ScriptableArmor)
+                                    || _itemDrops[i]._item is ScriptableArmor
                                     || _itemDrops[i]._item.GetType() == typeof(ScriptableShield);
                 if (_isEquipment)
                 {
