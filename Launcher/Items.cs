@@ -8,7 +8,8 @@ namespace Launcher
     {
         public static GameObject ItemObject() => EngineHost.BuildPrefab(() =>
         {
-            var go = new GameObject("_itemObject", typeof(Mirror.NetworkIdentity), typeof(Rigidbody), typeof(global::ItemObject), typeof(ItemObjectVisual));
+            var go = new GameObject("_itemObject", typeof(Mirror.NetworkIdentity), typeof(Mirror.NetworkTransform), typeof(Rigidbody), typeof(global::ItemObject), typeof(ItemObjectVisual));
+            Set(go.GetComponent<ItemObjectVisual>(), "_currencyMeshes", new GameObject[4]); // a coin pile for each size the drop amount selects
             Fill(go);
             return go;
         });

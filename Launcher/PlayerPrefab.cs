@@ -29,7 +29,6 @@ namespace Launcher
             combat._unarmedScriptableWeaponType = Resources.Load<ScriptableWeaponType>("_WEAPONTYPE/weaponType_unarmed");
             combat._meleeHitBox = HitBox(player, "_meleeHitBox", combat, "_meleeDamageCollider");
             combat._meleeJumpHitBox = HitBox(player, "_meleeJumpHitBox", combat, "_meleeJumpDamageCollider");
-            Set(combat, "_rangeProjectileParticles", new ParticleSystem[3]);
 
             var equips = new EquipData[EquipTags.Length];
             for (int i = 0; i < equips.Length; i++) equips[i] = new EquipData { _equipTag = EquipTags[i] };
@@ -43,6 +42,9 @@ namespace Launcher
             Skills.Player(player);
             Combat.Player(player);
             Fill(player);
+            // empty on the prefab: the race model is made from the character's race, the projectile particles from the weapon
+            visual._raceModelObject = null;
+            Set(combat, "_rangeProjectileParticles", new ParticleSystem[3]);
             return player;
         });
 

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's colliders and bodies: Collider (as its world bounds), BoxCollider, SphereCollider,
 // CapsuleCollider, MeshCollider and TerrainCollider (a box the host sizes), CharacterController (Move stops on
 // top of colliders below and under colliders above) and Rigidbody (forces by ForceMode, gravity, velocity moving
-// it each physics step with the same stops). No rotation dynamics, friction or side collisions.
+// it each physics step with the same stops, slowed by its drag). No rotation dynamics, friction or side collisions.
 using System;
 
 namespace UnityEngine
@@ -132,6 +132,7 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
+        public float drag { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -156,6 +157,7 @@ namespace UnityEngine
             if (isKinematic) return;
             velocity += change;
             if (useGravity) velocity += Physics.Gravity * dt;
+            velocity *= Math.Max(0f, 1f - drag * dt);
             CollisionFlags flags = Physics.Move(transform, OwnColliders(), velocity * dt, Physics.Skin);
             if ((flags & CollisionFlags.Below) != 0 && velocity.y < 0f || (flags & CollisionFlags.Above) != 0 && velocity.y > 0f)
                 velocity = new Vector3(velocity.x, 0f, velocity.z);

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's physics: Physics and PhysicsScene queries (Raycast, SphereCast, Linecast, OverlapSphere)
 // tested against the colliders' world bounds, RaycastHit, LayerMask with a fixed layer table, QueryTriggerInteraction;
 // and the physics step: rigidbodies move, then trigger overlaps are reported (OnTriggerEnter/Stay/Exit) to the
-// behaviours of both objects. A PhysicsScene of null is the default one: every loaded scene without local physics.
+// behaviours of both objects, but for pairs of layers the project's collision matrix (IgnoreLayerCollision) keeps apart.
+// A PhysicsScene of null is the default one: every loaded scene without local physics.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -50,6 +51,14 @@ namespace UnityEngine
         internal const float Skin = 1e-3f;
         internal static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
         static HashSet<(Collider, Collider)> _overlaps = new HashSet<(Collider, Collider)>();
+        static readonly HashSet<(int, int)> _ignoredLayers = new HashSet<(int, int)>();
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { _ignoredLayers.Add((layer1, layer2)); _ignoredLayers.Add((layer2, layer1)); }
+            else { _ignoredLayers.Remove((layer1, layer2)); _ignoredLayers.Remove((layer2, layer1)); }
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => _ignoredLayers.Contains((layer1, layer2));
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
             => default(PhysicsScene).Raycast(origin, direction, out hitInfo, maxDistance, layerMask);
@@ -72,6 +81,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in Engine.AllGameObjects())
             {
+                if (!go._components.Exists(c => c is Collider)) continue;
                 Vector3 scale = go.activeInHierarchy ? go.transform.lossyScale : Vector3.zero;
                 if (scale.x == 0f || scale.y == 0f || scale.z == 0f) continue;
                 foreach (Component c in go._components.ToArray())
@@ -142,7 +152,7 @@ namespace UnityEngine
             CollisionFlags flags = CollisionFlags.None;
             foreach (Collider c in Colliders(PhysicsSceneOf(mover.gameObject), ~0, QueryTriggerInteraction.Ignore))
             {
-                if (IsIn(c.transform, mover)) continue;
+                if (IsIn(c.transform, mover) || GetIgnoreLayerCollision(c.gameObject.layer, mover.gameObject.layer)) continue;
                 Bounds other = c.bounds;
                 if (box.min.x >= other.max.x || box.max.x <= other.min.x || box.min.z >= other.max.z || box.max.z <= other.min.z) continue;
                 float top = other.max.y - box.min.y, bottom = other.min.y - box.max.y;
@@ -181,6 +191,7 @@ namespace UnityEngine
                 {
                     Collider a = all[i], b = all[j];
                     if (b.isTrigger && j <= i || a.gameObject == b.gameObject || !boxes[i].Intersects(boxes[j])) continue;
+                    if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
                     if (PhysicsSceneOf(a.gameObject) != PhysicsSceneOf(b.gameObject)) continue;
                     Rigidbody ra = a.attachedRigidbody;
                     if (ra is not null && ra == (object)b.attachedRigidbody) continue;

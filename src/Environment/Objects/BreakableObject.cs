@@ -91,7 +91,7 @@ public class BreakableObject : NetworkBehaviour
         if (!NetworkServer.active)
             return;
 
-        _currentHit += 1;
+        Network_currentHit += 1;
         Rpc_BreakEffect(_origin);
     }
 
@@ -106,5 +106,6 @@ public class BreakableObject : NetworkBehaviour
 
     #endregion
 
+    public int Network_currentHit { get => _currentHit; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentHit, 1uL, OnBreakableHealthChange); }
 }
 #endregion

@@ -25,7 +25,7 @@ public class CreepLineOfSight : MonoBehaviour
         // Disable the any possible aggro if creep is already attacking another seperate target.
         if (_baseCreep.Network_aggroedNetObj) { return; }
 
-        if (_baseCreep._currentCreepCondition != CreepCondition.Passive) { return; }
+        if (_baseCreep._currentCreepCondition != CreepCondition.Active) { return; }
         if (_baseCreep._scriptCreep._creepHostilityCondition != CreepHostilityCondition.Hostile) { return; }
 
         if (other.gameObject.GetComponent<Player>())
@@ -62,7 +62,7 @@ public class CreepLineOfSight : MonoBehaviour
 
         // Disables the LoS ConeCollider if creep is attacking / dead to not waste calculations for nothing.
         // Also resets the interest state in case.
-        if (_baseCreep._currentCreepCondition != CreepCondition.Passive) 
+        if (_baseCreep._currentCreepCondition != CreepCondition.Active) 
         {
             _coneCollider.GetComponent<MeshCollider>().enabled = false;
             _interestBuffer = 1f;

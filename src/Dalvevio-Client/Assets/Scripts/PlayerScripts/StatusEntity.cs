@@ -182,7 +182,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
     public void Change_Health(int _value)
     {
         //Cancel Health Regen
-        _currentHealth = _value;
+        Network_currentHealth = _value;
         _canRegenHealth = false;
         _regenHealthBuffer = 0;
     }
@@ -685,7 +685,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
         int _p = Mathf.RoundToInt(_percentile);
 
         //Apply Damage
-        _currentHealth -= _dmgStruct._damageValue;
+        Network_currentHealth -= _dmgStruct._damageValue;
 
         //Passive Mobs leave early
         if (_isCreep._isDeAggroed)

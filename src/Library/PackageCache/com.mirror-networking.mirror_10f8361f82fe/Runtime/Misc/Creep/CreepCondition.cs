@@ -1,8 +1,7 @@
-// A creep's life state: spawning in, active, passive (watching for targets) or dead.
+// A creep's life state: spawning in, active (wandering, watching for targets, fighting) or dead.
 public enum CreepCondition
 {
     Spawning,
     Active,
-    Passive,
     Dead
 }
