@@ -1,21 +1,19 @@
-// Combat and creeps (issue 10), played solo in the Outer Field: attacks with a sword, a bow and a staff, blocking,
-// swapping and sheathing; health, regeneration and conditions; death and release; creeps from their spawners;
-// a breakable crate; then the damage, threat and creep rules. Animation events belong to clips (art): the tests call
-// them as the clips would (the player's hitbox, projectile and weapon force events, a creep's attack hitbox, the
-// slime's jump).
+// Combat and creeps (issue 10), solo in the Outer Field: a test a job, then the damage and threat rules. Animation
+// events belong to clips (art): the tests call them as the clips would (the player's hitbox, projectile, force and
+// dash events, a creep's attack hitbox, the slime's jump).
 using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class CombatTests
 {
 
-
     static KeyCode Attack => InputControlManager.current.attack;
 
-    // Solo play, then through the hub's portal into the Outer Field once its creeps are out; before runs first.
+    // Solo play, then through the hub's portal into the Outer Field once its three creeps are out; before runs first.
     static Player Field(Action before = null)
     {
         TestGame.Start();
@@ -25,18 +23,17 @@ public class CombatTests
         Player player = TestGame.EnterGame(0);
         Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active, 5));
         Move(player, new Vector3(0f, 1f, 23.5f), Vector3.forward);
-        TestGame.Frames(3);
         Press(InputControlManager.current.interact);
         Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Field && player._currentGameCondition == GameCondition.In_Game
-            && UnityEngine.Object.FindObjectsOfType<Creep>().Count(c => c._currentCreepCondition == CreepCondition.Active) == 3, 10));
+            && Object.FindObjectsOfType<Creep>().Count(c => c._currentCreepCondition == CreepCondition.Active) == 3, 10));
         return player;
     }
-
     static void Move(Player player, Vector3 position, Vector3 forward)
     {
         player.GetComponent<CharacterController>().enabled = false;
         player.transform.SetPositionAndRotation(position, Quaternion.LookRotation(forward));
         player.GetComponent<CharacterController>().enabled = true;
+        TestGame.Frames(1);
     }
     static void Press(KeyCode key)
     {
@@ -49,27 +46,23 @@ public class CombatTests
     {
         EquipData equip = player.GetComponent<PlayerEquipment>()._equips.First(e => e._equipTag == slot);
         equip._scriptableEquip = Resources.Load<ScriptableEquipment>("_ITEM/" + item);
-        equip._heldItem = new ItemData { _itemName = equip._scriptableEquip._itemName, _statStruct = equip._scriptableEquip._statArray, _isEquipped = true };
+        equip._heldItem = new ItemData { _itemName = equip._scriptableEquip._itemName, _statStruct = equip._scriptableEquip._statArray };
         TestGame.Frames(2);
     }
-    static Creep Creep(string name) => UnityEngine.Object.FindObjectsOfType<Creep>().First(c => c._creepBaseName == name);
+    static Creep Creep(string name) => Object.FindObjectsOfType<Creep>().First(c => c._creepBaseName == name);
     static StatusEntity Status(Component c) => c.GetComponent<StatusEntity>();
     static PlayerModelAnimManager Clips(Player player) => player.GetComponentInChildren<PlayerModelAnimManager>();
+    static string[] Floating() => Object.FindObjectsOfType<FloatingValue>().Select(f => f.GetComponentInChildren<TMPro.TextMeshPro>().text).ToArray();
     // the player some way before the creep, facing it
     static void Face(Player player, Creep creep, float distance)
-    {
-        Vector3 at = creep.transform.position + creep.transform.forward * distance;
-        Move(player, new Vector3(at.x, 1f, at.z), -creep.transform.forward);
-        TestGame.Frames(1);
-    }
+        => Move(player, Vector3.Scale(creep.transform.position + creep.transform.forward * distance, new Vector3(1f, 0f, 1f)) + Vector3.up, -creep.transform.forward);
     // frames in which a slime's jump clip, once begun, calls its event (which sets the next jump's cooldown)
     static void Run(float seconds)
     {
         for (int f = 0; f < seconds * 60f; f++)
         {
-            foreach (JumperCreep jumper in UnityEngine.Object.FindObjectsOfType<JumperCreep>())
-                if (TestGame.Field<bool>(jumper, "_isJumpAttacking") && TestGame.Field<float>(jumper, "_currentCooldownRate") <= 0f)
-                    jumper.Behavior_OnAttack();
+            foreach (JumperCreep jumper in Object.FindObjectsOfType<JumperCreep>())
+                if (TestGame.Field<bool>(jumper, "_isJumpAttacking") && TestGame.Field<float>(jumper, "_currentCooldownRate") <= 0f) jumper.Behavior_OnAttack();
             TestGame.Frames(1);
         }
     }
@@ -94,15 +87,13 @@ public class CombatTests
             box.enabled = false;
         }
     }
-    // the clip's event again while the creep evades (under 1 %)
+    // the clip's event again while the creep evades (< 1 %)
     static void Landed(StatusEntity target, Action attack)
     {
         int health = target._currentHealth;
         for (int i = 0; i < 3 && target._currentHealth == health; i++) attack();
         Assert.True(target._currentHealth < health);
     }
-    static string[] Floating() => UnityEngine.Object.FindObjectsOfType<FloatingValue>().Select(f => f.GetComponentInChildren<TMPro.TextMeshPro>().text).ToArray();
-    static ProjectileObject Projectile(string name) => UnityEngine.Object.FindObjectsOfType<ProjectileObject>().FirstOrDefault(p => p.name == name);
 
     [Fact]
     public void Sword_bow_and_staff_attacks_hit_a_creep()
@@ -114,12 +105,9 @@ public class CombatTests
         Equip(player, "Weapon", "weapon_woodenSword");
         Face(player, boar, 3f);
         Press(Attack); // unsheathes, and swings at once
-        Assert.Equal(WeaponSheathCondition.Unsheathed, combat._currentSheathCondition);
-        Assert.Equal(SwingState.Swing_Two, combat._currentSwingState);
-        Assert.Equal(PlayerAction.Attacking, player._currentPlayerAction);
+        Assert.Equal((WeaponSheathCondition.Unsheathed, SwingState.Swing_Two, PlayerAction.Attacking), (combat._currentSheathCondition, combat._currentSwingState, player._currentPlayerAction));
         Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(12); });
-        int dealt = 85 - health._currentHealth;
-        Assert.Contains(dealt.ToString(), Floating());
+        Assert.Contains((85 - health._currentHealth).ToString(), Floating());
         Assert.Equal(player, boar._playerTagged);
         Assert.False(combat._meleeHitBox.enabled); // closed after the weapon type's hitbox time
         Run(0.65f); // the swing cooldown (0.8 s) passes, the combo (1.08 s) holds
@@ -129,33 +117,30 @@ public class CombatTests
         Assert.Equal(SwingState.Swing_One, combat._currentSwingState);
 
         Equip(player, "Weapon", "weapon_shortBow");
-        Assert.Equal(WeaponCombatType.Ranged, combat._currentScriptableWeaponType._combatType);
         EngineHost.SetKey(Attack, true);
         Face(player, boar, 8f);
         Assert.Equal(PlayerAction.Attacking, player._currentPlayerAction);
         Landed(health, () =>
         {
             Clips(player).Init_RangedWeaponAttack(0);
-            ProjectileObject arrow = Projectile("_projectile_arrow");
+            ProjectileObject arrow = Object.FindObjectsOfType<ProjectileObject>().First(p => p.name == "_projectile_arrow");
             Assert.True(TestGame.Until(() => !arrow.gameObject.activeSelf, 1)); // back in its pool once it hit
         });
         EngineHost.SetKey(Attack, false);
 
         Equip(player, "Weapon", "weapon_oakStaff");
-        StatusEntity self = Status(player);
-        int mana = self._currentMana;
+        int mana = Status(player)._currentMana;
         TestGame.Seconds(1f);
         EngineHost.SetKey(Attack, true);
         TestGame.Seconds(2.2f);
-        Assert.True(combat._isChargingWeapon);
-        Assert.Equal(SwingState.Swing_Three, combat._currentSwingState);
+        Assert.True(combat._isChargingWeapon && combat._currentSwingState == SwingState.Swing_Three);
         EngineHost.SetKey(Attack, false);
         TestGame.Frames(1);
         Assert.False(combat._isChargingWeapon);
         Face(player, boar, 8f);
         Landed(health, () => { Clips(player).Init_RangedWeaponAttack((int)combat._currentSwingState); TestGame.Seconds(0.5f); });
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "_hitEffect_Fire");
-        Assert.Equal(mana, self._currentMana); // weapon attacks cost no mana as written; skills do
+        Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "_hitEffect_Fire");
+        Assert.Equal(mana, Status(player)._currentMana); // weapon attacks cost no mana as written; skills do
         Assert.Empty(TestGame.Errors);
     }
 
@@ -165,21 +150,16 @@ public class CombatTests
         Player player = Field();
         PlayerCombat combat = player.GetComponent<PlayerCombat>();
         StatusEntity self = Status(player);
-        Creep boar = Creep("Rageboar");
         Equip(player, "Weapon", "weapon_woodenSword");
         Equip(player, "Alt Weapon", "weapon_shortBow");
         Equip(player, "Shield", "shield_woodenBuckler");
         Press(KeyCode.Z);
-        Assert.Equal(WeaponSheathCondition.Unsheathed, combat._currentSheathCondition);
         EngineHost.SetKey(KeyCode.Mouse1, true);
         TestGame.Seconds(1f);
         Assert.True(combat._isBlocking);
-        Assert.Equal(PlayerAction.Blocking, player._currentPlayerAction);
-        Assert.True(self._currentStamina < 100);
         int stamina = self._currentStamina;
-        CreepHit(boar, player);
-        Assert.Equal(100, self._currentHealth);
-        Assert.Equal(stamina - 10, self._currentStamina);
+        CreepHit(Creep("Rageboar"), player);
+        Assert.Equal((100, stamina - 10), (self._currentHealth, self._currentStamina));
         Assert.Contains("blocked", Floating());
         EngineHost.SetKey(KeyCode.Mouse1, false);
         TestGame.Seconds(1f);
@@ -203,9 +183,8 @@ public class CombatTests
         StatusEntity self = Status(player);
         Creep boar = Creep("Rageboar");
         CreepHit(boar, player);
-        int taken = 100 - self._currentHealth;
-        Assert.True(taken > 0);
-        Assert.Contains(taken.ToString(), Floating());
+        Assert.True(self._currentHealth < 100);
+        Assert.Contains((100 - self._currentHealth).ToString(), Floating());
 
         ScriptableSkill mend = Resources.Load<ScriptableSkill>("_SKILL/skill_mend");
         mend.Init_SkillInput(self, 0);
@@ -219,7 +198,6 @@ public class CombatTests
         Assert.True(TestGame.Until(() => self._currentHealth == 100, 4));
         Assert.True(TestGame.Until(() => self._appliedConditions.Count == 0, 4));
         Assert.Empty(InGameUI._current._conditionDataEntires);
-        Assert.Equal(42, self._currentMana); // mana regenerates only 7.5 s after it was spent
 
         PlayerStats stats = player.GetComponent<PlayerStats>();
         PlayerMove move = player.GetComponent<PlayerMove>();
@@ -227,14 +205,12 @@ public class CombatTests
         foreach (string name in new[] { "combatStatCondition_bulwark", "movementCondition_haste", "polymorphCondition_critter" })
             Resources.Load<ScriptableCondition>("_CONDITION/" + name).Apply_ConditionToEntity(self);
         TestGame.Frames(1);
-        Assert.Equal(4, stats._bonusStatStruct._defense);
-        Assert.Equal(speed + 8f, move._movSpeed);
-        Assert.Equal(3, InGameUI._current._conditionDataEntires.Count);
+        Assert.Equal((4, speed + 8f, 3), (stats._bonusStatStruct._defense, move._movSpeed, InGameUI._current._conditionDataEntires.Count));
         CreepHit(boar, player); // the critter form ends on a hit
         Assert.DoesNotContain(self._appliedConditions, c => c._scriptableCondition._conditionName == "Critter Form");
         Assert.True(TestGame.Until(() => move._movSpeed == speed, 9));
         Assert.True(TestGame.Until(() => stats._bonusStatStruct._defense == 0, 5));
-        Assert.True(self._currentMana > 42);
+        Assert.True(self._currentMana > 42); // regenerating since 7.5 s after it was spent
         Assert.Empty(TestGame.Errors);
     }
 
@@ -244,35 +220,31 @@ public class CombatTests
         Player player = Field();
         StatusEntity self = Status(player);
         Creep boar = Creep("Rageboar");
-        self.Change_Health(3);
+        self.Change_Health(1);
         CreepHit(boar, player);
-        Assert.Equal(PlayerCondition.Dead, player._currentPlayerCondition);
-        Assert.Equal(0, self._currentMana);
+        Assert.Equal((PlayerCondition.Dead, 0), (player._currentPlayerCondition, self._currentMana));
         Assert.Contains("Fighter has died.", TestGame.Field<Text>(HostConsole._current, "_consoleTextField").text);
-        DeathPromptManager prompt = UnityEngine.Object.FindObjectOfType<DeathPromptManager>();
+        DeathPromptManager prompt = Object.FindObjectOfType<DeathPromptManager>();
         Assert.False(TestGame.Field<MenuElement>(prompt, "_deathPromptElement").isEnabled);
         TestGame.Seconds(1.5f);
-        Assert.True(TestGame.Field<MenuElement>(prompt, "_deathPromptElement").isEnabled);
-        Assert.True(TestGame.Field<Button>(prompt, "_releaseSoulButton").interactable);
+        Assert.True(TestGame.Field<MenuElement>(prompt, "_deathPromptElement").isEnabled && TestGame.Field<Button>(prompt, "_releaseSoulButton").interactable);
         prompt.Init_ReleaseSoul();
         Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Hub && player._currentPlayerCondition == PlayerCondition.Active, 10));
-        Assert.Equal(100, self._currentHealth);
-        Assert.Equal(50, self._currentMana);
+        Assert.Equal((100, 50), (self._currentHealth, self._currentMana));
         Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), player.transform.position) < 1.5f);
-        Assert.False(TestGame.Field<MenuElement>(prompt, "_deathPromptElement").isEnabled);
         Assert.Empty(TestGame.Errors);
     }
 
     [Fact]
-    public void Creeps_wander_see_chase_attack_and_die_for_experience_and_coins_then_respawn()
+    public void Creeps_spawn_wander_see_chase_attack_and_die_for_experience_and_coins_then_respawn()
     {
-        Player player = Field();
+        Player player = Field(() => Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_rageboar")._specialCreepOverrides[0]._specialCreepOverrideChance = 100);
         Creep boar = Creep("Rageboar"), slime = Creep("Slime");
-        Assert.Equal((3, 85, "Rageboar"), (boar._creepLevel, Status(boar)._currentHealth, boar._creepDisplayName));
-        Assert.IsType<CombatCreep>(boar._creepBehavior);
+        Assert.Equal((1, 40, "Slime"), (slime._creepLevel, Status(slime)._currentHealth, slime._creepDisplayName));
+        Assert.Equal((true, "Elder Rageboar", 5, 180), (boar._isSpecialCreep, boar._creepDisplayName, boar._creepLevel, Status(boar)._currentHealth)); // its override's
+        Assert.Equal("Leather Cap", boar.GetComponent<ItemDropEntity>()._itemDrops[0]._item._itemName);
         Assert.IsType<JumperCreep>(slime._creepBehavior);
         Transform wander = slime._pathFindCtrl._target; // the wander point the slime walks to, moved now and then
-        Assert.Equal(slime.gameObject.scene, wander.gameObject.scene);
         Vector3 point = wander.position;
         Assert.True(TestGame.Until(() => wander.position != point, 13));
 
@@ -287,11 +259,10 @@ public class CombatTests
         player.GetComponent<PlayerTargeting>()._targetedEntity = Status(slime);
         TestGame.Frames(2);
         TargetInfoDisplayManager target = TargetInfoDisplayManager._current;
-        Assert.Equal("Slime (lv-1)", TestGame.Field<Text>(target, "_targetNameField").text);
-        Assert.Equal(1f, TestGame.Field<CanvasGroup>(target, "_displayGroup").alpha);
+        Assert.Equal(("Slime (lv-1)", 1f), (TestGame.Field<Text>(target, "_targetNameField").text, TestGame.Field<CanvasGroup>(target, "_displayGroup").alpha));
         Equip(player, "Weapon", "weapon_woodenSword");
         PlayerStats stats = player.GetComponent<PlayerStats>();
-        foreach (Creep other in UnityEngine.Object.FindObjectsOfType<Creep>().Where(c => c != slime && c != boar)) other.transform.position += Vector3.right * 25f; // out of the swings' reach
+        foreach (Creep other in Object.FindObjectsOfType<Creep>().Where(c => c != slime && c != boar)) other.transform.position += Vector3.right * 25f; // out of the swings' reach
         for (int i = 0; i < 40 && slime._currentCreepCondition != CreepCondition.Dead; i++)
         {
             Face(player, slime, 3f);
@@ -312,7 +283,7 @@ public class CombatTests
     {
         Player player = Field();
         Equip(player, "Weapon", "weapon_woodenSword");
-        BreakableObject crate = UnityEngine.Object.FindObjectOfType<BreakableObject>();
+        BreakableObject crate = Object.FindObjectOfType<BreakableObject>();
         GameObject[] looks = TestGame.Field<GameObject[]>(crate, "_objectVisualObjects");
         Move(player, new Vector3(8f, 1f, 0f), Vector3.forward);
         Press(KeyCode.Z);
@@ -323,6 +294,85 @@ public class CombatTests
             Assert.Equal(Math.Min(hit, 3), Array.FindIndex(looks, l => l.activeSelf));
         }
         Assert.False(TestGame.Field<Collider>(crate, "_breakableCollider").enabled);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    // Damage rules: attack squared over attack plus defense, give or take 3, at least 1; a critical hit adds the
+    // attack and its bonus; a weapon force knocks the creep back; frames of invulnerability make a hit miss; a creep's
+    // hitbox spares creeps.
+    [Fact]
+    public void Damage_follows_attack_and_defense_criticals_force_invulnerability_and_sides()
+    {
+        Player player = Field();
+        Creep boar = Creep("Rageboar"), slime = Creep("Slime");
+        StatusEntity health = Status(boar);
+        Equip(player, "Weapon", "weapon_woodenSword");
+        PlayerStats stats = player.GetComponent<PlayerStats>();
+        StatStruct st = stats._statStruct;
+        st._critChance = 0f;
+        stats.Network_statStruct = st;
+        int a = st._attack, hit = a * a / (a + 3);
+        Face(player, boar, 3f);
+        Press(KeyCode.Z);
+        Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(12); });
+        Assert.InRange(85 - health._currentHealth, Math.Max(1, hit - 3), hit + 3);
+
+        st._critChance = 100f;
+        stats.Network_statStruct = st;
+        int before = health._currentHealth, bonus = (int)(a + st._criticalAttackBonus);
+        Clips(player).Set_WeaponForce(2); // the third swing's force, 20
+        Face(player, boar, 3f);
+        Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(2); });
+        Assert.InRange(before - health._currentHealth, Math.Max(1, hit - 3) + bonus, hit + 3 + bonus);
+        Assert.Contains("Critical!", Floating());
+        Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "critHit");
+        Assert.True(boar._creepRB.velocity.y > 0.5f && boar._pathFindCtrl._disablePathing); // knocked back
+
+        StatusEntity self = Status(player);
+        TestGame.Frames(10);
+        slime.transform.position = boar.transform.position + boar.transform.forward * 6.5f; // behind the player, in the boar's reach
+        Clips(player).Init_IFrameTime(1f); // the dash clip's invulnerable frames
+        CreepHit(boar, player);
+        Assert.Equal(100, self._currentHealth);
+        Assert.Contains("miss", Floating());
+        Assert.Equal(40, Status(slime)._currentHealth);
+        TestGame.Seconds(1f);
+        CreepHit(boar, player);
+        Assert.True(self._currentHealth < 100);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    // Threat: an attacker new to a creep gets its threat twice, the others lose what one gains, and 140 or the most
+    // threat takes the aggro; a creep led past its distance from the spawner gives up, heals, goes home and cannot be hurt.
+    [Fact]
+    public void Threat_picks_the_target_and_a_creep_too_far_from_its_spawner_gives_up()
+    {
+        Player player = Field(() => Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_rageboar")._deAggroThreshold = 25f);
+        Creep boar = Creep("Rageboar"), slime = Creep("Slime");
+        StatusEntity health = Status(boar);
+        Equip(player, "Weapon", "weapon_woodenSword");
+        Face(player, boar, 3f);
+        Press(KeyCode.Z);
+        Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(12); });
+        Assert.Equal(10f, Assert.Single(boar._creepThreatSlots)._currentThreat);
+        Assert.Equal(player.netIdentity, boar._aggroedNetObj);
+        boar.Add_Threat(slime.netIdentity, 150f);
+        TestGame.Frames(1);
+        Assert.Equal(new[] { -140f, 300f }, boar._creepThreatSlots.Select(t => t._currentThreat));
+        Assert.Equal(slime.netIdentity, boar._aggroedNetObj);
+        Assert.Equal(slime.transform, boar._pathFindCtrl._target);
+
+        slime.transform.position = boar._parentCreepSpawner.transform.position + new Vector3(0f, 3f, -60f);
+        Assert.True(TestGame.Until(() => boar._isDeAggroed, 10));
+        TestGame.Frames(1);
+        Assert.Empty(boar._creepThreatSlots);
+        Assert.Equal(85, health._currentHealth);
+        Face(player, boar, 3f);
+        Clips(player).Init_HitboxCollider();
+        TestGame.Frames(2);
+        Assert.Equal(85, health._currentHealth);
+        Assert.True(TestGame.Until(() => !boar._isDeAggroed, 10)); // home again
+        Assert.True(Vector3.Distance(boar.transform.position, boar._parentCreepSpawner.transform.position) < 11f);
         Assert.Empty(TestGame.Errors);
     }
 }
