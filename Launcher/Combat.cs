@@ -58,9 +58,10 @@ namespace Launcher
             // the sight cone and the push collider are no targets: the project's collision matrix keeps them from hitboxes and projectiles
             sight.layer = path._pushCollider.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
             Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Default"));
-            creep._creepObject = go; // kept empty on the prefab: Spawn_CreepObject makes the model
+            creep._creepObject = go; // kept empty on the prefab: Spawn_CreepObject makes the model, the spawner or wandering sets the target
             Fill(go);
             creep._creepObject = null;
+            path._target = null;
             return go;
         });
 
@@ -126,13 +127,15 @@ namespace Launcher
             damage._dmgWeight = weight;
             Set(damage, "_applyDirectionalForce", true);
             Fill(go);
+            damage._parentObject = null; // the shooter, set when fired
             return go;
         });
 
-        // The hitboxes ahead of the player (the jump attack's around it), where projectiles leave, the air attack's wall check, the block orb.
+        // The hitboxes (the player's) ahead of the player, the jump attack's around it; where projectiles leave, the air attack's wall check, the block orb.
         public static void Player(GameObject player)
         {
             var combat = player.GetComponent<PlayerCombat>();
+            combat._meleeHitBox.GetComponent<DamageCollider>()._parentObject = combat._meleeJumpHitBox.GetComponent<DamageCollider>()._parentObject = player;
             combat._meleeHitBox.transform.localPosition = new Vector3(0f, 0f, 2f);
             combat._meleeJumpHitBox.transform.localScale = new Vector3(5f, 3f, 5f);
             combat._rangeWeaponBulletPos = Make("_rangeWeaponBulletPos", player.transform).transform;
