@@ -45,7 +45,8 @@ namespace Launcher
             Items.Player(player);
             Skills.Player(player);
             Combat.Player(player);
-            Fill(player, "PlayerVisual._raceModelObject");
+            // empty on the prefab: the race model is made from the character's race, the projectile particles from the weapon
+            Fill(player, "PlayerVisual._raceModelObject", "PlayerCombat._rangeProjectileParticles");
             return player;
         });
 
