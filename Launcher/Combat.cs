@@ -57,7 +57,6 @@ namespace Launcher
             foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = LayerMask.NameToLayer("CreepObject");
             // the sight cone and the push collider are no targets: the project's collision matrix keeps them from hitboxes and projectiles
             sight.layer = path._pushCollider.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
-            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Default"));
             creep._creepObject = go; // kept empty on the prefab: Spawn_CreepObject makes the model, the spawner or wandering sets the target
             Fill(go);
             creep._creepObject = null;
@@ -112,6 +111,7 @@ namespace Launcher
             damage._parentObject = model;
             Set(damage, "_applyDirectionalForce", true);
             fit?.Invoke(model.GetComponent<CreepBehavior>());
+            foreach (Transform t in model.GetComponentsInChildren<Transform>(true)) t.gameObject.layer = LayerMask.NameToLayer("CreepObject");
             Fill(model);
             return model;
         });

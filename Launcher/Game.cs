@@ -15,6 +15,10 @@ namespace Launcher
         public static void Start(string dataPath)
         {
             EngineHost.Start(dataPath, ResourcesFolder);
+            // the project's collision matrix: sight cones and push colliders ("Ignore Raycast") are no targets of hitboxes and
+            // projectiles, and a creep's hitbox meets a player once, at its body, not again at its trigger collider
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Default"));
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("CreepObject"), LayerMask.NameToLayer("Player_TriggerCollider"));
             Prefabs.Build();
             RaceModels.Register();
             EngineHost.RegisterScene(0, "Assets/Scenes/bootstrap.unity", BuildBootstrap);
