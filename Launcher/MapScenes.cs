@@ -41,21 +41,21 @@ namespace Launcher
             World.Register();
         }
 
-        static MapInstance Map(string name, ZoneType zone)
+        internal static MapInstance Map(string name, ZoneType zone)
         {
             GameObject root = Make("_mapInstance", null, typeof(NetworkIdentity), typeof(MapInstance));
             var map = root.GetComponent<MapInstance>();
             map._mapName = name;
             map._zoneType = zone;
             map._environmentGroup = Make("_environment", root.transform);
-            GameObject ground = Make("_ground", map._environmentGroup.transform, typeof(BoxCollider));
+            GameObject ground = Make("_ground", map._environmentGroup.transform, typeof(BoxCollider), typeof(GroundType));
             ground.layer = LayerMask.NameToLayer("Ground");
             ground.GetComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
             return map;
         }
 
-        static void Spawn(MapInstance map, string tag, Vector3 position)
+        internal static void Spawn(MapInstance map, string tag, Vector3 position)
         {
             var spawn = Make<SpawnPoint>("_spawnPoint_" + tag, map.transform);
             spawn._spawnPointTag = tag;
@@ -72,7 +72,7 @@ namespace Launcher
             ((Transform)Get(go.GetComponent<Teleporter>(), "_teleportPoint")).position = destination;
         }
 
-        static void Portal(MapInstance map, Vector3 position, string scene, string spawnTag)
+        internal static void Portal(MapInstance map, Vector3 position, string scene, string spawnTag)
         {
             GameObject go = Make("_portal", map.transform, typeof(NetworkIdentity), typeof(SphereCollider), typeof(Portal), typeof(AudioSource));
             go.layer = LayerMask.NameToLayer("Interactable");

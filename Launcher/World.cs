@@ -62,7 +62,7 @@ namespace Launcher
             Event(Trigger(map, "_leverRight", new Vector3(34f, 1f, 15f)), counter.Add_Counter);
 
             Lexicon(map, new Vector3(-20f, 1f, -25f), "The Sanctum: a haven where no harm befalls the weary.");
-            Portal(map, new Vector3(20f, 1f, 35f), Dungeon, "fromHub");
+            MapScenes.Portal(map, new Vector3(20f, 1f, 35f), Dungeon, "fromHub");
         }
 
         public static void Field(MapInstance map) => Lexicon(map, new Vector3(0f, 1f, 10f), "The Outer Field: wild creatures roam beyond the gate.");
@@ -70,17 +70,10 @@ namespace Launcher
         // The dungeon's map scene (plainest form): ground, a spawn point and a portal back to the hub.
         public static void Register() => EngineHost.RegisterScene(4, Dungeon, () =>
         {
-            GameObject root = Make("_mapInstance", null, typeof(NetworkIdentity), typeof(MapInstance));
-            var map = root.GetComponent<MapInstance>();
-            map._mapName = "Crypt";
-            map._zoneType = ZoneType.Dungeon;
-            map._environmentGroup = Make("_environment", root.transform);
-            Box(map, "_ground", new Vector3(0f, -0.5f, 0f), new Vector3(100f, 1f, 100f), false).AddComponent<GroundType>();
-            var spawn = Make<SpawnPoint>("_spawnPoint_fromHub", root.transform);
-            spawn._spawnPointTag = "fromHub";
-            spawn.transform.position = new Vector3(0f, 1f, 0f);
-            Portal(map, new Vector3(0f, 1f, -10f), MapScenes.Hub, "startPoint");
-            Fill(root);
+            MapInstance map = MapScenes.Map("Crypt", ZoneType.Dungeon);
+            MapScenes.Spawn(map, "fromHub", new Vector3(0f, 1f, 0f));
+            MapScenes.Portal(map, new Vector3(0f, 1f, -10f), MapScenes.Hub, "startPoint");
+            Fill(map.gameObject);
         });
 
         static GameObject Box(MapInstance map, string name, Vector3 position, Vector3 size, bool trigger)
@@ -123,15 +116,6 @@ namespace Launcher
             go.transform.position = position;
             go.GetComponent<SphereCollider>().radius = 2f;
             Set(go.GetComponent<LexiconTrigger>(), "_lexiconInfo", text);
-        }
-
-        static void Portal(MapInstance map, Vector3 position, string scene, string spawnTag)
-        {
-            GameObject go = Make("_portal", map.transform, typeof(NetworkIdentity), typeof(SphereCollider), typeof(Portal), typeof(AudioSource));
-            go.layer = LayerMask.NameToLayer("Interactable");
-            go.transform.position = position;
-            go.GetComponent<SphereCollider>().isTrigger = true;
-            go.GetComponent<Portal>()._scenePortal = new ScenePortal { _subScene = scene, _spawnPointTag = spawnTag };
         }
     }
 }
