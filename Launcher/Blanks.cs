@@ -89,7 +89,11 @@ namespace Launcher
                 Component own = owner.GetComponent(type);
                 if (own != null) return own;
                 Component blank = Make(name, owner.transform).AddComponent(Concrete(type));
-                if (blank is UnityEngine.UI.Button) Make<UnityEngine.UI.Text>("Text", blank.transform);
+                if (blank is UnityEngine.UI.Button)
+                {
+                    Make<UnityEngine.UI.Text>("Text", blank.transform);
+                    blank.gameObject.AddComponent<ButtonSound>();
+                }
                 if (blank is UnityEngine.UI.ScrollRect scroll) scroll.verticalScrollbar = Make<UnityEngine.UI.Scrollbar>("Scrollbar", blank.transform);
                 if (blank is UnityEngine.UI.Slider slider) slider.handleRect = Make<UnityEngine.UI.Image>("Handle", blank.transform).rectTransform;
                 return blank;
