@@ -23,23 +23,16 @@ public class CombatTests
         Player player = TestGame.EnterGame(0);
         Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active, 5));
         Move(player, new Vector3(0f, 1f, 23.5f), Vector3.forward);
-        Press(InputControlManager.current.interact);
+        TestGame.Press(InputControlManager.current.interact);
         Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Field && player._currentGameCondition == GameCondition.In_Game
             && Object.FindObjectsOfType<Creep>().Count(c => c._currentCreepCondition == CreepCondition.Active) == 3, 10));
         return player;
     }
     static void Move(Player player, Vector3 position, Vector3 forward)
     {
-        player.GetComponent<CharacterController>().enabled = false;
-        player.transform.SetPositionAndRotation(position, Quaternion.LookRotation(forward));
-        player.GetComponent<CharacterController>().enabled = true;
+        TestGame.Move(player, position);
+        player.transform.rotation = Quaternion.LookRotation(forward);
         TestGame.Frames(1);
-    }
-    static void Press(KeyCode key)
-    {
-        EngineHost.SetKey(key, true);
-        TestGame.Frames(1);
-        EngineHost.SetKey(key, false);
     }
     // what equipping ends with (PlayerEquipment.Apply_EquipItem): the item in its slot
     static void Equip(Player player, string slot, string item)
@@ -69,7 +62,7 @@ public class CombatTests
     // the attack key, the swing clip opening the hitbox, and the weapon's cooldown
     static void Swing(Player player)
     {
-        Press(Attack);
+        TestGame.Press(Attack);
         Clips(player).Init_HitboxCollider();
         Run(0.85f);
     }
@@ -104,7 +97,7 @@ public class CombatTests
         StatusEntity health = Status(boar);
         Equip(player, "Weapon", "weapon_woodenSword");
         Face(player, boar, 3f);
-        Press(Attack); // unsheathes, and swings at once
+        TestGame.Press(Attack); // unsheathes, and swings at once
         Assert.Equal((WeaponSheathCondition.Unsheathed, SwingState.Swing_Two, PlayerAction.Attacking), (combat._currentSheathCondition, combat._currentSwingState, player._currentPlayerAction));
         Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(12); });
         Assert.Contains((85 - health._currentHealth).ToString(), Floating());
@@ -153,7 +146,7 @@ public class CombatTests
         Equip(player, "Weapon", "weapon_woodenSword");
         Equip(player, "Alt Weapon", "weapon_shortBow");
         Equip(player, "Shield", "shield_woodenBuckler");
-        Press(KeyCode.Z);
+        TestGame.Press(KeyCode.Z);
         EngineHost.SetKey(KeyCode.Mouse1, true);
         TestGame.Seconds(1f);
         Assert.True(combat._isBlocking);
@@ -166,12 +159,12 @@ public class CombatTests
         Assert.False(combat._isBlocking);
 
         TestGame.Seconds(6f); // the command buffer after unsheathing (0.65 drained at a tenth a second)
-        Press(KeyCode.Q);
+        TestGame.Press(KeyCode.Q);
         Assert.True(combat._isUsingAltWeapon);
         TestGame.Frames(1);
         Assert.Equal("Short Bow", combat._equippedWeapon._itemName);
         TestGame.Seconds(6.5f);
-        Press(KeyCode.Z);
+        TestGame.Press(KeyCode.Z);
         Assert.Equal(WeaponSheathCondition.Sheathed, combat._currentSheathCondition);
         Assert.Empty(TestGame.Errors);
     }
@@ -286,7 +279,7 @@ public class CombatTests
         BreakableObject crate = Object.FindObjectOfType<BreakableObject>();
         GameObject[] looks = TestGame.Field<GameObject[]>(crate, "_objectVisualObjects");
         Move(player, new Vector3(8f, 1f, 0f), Vector3.forward);
-        Press(KeyCode.Z);
+        TestGame.Press(KeyCode.Z);
         for (int hit = 1; hit <= 4; hit++)
         {
             Swing(player);
@@ -313,7 +306,7 @@ public class CombatTests
         stats.Network_statStruct = st;
         int a = st._attack, hit = a * a / (a + 3);
         Face(player, boar, 3f);
-        Press(KeyCode.Z);
+        TestGame.Press(KeyCode.Z);
         Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(12); });
         Assert.InRange(85 - health._currentHealth, Math.Max(1, hit - 3), hit + 3);
 
@@ -352,7 +345,7 @@ public class CombatTests
         StatusEntity health = Status(boar);
         Equip(player, "Weapon", "weapon_woodenSword");
         Face(player, boar, 3f);
-        Press(KeyCode.Z);
+        TestGame.Press(KeyCode.Z);
         Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(12); });
         Assert.Equal(10f, Assert.Single(boar._creepThreatSlots)._currentThreat);
         Assert.Equal(player.netIdentity, boar._aggroedNetObj);

@@ -38,9 +38,7 @@ public class HudTests
         TestGame.Seconds(1);
         Assert.Equal("5", Text(hud, "_text_currencyCounter"));
 
-        player.GetComponent<CharacterController>().enabled = false;
-        player.transform.position = new Vector3(0f, 1f, 23.5f);
-        player.GetComponent<CharacterController>().enabled = true;
+        TestGame.Move(player, new Vector3(0f, 1f, 23.5f));
         TestGame.Frames(3);
         Assert.True(TestGame.Field<MenuElement>(hud, "_contextPromptElement").isEnabled);
         Assert.Equal("TELEPORT", Text(hud, "_contextPromptText"));

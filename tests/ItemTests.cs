@@ -38,24 +38,16 @@ public class ItemTests
     static PointerEventData Pointer(GameObject over = null) => new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = over } };
 
     // The in-game menu, opened and closed with its key as a user does (the item cell is its first).
-    static void Menu(bool open) { if (TabMenu._current._isOpen != open) Press(InputControlManager.current.statMenu); }
+    static void Menu(bool open) { if (TabMenu._current._isOpen != open) TestGame.Press(InputControlManager.current.statMenu, 1, 2); }
 
     static void Clean() => Assert.True(TestGame.Errors.Count == 0, string.Join("\n", TestGame.Errors));
-
-    static void Press(KeyCode key)
-    {
-        EngineHost.SetKey(key, true);
-        TestGame.Frames(1);
-        EngineHost.SetKey(key, false);
-        TestGame.Frames(2);
-    }
 
     // A right click on the entry under the pointer (use or equip), then the command buffer's wait.
     static void RightClick(string name, bool equipped = false)
     {
         ItemListDataEntry entry = Entry(name, equipped);
         entry.OnPointerEnter(Pointer());
-        Press(KeyCode.Mouse1);
+        TestGame.Press(KeyCode.Mouse1, 1, 2);
         entry.OnPointerExit(Pointer());
         TestGame.Seconds(0.6f);
     }
@@ -88,7 +80,7 @@ public class ItemTests
 
     static void PickUp(int objects = 1)
     {
-        for (int i = 0; i < objects; i++) { Press(InputControlManager.current.interact); TestGame.Seconds(0.3f); }
+        for (int i = 0; i < objects; i++) { TestGame.Press(InputControlManager.current.interact, 1, 2); TestGame.Seconds(0.3f); }
         TestGame.Seconds(0.7f);
     }
 
@@ -115,7 +107,7 @@ public class ItemTests
     {
         Solo();
         Entry("Health Potion").OnPointerEnter(Pointer());
-        Press(KeyCode.R);
+        TestGame.Press(KeyCode.R, 1, 2);
         Assert.Equal(2, Held("Health Potion")._quantity);
         Assert.True(TestGame.Until(() => Dropped.Length == 1 && Dropped[0]._itemStruct._quantity == 1, 1));
         Assert.Equal("Dropped Health Potion. (-1)", LastMessage);
@@ -198,7 +190,7 @@ public class ItemTests
         var quickSwap = Object.FindObjectOfType<QuickSwapWeaponGUI>();
         Give("Wooden Sword", 1, new StatStruct { _attack = 5 });
         int withSword = Stats._attack;
-        Press(KeyCode.Q);
+        TestGame.Press(KeyCode.Q, 1, 2);
         Assert.True(TestGame.Until(() => combat._isUsingAltWeapon && Stats._attack == withSword - 3, 1));
         Assert.Null(TestGame.Field<ScriptableWeapon>(combat, "_equippedWeapon"));
         RightClick("Wooden Sword");
@@ -208,7 +200,7 @@ public class ItemTests
         Assert.True(TestGame.Field<MenuElement>(quickSwap, "_altWeaponQuickSwapSlot").isEnabled);
 
         Assert.True(TestGame.Until(() => !TestGame.Field<bool>(combat, "_commandBuffer"), 8));
-        Press(KeyCode.Q);
+        TestGame.Press(KeyCode.Q, 1, 2);
         Assert.True(TestGame.Until(() => !combat._isUsingAltWeapon && Stats._attack == withSword, 1));
         Assert.Equal(Slot("Weapon")._scriptableEquip, TestGame.Field<ScriptableWeapon>(combat, "_equippedWeapon"));
         Assert.True(TestGame.Field<MenuElement>(quickSwap, "_weaponQuickSwapSlot").isEnabled);
@@ -271,12 +263,12 @@ public class ItemTests
         Assert.Equal("3", slot._quantityCounter.text);
 
         Get<StatusEntity>().Network_currentHealth = 50;
-        Press(KeyCode.F1);
+        TestGame.Press(KeyCode.F1, 1, 2);
         Assert.Equal(75, Get<StatusEntity>()._currentHealth);
         Assert.Equal("2", slot._quantityCounter.text);
 
         string data = TestGame.DataPath;
-        Press(KeyCode.F12);
+        TestGame.Press(KeyCode.F12, 1, 2);
         Assert.True(TestGame.Until(() => MainMenuManager._current != null && MainMenuManager._current._mainMenuCondition == MainMenuCondition.MainMenu && !NetworkServer.active, 5));
         Assert.Equal("Health Potion", ProfileDataManager._current._characterFiles[0]._quickItemSlotProfile[0]);
 
@@ -372,7 +364,7 @@ public class ItemTests
 
         // dropping worn gear takes it off
         Entry("Sapphire Ring", true).OnPointerEnter(Pointer());
-        Press(KeyCode.R);
+        TestGame.Press(KeyCode.R, 1, 2);
         Assert.Null(Slot("Ring")._scriptableEquip);
         Assert.Equal(defense - 2, Stats._defense);
         Clean();
@@ -408,15 +400,13 @@ public class ItemTests
             Player guest = null;
             Assert.True(TestGame.RealtimeUntil(() => (guest = Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == "Guest")) != null
                 && guest.GetComponent<PlayerInventory>()._heldItems.Count == 4 && guest.gameObject.scene == host.gameObject.scene, 40));
-            host.GetComponent<CharacterController>().enabled = false;
-            host.transform.position = guest.transform.position + new Vector3(1.5f, 0f, 0f);
-            host.GetComponent<CharacterController>().enabled = true;
+            TestGame.Move(host, guest.transform.position + new Vector3(1.5f, 0f, 0f));
 
             ItemDropEntity drops = Breakable(new Vector3(1.2f, -1.85f, 0f), Drop("Slime Gel", 100, 2));
             drops._currencyRange = 0;
             drops.DropItem(guest.netIdentity);
             TestGame.Seconds(1.7f);
-            Press(InputControlManager.current.interact);
+            TestGame.Press(InputControlManager.current.interact, 1, 2);
             TestGame.Seconds(0.3f);
             Assert.False(Dropped.Single()._isPickedUp);
             Assert.True(TestGame.Until(() => Dropped.Single()._taggedID == null, 3));

@@ -103,18 +103,11 @@ public class PlayTests
         Assert.DoesNotContain("Visitor connected", server.Output);
     }
 
-    static void Move(Player player, Vector3 position)
-    {
-        player.GetComponent<CharacterController>().enabled = false;
-        player.transform.position = position;
-        player.GetComponent<CharacterController>().enabled = true;
-    }
-
     [Fact]
     public void A_portal_sends_the_player_to_another_instance_and_the_recall_brings_it_back()
     {
         Player player = Solo();
-        Move(player, new Vector3(0f, 1f, 23.5f));
+        TestGame.Move(player, new Vector3(0f, 1f, 23.5f));
         TestGame.Frames(3);
         EngineHost.SetKey(InputControlManager.current.interact, true);
         TestGame.Frames(2);
@@ -136,7 +129,7 @@ public class PlayTests
     public void A_teleporter_moves_a_player_that_enters_it()
     {
         Player player = Solo();
-        Move(player, new Vector3(10f, 1f, -0.5f));
+        TestGame.Move(player, new Vector3(10f, 1f, -0.5f));
         Assert.True(TestGame.Until(() => Vector3.Distance(player.transform.position, new Vector3(10f, 1f, 12f)) < 0.5f, 2));
     }
 

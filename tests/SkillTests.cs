@@ -31,9 +31,8 @@ public class SkillTests
         TestGame.Frames(2);
     }
 
-    static void Press(KeyCode key) { EngineHost.SetKey(key, true); TestGame.Frames(1); EngineHost.SetKey(key, false); TestGame.Frames(1); }
 
-    static void ToggleMenu() => Press(InputControlManager.current.statMenu);
+    static void ToggleMenu() => TestGame.Press(InputControlManager.current.statMenu, 1, 1);
     static string Text(object owner, string field) => TestGame.Field<Text>(owner, field).text;
     static string Prompt => Text(ErrorPromptTextManager.current, "errorPromptText");
     static string Log => Text(HostConsole._current, "_consoleTextField");
@@ -169,7 +168,7 @@ public class SkillTests
         ActionBarManager bar = ActionBarManager._current;
         TestGame.Frames(1);
         Assert.Equal(("1", "8"), (TestGame.Field<Text[]>(bar, "_actionSlotHotkeys")[0].text, TestGame.Field<Text[]>(bar, "_actionSlotManaCounters")[0].text));
-        Press(KeyCode.Alpha1);
+        TestGame.Press(KeyCode.Alpha1, 1, 1);
         Assert.True(casting._isCasting);
         Assert.Equal(65 - 8, status._currentMana);
         Assert.True(TestGame.Field<GameObject>(bar, "_castBarObject").activeSelf);
@@ -187,7 +186,7 @@ public class SkillTests
         Image cooldown = TestGame.Field<Image[]>(bar, "_skillCoolDowns")[0];
         Assert.True(cooldown.enabled);
         Assert.InRange(cooldown.fillAmount, 0.9f, 1f);
-        Press(KeyCode.Alpha1);
+        TestGame.Press(KeyCode.Alpha1, 1, 1);
         Assert.Equal("On Cooldown", Prompt);
         Assert.False(casting._isCasting);
         TestGame.Seconds(5f);
@@ -334,11 +333,9 @@ public class SkillTests
         RankUp(1);
         Assert.Equal("Quickstep", SlotSkill(player, 1));
 
-        player.GetComponent<CharacterController>().enabled = false; // through the portal to the field
-        player.transform.position = new Vector3(0f, 1f, 23.5f);
-        player.GetComponent<CharacterController>().enabled = true;
+        TestGame.Move(player, new Vector3(0f, 1f, 23.5f)); // through the portal to the field
         TestGame.Frames(3);
-        Press(InputControlManager.current.interact);
+        TestGame.Press(InputControlManager.current.interact, 1, 1);
         Assert.True(TestGame.Until(() => player._playerZoneType == ZoneType.Field && player._currentGameCondition == GameCondition.In_Game, 10));
         Skill(0).Init_DragSkillIcon();
         Assert.Equal("Cannot Attune Here", Prompt);
@@ -360,8 +357,8 @@ public class SkillTests
         LevelTo(player, 3);
         RankUp(1);
         RankUp(0);
-        Press(KeyCode.Alpha1);
-        Press(KeyCode.Alpha2);
+        TestGame.Press(KeyCode.Alpha1, 1, 1);
+        TestGame.Press(KeyCode.Alpha2, 1, 1);
         Assert.Equal("On Cooldown", Prompt); // the global cooldown
         Assert.Equal("Bulwark", casting._currentCastSkill._skillName);
         TestGame.Seconds(0.6f);
@@ -369,10 +366,10 @@ public class SkillTests
         Assert.InRange(casting._skillCoolDowns[0], 29f, 30f);
 
         int mana = status._currentMana;
-        Press(KeyCode.Alpha2);
+        TestGame.Press(KeyCode.Alpha2, 1, 1);
         Assert.True(casting._isCasting);
         TestGame.Seconds(0.3f);
-        Press(InputControlManager.current.attack);
+        TestGame.Press(InputControlManager.current.attack, 1, 1);
         Assert.False(casting._isCasting);
         Assert.Equal("Interrupted", Prompt);
         TestGame.Seconds(1f);
@@ -380,13 +377,13 @@ public class SkillTests
         Assert.DoesNotContain(status._appliedConditions, c => c._scriptableCondition._conditionName == "Mend");
 
         ToggleMenu(); // the keys do nothing in the menu
-        Press(KeyCode.Alpha2);
+        TestGame.Press(KeyCode.Alpha2, 1, 1);
         Assert.False(casting._isCasting);
         Assert.Equal("Interrupted", Prompt);
         ToggleMenu();
         TestGame.Seconds(30f);
         Assert.Equal(0f, casting._skillCoolDowns[0]);
-        Press(KeyCode.Alpha1);
+        TestGame.Press(KeyCode.Alpha1, 1, 1);
         Assert.True(casting._isCasting);
         Assert.Empty(TestGame.Errors);
     }
@@ -402,7 +399,7 @@ public class SkillTests
         status.Change_Mana(5);
         TestGame.Frames(1);
         Assert.Equal(Color.red, TestGame.Field<Text[]>(ActionBarManager._current, "_actionSlotManaCounters")[0].color);
-        Press(KeyCode.Alpha1);
+        TestGame.Press(KeyCode.Alpha1, 1, 1);
         Assert.Equal("Not Enough Mana", Prompt);
         Assert.False(casting._isCasting);
         casting.Cmd_InitSkill("Mend", 0, 0);

@@ -62,6 +62,23 @@ public static class TestGame
         return Player._mainPlayer;
     }
 
+    // A key held for some frames and let go, as a user presses it; the frames after let the release be seen.
+    public static void Press(KeyCode key, int framesDown = 1, int framesAfter = 0)
+    {
+        EngineHost.SetKey(key, true);
+        Frames(framesDown);
+        EngineHost.SetKey(key, false);
+        Frames(framesAfter);
+    }
+
+    // Puts the player at a position, its character controller off meanwhile, as a teleport does.
+    public static void Move(Player player, Vector3 position)
+    {
+        player.GetComponent<CharacterController>().enabled = false;
+        player.transform.position = position;
+        player.GetComponent<CharacterController>().enabled = true;
+    }
+
     public static void Frames(int count) => EngineHost.Run(count);
     public static void Seconds(float seconds) => EngineHost.Run((int)(seconds * 60f) + 1);
     public static bool Until(Func<bool> condition, float seconds = 10f) => EngineHost.RunUntil(condition, (int)(seconds * 60f));

@@ -21,18 +21,8 @@ public class WorldTests
 
     static void Place(Player player, Vector3 position)
     {
-        player.GetComponent<CharacterController>().enabled = false;
-        player.transform.position = position;
-        player.GetComponent<CharacterController>().enabled = true;
+        TestGame.Move(player, position);
         TestGame.Frames(2);
-    }
-
-    static void Hold(KeyCode key, int frames)
-    {
-        EngineHost.SetKey(key, true);
-        TestGame.Frames(frames);
-        EngineHost.SetKey(key, false);
-        TestGame.Frames(1);
     }
 
     static MovementAction Action(Player player) => player.GetComponent<PlayerMove>()._currentMovementAction;
@@ -42,7 +32,7 @@ public class WorldTests
     public void The_keys_walk_the_player_where_the_camera_looks_and_gravity_grounds_it()
     {
         Player player = Solo();
-        Hold(Keys.forward, 30);
+        TestGame.Press(Keys.forward, 30, 1);
         Assert.InRange(player.transform.position.z, 10f, 14f);
         Assert.InRange(player.transform.position.x, -0.1f, 0.1f);
         TestGame.Frames(30);
@@ -54,10 +44,10 @@ public class WorldTests
         TestGame.Frames(10);
         Assert.Equal(90f, CameraFunction._current._RotY, 1);
         Vector3 before = player.transform.position;
-        Hold(Keys.forward, 30);
+        TestGame.Press(Keys.forward, 30, 1);
         Assert.InRange(player.transform.position.x - before.x, 10f, 14f);
         Assert.InRange(player.transform.position.z - before.z, -0.1f, 0.1f);
-        Hold(Keys.left, 30);
+        TestGame.Press(Keys.left, 30, 1);
         Assert.InRange(player.transform.position.z - before.z, 10f, 14f);
 
         Keys.ChangeAxisType((int)AnalogAxisType.Axis_Xbox);
@@ -84,7 +74,7 @@ public class WorldTests
     public void Jumping_lifts_the_player_and_it_lands_again()
     {
         Player player = Solo();
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.jump, 2, 1);
         Assert.Equal(MovementAction.Jumping, Action(player));
         Assert.True(TestGame.Until(() => player.transform.position.y > 5f, 1));
         Assert.True(Grounded(player));
@@ -97,16 +87,16 @@ public class WorldTests
         Player player = Solo();
         PlayerWater water = player.GetComponent<PlayerWater>();
         Place(player, new Vector3(-20f, 1f, -10f));
-        Hold(Keys.forward, 30);
+        TestGame.Press(Keys.forward, 30, 1);
         TestGame.Seconds(1f);
         Assert.True(water._isInWater);
         PlayerMove move = player.GetComponent<PlayerMove>();
         Assert.True(move._underwaterGravityScaleMod < 0f && water._canSwimUp);
 
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.jump, 2, 1);
         TestGame.Frames(30);
         float height = player.transform.position.y;
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.jump, 2, 1);
         TestGame.Frames(20);
         Assert.True(player.transform.position.y > height, "a jump in mid-water swims up");
 
@@ -158,7 +148,7 @@ public class WorldTests
     static void Interact(Player player, Vector3 at)
     {
         Place(player, at + new Vector3(0f, 0f, -1.5f));
-        Hold(Keys.interact, 2);
+        TestGame.Press(Keys.interact, 2, 1);
         TestGame.Seconds(1f);
     }
 
@@ -195,14 +185,14 @@ public class WorldTests
     {
         Player player = Solo();
         Place(player, new Vector3(-20f, 1f, -30f));
-        Hold(Keys.forward, 20);
+        TestGame.Press(Keys.forward, 20, 1);
         Assert.Contains(player.GetComponent<ChatBehaviour>()._gameLogicMessages, m => m.Contains("Your lexicon glows"));
         PlayerLexicon lexicon = player.GetComponent<PlayerLexicon>();
         GameObject window = TestGame.Field<GameObject>(lexicon, "_lexiconWindowObject");
-        Hold(KeyCode.R, 2);
+        TestGame.Press(KeyCode.R, 2, 1);
         Assert.True(window.activeSelf);
         Assert.StartsWith("The Sanctum", TestGame.Field<UnityEngine.UI.Text>(lexicon, "_lexiconTextField").text);
-        Hold(KeyCode.R, 2);
+        TestGame.Press(KeyCode.R, 2, 1);
         Assert.False(window.activeSelf);
         Assert.Empty(TestGame.Errors);
     }
@@ -212,38 +202,38 @@ public class WorldTests
     {
         Player player = Solo();
         StatusEntity status = player.GetComponent<StatusEntity>();
-        Hold(Keys.dash, 2);
+        TestGame.Press(Keys.dash, 2, 1);
         Assert.Equal(MovementAction.Idle, Action(player));
 
         EngineHost.SetKey(Keys.forward, true);
         TestGame.Frames(5);
         status._currentStamina = 0;
-        Hold(Keys.dash, 2);
+        TestGame.Press(Keys.dash, 2, 1);
         Assert.Equal(MovementAction.Moving, Action(player));
         Assert.Equal("Fatigued", TestGame.Field<UnityEngine.UI.Text>(ErrorPromptTextManager.current, "errorPromptText").text);
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.jump, 2, 1);
         Assert.Equal(MovementAction.Jumping, Action(player));
         Assert.True(Grounded(player));
 
         status._currentStamina = 10;
         float start = player.transform.position.z;
-        Hold(Keys.dash, 2);
+        TestGame.Press(Keys.dash, 2, 1);
         Assert.Equal(MovementAction.Dashing, Action(player));
         Assert.True(TestGame.Until(() => Action(player) == MovementAction.Moving, 1));
         float dashed = player.transform.position.z - start;
         Assert.InRange(dashed, 20f, 40f);
-        Hold(Keys.dash, 2);
+        TestGame.Press(Keys.dash, 2, 1);
         Assert.Equal(MovementAction.Moving, Action(player));
         TestGame.Seconds(0.7f);
-        Hold(Keys.dash, 2);
+        TestGame.Press(Keys.dash, 2, 1);
         Assert.Equal(MovementAction.Dashing, Action(player));
         EngineHost.SetKey(Keys.forward, false);
 
         Assert.True(Grounded(player));
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.jump, 2, 1);
         TestGame.Frames(20);
         float height = player.transform.position.y;
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.jump, 2, 1);
         TestGame.Frames(10);
         Assert.True(player.transform.position.y < height + 1f, "no second jump in mid-air");
         Assert.Empty(TestGame.Errors);
@@ -255,36 +245,36 @@ public class WorldTests
         Player player = Solo();
         PlayerMove move = player.GetComponent<PlayerMove>();
         move.Apply_MovementLockCondition(MovementLockType.Soft_lock, 0.5f);
-        Hold(Keys.forward, 20);
+        TestGame.Press(Keys.forward, 20, 1);
         Assert.Equal(0f, player.transform.position.z, 2);
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.jump, 2, 1);
         Assert.Equal(MovementAction.Idle, Action(player));
         TestGame.Seconds(0.5f);
         Assert.Equal(MovementLockType.None, move._movementLockType);
-        Hold(Keys.forward, 20);
+        TestGame.Press(Keys.forward, 20, 1);
         Assert.True(player.transform.position.z > 5f);
 
         move.Apply_MovementLockCondition(MovementLockType.Hard_lock, 0f);
         Place(player, new Vector3(0f, 10f, 0f));
-        Hold(Keys.forward, 20);
+        TestGame.Press(Keys.forward, 20, 1);
         Assert.Equal(new Vector3(0f, 10f, 0f), player.transform.position);
         move.Apply_MovementLockCondition(MovementLockType.None, 0f);
         Assert.True(Grounded(player));
 
-        Hold(KeyCode.Return, 2);
+        TestGame.Press(KeyCode.Return, 2, 1);
         Assert.True(player._inChat);
         Vector3 before = player.transform.position;
-        Hold(Keys.forward, 20);
-        Hold(Keys.jump, 2);
+        TestGame.Press(Keys.forward, 20, 1);
+        TestGame.Press(Keys.jump, 2, 1);
         Assert.Equal(before, player.transform.position);
-        Hold(KeyCode.Return, 2);
+        TestGame.Press(KeyCode.Return, 2, 1);
         Assert.False(player._inChat);
 
-        Hold(Keys.statMenu, 2);
+        TestGame.Press(Keys.statMenu, 2, 1);
         Assert.True(player._inUI);
         EngineHost.SetKey(Keys.forward, true);
         TestGame.Frames(5);
-        Hold(Keys.dash, 2);
+        TestGame.Press(Keys.dash, 2, 1);
         EngineHost.SetKey(Keys.forward, false);
         Assert.NotEqual(MovementAction.Dashing, Action(player));
         Assert.Empty(TestGame.Errors);
@@ -300,7 +290,7 @@ public class WorldTests
         Assert.Equal(1, Find(player, "_gateCounter").GetComponent<InteractTrigger>()._CurrentCounter);
         Assert.True(gate.activeSelf);
         Place(player, new Vector3(34f, 1f, 13.5f));
-        Hold(Keys.interact, 2);
+        TestGame.Press(Keys.interact, 2, 1);
         TestGame.Seconds(0.5f);
         Assert.True(gate.activeSelf);
         TestGame.Seconds(0.6f);
