@@ -163,7 +163,7 @@ namespace UnityEngine
         static void Broadcast(string name)
         {
             foreach (MonoBehaviour mb in Running())
-                if (!mb._destroyed && mb.isActiveAndEnabled && (mb._startCalled || name == "Start")) Call(mb, name);
+                if (!mb._destroyed && mb.isActiveAndEnabled && mb._startCalled) Call(mb, name);
         }
         static void RunStarts()
         {
