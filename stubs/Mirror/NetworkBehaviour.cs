@@ -119,5 +119,14 @@ namespace Mirror
             var reader = new NetworkReader(writer.ToArraySegment());
             RemoteProcedureCalls.Invoke(RemoteProcedureCalls.GetMethodHash(functionFullName), RemoteCallType.ClientRpc, reader, this, null);
         }
+
+        protected void SendTargetRPCInternal(NetworkConnection conn, string functionFullName, NetworkWriter writer, int channelId)
+        {
+            // (replication to a remote connection comes with the replication)
+            conn ??= connectionToClient;
+            if (conn is not LocalConnectionToClient || !isClient) return;
+            var reader = new NetworkReader(writer.ToArraySegment());
+            RemoteProcedureCalls.Invoke(RemoteProcedureCalls.GetMethodHash(functionFullName), RemoteCallType.ClientRpc, reader, this, null);
+        }
     }
 }

@@ -32,7 +32,7 @@ namespace Mirror
         }
         internal ReadOnlySpan<byte> Take(int count) => ReadBytesSegment(count).AsSpan();
 
-        internal T Read<T>()
+        public T Read<T>()
         {
             if (Reader<T>.read is null) throw new InvalidOperationException($"No reader found for {typeof(T)}.");
             return Reader<T>.read(this);

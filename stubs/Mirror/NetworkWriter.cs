@@ -32,7 +32,7 @@ namespace Mirror
         }
         internal void WriteBytes(byte[] array, int offset, int count) => array.AsSpan(offset, count).CopyTo(Take(count));
 
-        internal void Write<T>(T value)
+        public void Write<T>(T value)
         {
             if (Writer<T>.write is null) throw new InvalidOperationException($"No writer found for {typeof(T)}.");
             Writer<T>.write(this, value);
