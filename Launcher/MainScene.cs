@@ -40,6 +40,7 @@ namespace Launcher
             Make("_cameraWaterDetector", null, typeof(SphereCollider), typeof(CameraWaterDetector)).GetComponent<SphereCollider>().isTrigger = true;
             Make("_mouseWorldPosition", null, typeof(MouseWorldPosition));
             Fill(network); Fill(console);
+            ((UnityEngine.UI.InputField)Get(console.GetComponent<HostConsole>(), "_consoleInputField")).onEndEdit.AddListener(console.GetComponent<HostConsole>().Send_ServerMessage);
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()) Fill(root);
         }
 

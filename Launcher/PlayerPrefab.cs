@@ -39,7 +39,14 @@ namespace Launcher
             sound._generalSounds = new AudioClip[7];
             sound._footstepSounds = new AudioClip[System.Enum.GetValues(typeof(GroundMaterial)).Length];
             player.GetComponent<PlayerCasting>()._playerCastEffect = Make<PlayerCastEffect>("_playerCastEffect", player.transform);
-            Set(player.GetComponent<ChatBehaviour>(), "_chatTextGroups", new CanvasGroup[1]);
+            // the chat field, in the chat canvas, sends its line at the end of an edit
+            var chat = player.GetComponent<ChatBehaviour>();
+            Set(chat, "_chatTextGroups", new CanvasGroup[1]);
+            GameObject chatCanvas = Make("_chatCanvas", player.transform);
+            var chatInput = Make<UnityEngine.UI.InputField>("_chatInput", chatCanvas.transform);
+            chatInput.onEndEdit.AddListener(chat.Send);
+            Set(chat, "_chatCanvasObject", chatCanvas);
+            Set(chat, "_chatInput", chatInput);
 
             World.Player(player);
             Items.Player(player);

@@ -36,6 +36,7 @@ public class AtlyssNetworkManager : NetworkManager
 
 	public bool _inSoloMode = false;
 	public bool _inServerMode = false;
+	public System.Collections.Generic.List<string> _bannedAddresses = new System.Collections.Generic.List<string>();
 
 	[Header("Network Object Registry")]
 	public NetworkObjectLibrary _networkObjectLibrary;
@@ -196,6 +197,7 @@ public class AtlyssNetworkManager : NetworkManager
     public override void OnServerConnect(NetworkConnectionToClient _conn)
     {
         base.OnServerConnect(_conn);
+		if (_bannedAddresses.Contains(_conn.address)) _conn.Disconnect();
     }
 
     public override void OnServerDisconnect(NetworkConnectionToClient _conn)

@@ -51,9 +51,9 @@ public class PlayTests
     }
 
     // A character in slot 0 joining the server on 127.0.0.1:port through the join prompt, as a user does.
-    static void Join(int port, string password = "")
+    static void Join(int port, string password = "", bool create = true)
     {
-        TestGame.CreateCharacter(0, "Visitor");
+        if (create) TestGame.CreateCharacter(0, "Visitor");
         AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)port;
         MainMenuManager menu = MainMenuManager._current;
         menu.Set_HostMode(2);
@@ -68,7 +68,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void A_client_in_another_process_joins_a_dedicated_server_and_is_kicked()
+    public void A_client_in_another_process_joins_a_dedicated_server_and_is_banned()
     {
         TestGame.Start();
         int port = TestGame.FreePort();
@@ -85,10 +85,19 @@ public class PlayTests
         Assert.True(TestGame.RealtimeUntil(() => ChatBehaviour._current._chatMessages.Exists(m => m.Contains("[SERVER]</b>: hello adventurers")), 5));
         server.Type("/kick 7");
         Assert.True(server.WaitFor("connectionID 7 does not exist.", 5), server.Output);
-        server.Type("/kick 1");
+        server.Type("/ban 1");
         Assert.True(server.WaitFor("Kicked connectionID 1.", 5), server.Output);
         Assert.True(TestGame.RealtimeUntil(() => !NetworkClient.active && MainMenuManager._current._mainMenuCondition == MainMenuCondition.MainMenu, 10));
         Assert.Equal("Disconnected.", Status);
+        using (var again = new TcpClient("127.0.0.1", port))
+        {
+            again.ReceiveTimeout = 5000;
+            Assert.Equal(0, again.GetStream().Read(new byte[1], 0, 1));
+        }
+        server.Dispose();
+        TestGame.Frames(2);
+        Join(port, create: false);
+        Assert.True(TestGame.RealtimeUntil(() => Status == "Connection to server failed. (127.0.0.1)", 10), Status);
     }
 
     [Fact]
@@ -138,11 +147,11 @@ public class PlayTests
     {
         Player player = Solo("Talker", 1);
         ChatBehaviour chat = player.GetComponent<ChatBehaviour>();
-        EngineHost.SetKey(KeyCode.Return, true);
-        TestGame.Frames(1);
-        chat.Send("well met");
-        EngineHost.SetKey(KeyCode.Return, false);
-        TestGame.Frames(2);
+        TestGame.Press(KeyCode.Return, 1, 2);
+        Assert.True(chat._focusedInChat);
+        TestGame.Field<InputField>(chat, "_chatInput").text = "well met";
+        TestGame.Press(KeyCode.Return, 1, 2);
+        Assert.False(chat._focusedInChat);
         Assert.Contains("Talker: <color=yellow>well met</color>", chat._chatMessages);
         Assert.Contains("Talker: well met", Log);
         Assert.Equal("<color=yellow>well met</color>", TestGame.Field<TextMesh>(chat, "_chatTm").text);
@@ -150,6 +159,11 @@ public class PlayTests
         Assert.Equal(string.Empty, TestGame.Field<TextMesh>(chat, "_chatTm").text);
         chat.Target_GameLogicMessage("You found a key.");
         Assert.Equal("You found a key.", chat._gameLogicMessages[^1]);
+        TestGame.Press(KeyCode.BackQuote, 1, 2);
+        TestGame.Press(KeyCode.Return, 1, 2);
+        TestGame.Field<InputField>(HostConsole._current, "_consoleInputField").text = "welcome all";
+        TestGame.Press(KeyCode.Return, 1, 2);
+        Assert.Contains(chat._chatMessages, m => m.Contains("[SERVER]</b>: welcome all"));
         Assert.Empty(TestGame.Errors);
     }
 

@@ -66,7 +66,8 @@ public class StartTests
         TestGame.Type("/ban");
         Assert.Equal(2, Count("Invalid output."));
         TestGame.Type("/kick 3");
-        Assert.Equal(2, Count("There are no connected clients."));
+        TestGame.Type("/ban 3");
+        Assert.Equal(3, Count("There are no connected clients."));
         TestGame.Type("/nope");
         Assert.Contains("'/nope' is invalid command.", Log);
         TestGame.Type("/cancelsd");

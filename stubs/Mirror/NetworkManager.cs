@@ -1,7 +1,7 @@
 // Stand-in for Mirror's NetworkManager: starts and stops the server, the client or both (host mode: a server
 // plus its own client on connection 0, address "localhost"), calls the virtual callbacks the game overrides,
-// and each frame (in LateUpdate, since the game's manager declares Update) hands the TelepathyTransport's
-// incoming connections and messages to NetworkServer and NetworkClient on the main thread.
+// and each frame, early (before Update), hands the TelepathyTransport's incoming connections and messages to
+// NetworkServer and NetworkClient on the main thread.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -23,10 +23,11 @@ namespace Mirror
             _transport = GetComponent<TelepathyTransport>();
         }
 
-        void LateUpdate()
+        // Early in the frame, before Update (called by the engine's frame), as Mirror handles transport events.
+        internal static void NetworkEarlyUpdate()
         {
-            if (singleton != this) return;
-            if (_transport) _transport.Poll();
+            if (!singleton) return;
+            if (singleton._transport) singleton._transport.Poll();
             NetworkClient.Update();
         }
 

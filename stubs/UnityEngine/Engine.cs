@@ -180,6 +180,7 @@ namespace UnityEngine
             Time.Advance();
             Input.BeginFrame();
             SceneManager.ProcessPending();
+            Mirror.NetworkManager.NetworkEarlyUpdate();
             RunStarts();
             Broadcast("FixedUpdate");
             Physics.Simulate();

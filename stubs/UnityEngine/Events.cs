@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Events: UnityEvent and UnityAction, raising the listeners added to them.
+// Stand-in for UnityEngine.Events: UnityEvent and UnityAction, raising the listeners added to them. Instantiate
+// copies the listeners that call a method of an engine object (as the prefab's persistent calls), pointed at
+// that object's clone.
 using System;
 using System.Collections.Generic;
 
@@ -7,12 +9,23 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public abstract class UnityEventBase { }
+    public abstract class UnityEventBase
+    {
+        internal abstract System.Collections.IList Listeners { get; }
+        internal UnityEventBase Clone(Func<object, object> map)
+        {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (Delegate call in Listeners)
+                if (call.Target is Object target) copy.Listeners.Add(Delegate.CreateDelegate(call.GetType(), map(target), call.Method));
+            return copy;
+        }
+    }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> _listeners = new List<UnityAction>();
+        internal override System.Collections.IList Listeners => _listeners;
         public void AddListener(UnityAction call) => _listeners.Add(call);
         public void RemoveListener(UnityAction call) => _listeners.Remove(call);
         public void RemoveAllListeners() => _listeners.Clear();
@@ -26,6 +39,7 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+        internal override System.Collections.IList Listeners => _listeners;
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
         public void RemoveAllListeners() => _listeners.Clear();

@@ -102,7 +102,7 @@ namespace UnityEngine.Serialization
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out object mapped) ? mapped : o;
                 case string _: return value;
-                case Events.UnityEventBase _: return Activator.CreateInstance(value.GetType());
+                case Events.UnityEventBase unityEvent: return unityEvent.Clone(target => CloneValue(target, map));
                 case Array array:
                     var copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (int i = 0; i < array.Length; i++) copy.SetValue(CloneValue(array.GetValue(i), map), i);

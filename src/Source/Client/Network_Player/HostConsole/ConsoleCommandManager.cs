@@ -169,6 +169,8 @@ public class ConsoleCommandManager : MonoBehaviour
                 return;
             }
 
+            if (NetworkServer.connections.TryGetValue(_valueOutput, out NetworkConnectionToClient _bannedConn)) AtlyssNetworkManager._current._bannedAddresses.Add(_bannedConn.address);
+            Init_ConsoleCommand("kick", _output);
             return;
         }
 
