@@ -38,6 +38,8 @@ namespace Launcher
             var sound = player.GetComponent<PlayerSound>();
             sound._generalSounds = new AudioClip[7];
             sound._footstepSounds = new AudioClip[System.Enum.GetValues(typeof(GroundMaterial)).Length];
+            visual._footStepEffects = new ParticleSystem[sound._footstepSounds.Length];
+            for (int i = 0; i < visual._footStepEffects.Length; i++) visual._footStepEffects[i] = Make<ParticleSystem>("_footStepEffect" + i, player.transform);
             player.GetComponent<PlayerCasting>()._playerCastEffect = Make<PlayerCastEffect>("_playerCastEffect", player.transform);
             // the chat field, in the chat canvas, sends its line at the end of an edit
             var chat = player.GetComponent<ChatBehaviour>();

@@ -123,6 +123,7 @@ public class PlayTests
         EngineHost.SetKey(InputControlManager.current.interact, false);
         Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Field && player._currentGameCondition == GameCondition.In_Game, 10));
         Assert.Equal(ZoneType.Field, player._playerZoneType);
+        Assert.Equal("Outer Field", TestGame.Field<Text>(InGameUI._current, "_text_zoneNameTitle").text);
         Assert.Contains("Instance Outer Field [ID: 0] loaded.", Log);
         Assert.Equal(2, HostConsole._current._instanceListEntries.Count);
         player.Cmd_Recall_ToHubMap();

@@ -67,6 +67,7 @@ public class WorldTests
         Assert.True(TestGame.Until(() => Action(player) == MovementAction.Falling, 2));
         Assert.True(TestGame.Until(() => Action(player) == MovementAction.Idle, 5));
         Assert.Equal(1f, player.transform.position.y, 2);
+        player.GetComponentInChildren<PlayerModelAnimManager>().PlayFootstep();
         Assert.Empty(TestGame.Errors);
     }
 

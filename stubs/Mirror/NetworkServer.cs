@@ -3,7 +3,7 @@
 // OnStartServer on its NetworkBehaviours; in host mode the local client sees the same object at once
 // (OnStartClient, OnStartAuthority, OnStartLocalPlayer) when its connection is ready. A scene object (a
 // NetworkIdentity made while its scene was built) is spawned when the server starts or, for a scene loaded
-// later, on its Start.
+// later, as its load completes (or, made active later, on its Start).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -256,6 +256,11 @@ namespace UnityEngine
                 return;
             }
         }
+        internal static void ResumeWaitingOn(AsyncOperation op)
+        {
+            foreach (Coroutine co in _coroutines.ToArray())
+                if (op is not null && !co._done && co._waiting == op && co._owner.gameObject.activeInHierarchy) Advance(co);
+        }
         static void Finish(Coroutine co)
         {
             co._done = true;

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement: scenes by build index and by path, built by the code the host
 // registered for them; LoadScene and LoadSceneAsync (single and additive) complete at the start of the next
-// frame, UnloadSceneAsync, MoveGameObjectToScene, the active scene and the DontDestroyOnLoad scene.
+// frame (the new objects get Awake and OnEnable then, and Start before their first Update), UnloadSceneAsync,
+// MoveGameObjectToScene, the active scene and the DontDestroyOnLoad scene.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -116,7 +117,11 @@ namespace UnityEngine.SceneManagement
             catch (Exception e) { Debug.LogException(e); }
             finally { Engine._creationScene = saved; Engine._suspendLifecycle--; }
             foreach (GameObject root in data.roots.ToArray()) Engine.ActivateTree(root);
+            // as the load completes: the server spawns the scene's network objects, and the coroutines waiting on the
+            // load resume, before the new objects' Start
+            if (Mirror.NetworkServer.active) Mirror.NetworkServer.SpawnObjects();
             op?.Complete();
+            Engine.ResumeWaitingOn(op);
         }
         static void Unload(SceneData data)
         {
