@@ -39,6 +39,19 @@ public class StartTests
     }
 
     [Fact]
+    public void Create_writes_the_character_to_its_slot_but_not_with_a_blank_nickname()
+    {
+        TestGame.Start();
+        Assert.False(Launcher.Program.CreateCharacter(2, 1, " "));
+        Assert.True(Launcher.Program.CreateCharacter(2, 1, "Aria"));
+        Assert.False(Launcher.Program.CreateCharacter(2, 0, "Bea"));
+        var file = UnityEngine.JsonUtility.FromJson<CharacterFile>(File.ReadAllText(Path.Combine(TestGame.DataPath, "profileCollections", "atl_characterProfile_2")));
+        Assert.Equal(("Aria", "Poon", false), (file._nickName, file._appearanceProfile._setRaceTag, file._isEmptySlot));
+        Assert.Equal(MainMenuCondition.CharacterSelect, MainMenuManager._current._mainMenuCondition);
+        Assert.Empty(TestGame.Errors);
+    }
+
+    [Fact]
     public void The_dedicated_server_starts_and_listens_on_its_port()
     {
         int port = StartServer();
