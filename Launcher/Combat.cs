@@ -13,7 +13,7 @@ namespace Launcher
         public static GameObject Creep() => EngineHost.BuildPrefab(() =>
         {
             Register();
-            var go = new GameObject("_creep", typeof(NetworkIdentity), typeof(Rigidbody), typeof(StatusEntity), typeof(global::Creep),
+            var go = new GameObject("_creep", typeof(NetworkIdentity), typeof(NetworkTransform), typeof(Rigidbody), typeof(StatusEntity), typeof(global::Creep),
                 typeof(PathfindController), typeof(WanderBehavior), typeof(ItemDropEntity), typeof(RenderModify));
             var creep = go.GetComponent<global::Creep>();
             go.GetComponent<Rigidbody>().drag = 2f;

@@ -1,8 +1,10 @@
 // Stand-in for Mirror's NetworkBehaviour: the network state of its NetworkIdentity, the start and stop
-// callbacks, and the calls Mirror's generated code makes. There is no weaver: a [Command] or [ClientRpc]
-// method called directly runs in place; the generated path (SendCommandInternal/SendRPCInternal) hands the
-// written payload, read back through a NetworkReader, to the invoker registered in RemoteProcedureCalls,
-// in host mode. GeneratedSyncVarSetter sets the field, marks its dirty bit and, in host mode, fires the hook.
+// callbacks, and the calls the weaver's generated code makes (stubs/Weaver): a [Command] sends its arguments to
+// the server (in host mode, straight to the invoker registered in RemoteProcedureCalls), a [ClientRpc] to the
+// host's client and every remote connection observing the object, a [TargetRpc] to the one connection. A
+// [SyncVar] store calls GeneratedSyncVarSetter: it sets the field, marks its dirty bit and, in host mode, fires
+// the hook; the server sends the changed SyncVars and sync list operations to the observers each frame, and
+// GeneratedSyncVarDeserialize fires the hook there.
 using System;
 using System.Collections.Generic;
 using Mirror.RemoteCalls;
@@ -55,11 +57,41 @@ namespace Mirror
         public virtual void OnStartLocalPlayer() { }
         public virtual void OnStartAuthority() { }
 
-        // ---- SyncVars and sync objects: kept here, not replicated ----
+        // ---- SyncVars and sync objects ----
         protected ulong syncVarDirtyBits { get; private set; }
-        protected void InitSyncObject(SyncObject syncObject) { }
+        protected void SetSyncVarDirtyBit(ulong dirtyBit) => syncVarDirtyBits |= dirtyBit;
+        readonly List<SyncObject> _syncObjects = new List<SyncObject>();
+        protected void InitSyncObject(SyncObject syncObject)
+        {
+            syncObject._recording = () => isServer;
+            _syncObjects.Add(syncObject);
+        }
         public virtual bool SerializeSyncVars(NetworkWriter writer, bool forceAll) => false;
         public virtual void DeserializeSyncVars(NetworkReader reader, bool initialState) { }
+
+        internal bool IsDirty => syncVarDirtyBits != 0 || _syncObjects.Exists(o => o.IsDirty);
+        internal void ClearDirty()
+        {
+            syncVarDirtyBits = 0;
+            foreach (SyncObject o in _syncObjects) o.ClearChanges();
+        }
+        internal void SerializeAll(NetworkWriter writer)
+        {
+            foreach (SyncObject o in _syncObjects) o.OnSerializeAll(writer);
+            SerializeSyncVars(writer, true);
+        }
+        internal void SerializeDelta(NetworkWriter writer)
+        {
+            foreach (SyncObject o in _syncObjects) o.OnSerializeDelta(writer);
+            SerializeSyncVars(writer, false);
+        }
+        internal void Deserialize(NetworkReader reader, bool initialState)
+        {
+            foreach (SyncObject o in _syncObjects)
+                if (initialState) o.OnDeserializeAll(reader);
+                else o.OnDeserializeDelta(reader);
+            DeserializeSyncVars(reader, initialState);
+        }
 
         public void GeneratedSyncVarSetter<T>(T value, ref T field, ulong dirtyBit, Action<T, T> OnChanged)
         {
@@ -77,10 +109,12 @@ namespace Mirror
         {
             T previous = field;
             field = value;
-            if (OnChanged is not null && !EqualityComparer<T>.Default.Equals(previous, value)) OnChanged(previous, value);
+            if (OnChanged is null || EqualityComparer<T>.Default.Equals(previous, value)) return;
+            try { OnChanged(previous, value); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
-        // ---- the generated command and RPC path (host mode; nothing crosses to a remote client) ----
+        // ---- the generated command and RPC path ----
         protected void SendCommandInternal(string functionFullName, NetworkWriter writer, int channelId, bool requiresAuthority = true)
         {
             if (!NetworkClient.active)
@@ -98,9 +132,10 @@ namespace Mirror
                 Debug.LogWarning($"Command Function {functionFullName} called on {name} without authority.");
                 return;
             }
-            if (!NetworkClient.isHostClient || !isServer) return;
-            var reader = new NetworkReader(writer.ToArraySegment());
-            RemoteProcedureCalls.Invoke(RemoteProcedureCalls.GetMethodHash(functionFullName), RemoteCallType.Command, reader, this, NetworkServer.localConnection);
+            int hash = RemoteProcedureCalls.GetMethodHash(functionFullName);
+            if (!NetworkClient.isHostClient)
+                NetworkClient.connection.Send(new CommandMessage { netId = netId, componentIndex = (byte)ComponentIndex, functionHash = hash, payload = writer.ToArraySegment() });
+            else if (isServer) RemoteProcedureCalls.Invoke(hash, RemoteCallType.Command, new NetworkReader(writer.ToArraySegment()), this, NetworkServer.localConnection);
         }
 
         protected void SendRPCInternal(string functionFullName, NetworkWriter writer, int channelId, bool includeOwner)
@@ -115,18 +150,30 @@ namespace Mirror
                 Debug.LogWarning($"ClientRpc {functionFullName} called on un-spawned object: {name}");
                 return;
             }
-            if (!isClient || (!includeOwner && isOwned)) return;
-            var reader = new NetworkReader(writer.ToArraySegment());
-            RemoteProcedureCalls.Invoke(RemoteProcedureCalls.GetMethodHash(functionFullName), RemoteCallType.ClientRpc, reader, this, null);
+            int hash = RemoteProcedureCalls.GetMethodHash(functionFullName);
+            if (isClient && (includeOwner || !isOwned))
+                RemoteProcedureCalls.Invoke(hash, RemoteCallType.ClientRpc, new NetworkReader(writer.ToArraySegment()), this, null);
+            var message = new RpcMessage { netId = netId, componentIndex = (byte)ComponentIndex, functionHash = hash, payload = writer.ToArraySegment() };
+            foreach (NetworkConnectionToClient conn in NetworkServer.connections.Values)
+                if (conn.observing.Contains(netIdentity) && (includeOwner || conn != connectionToClient)) conn.Send(message);
         }
 
         protected void SendTargetRPCInternal(NetworkConnection conn, string functionFullName, NetworkWriter writer, int channelId)
         {
-            // (replication to a remote connection comes with the replication)
+            if (!NetworkServer.active)
+            {
+                Debug.LogError($"TargetRPC {functionFullName} was called on {name} when server not active.");
+                return;
+            }
+            if (!isServer)
+            {
+                Debug.LogWarning($"TargetRpc {functionFullName} called on {name} but that object has not been spawned or has been unspawned.");
+                return;
+            }
             conn ??= connectionToClient;
-            if (conn is not LocalConnectionToClient || !isClient) return;
-            var reader = new NetworkReader(writer.ToArraySegment());
-            RemoteProcedureCalls.Invoke(RemoteProcedureCalls.GetMethodHash(functionFullName), RemoteCallType.ClientRpc, reader, this, null);
+            int hash = RemoteProcedureCalls.GetMethodHash(functionFullName);
+            if (conn is LocalConnectionToClient) { if (isClient) RemoteProcedureCalls.Invoke(hash, RemoteCallType.ClientRpc, new NetworkReader(writer.ToArraySegment()), this, null); }
+            else conn?.Send(new RpcMessage { netId = netId, componentIndex = (byte)ComponentIndex, functionHash = hash, payload = writer.ToArraySegment() });
         }
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for Mirror's NetworkClient: the client's connection state (connecting, connected), ready state,
-// message handlers and, in host mode, the client's side of the server's objects. A remote client (over
-// TelepathyTransport) receives messages and the spawn of its own player object, nothing of the objects' state
-// and no other object. It pings the server every two seconds for NetworkTime.rtt.
+// message handlers and the objects it sees. In host mode these are the server's own objects; a remote client
+// (over TelepathyTransport) is spawned the objects its player observes, scene objects found by sceneId in its
+// loaded scenes (kept inactive until then) and others made from the registered prefab of their assetId, with
+// their state, which then changes as the server sends it; RPCs run on them. While a scene the server asked
+// for loads, the messages that follow wait. It pings the server every two seconds for NetworkTime.rtt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +27,10 @@ namespace Mirror
         internal static NetworkIdentity localPlayer;
         internal static TelepathyTransport transport;
         internal static bool isHostClient => connection is LocalConnectionToServer;
+        static readonly Dictionary<Guid, GameObject> _prefabs = new Dictionary<Guid, GameObject>();
+        static readonly Queue<byte[]> _held = new Queue<byte[]>();
+        static bool _loadingScene;
+        static List<SpawnMessage> _spawnBatch;
 
         // ---- connect and disconnect ----
         internal static void ConnectHost()
@@ -46,26 +52,100 @@ namespace Mirror
             _handlers.Clear();
             ReplaceHandler<SceneMessage>(msg => NetworkManager.singleton?.OnClientSceneMessage(msg));
             ReplaceHandler<NetworkPongMessage>(msg => NetworkTime.rtt = NetworkTime.localTime - msg.clientTime);
-            ReplaceHandler<SpawnMessage>(OnSpawnMessage);
-            ReplaceHandler<ObjectDestroyMessage>(msg => { if (spawned.Remove(msg.netId, out NetworkIdentity identity) && identity) UnityEngine.Object.Destroy(identity.gameObject); });
+            ReplaceHandler<ObjectSpawnStartedMessage>(msg => _spawnBatch = new List<SpawnMessage>());
+            ReplaceHandler<SpawnMessage>(msg => { if (_spawnBatch is not null) _spawnBatch.Add(msg); else Spawn(new List<SpawnMessage> { msg }); });
+            ReplaceHandler<ObjectSpawnFinishedMessage>(msg => { List<SpawnMessage> batch = _spawnBatch; _spawnBatch = null; if (batch is not null) Spawn(batch); });
+            ReplaceHandler<ObjectDestroyMessage>(OnObjectDestroy);
+            ReplaceHandler<EntityStateMessage>(msg => { if (!isHostClient && spawned.TryGetValue(msg.netId, out NetworkIdentity identity) && identity) identity.Deserialize(new NetworkReader(msg.payload), false); });
+            ReplaceHandler<RpcMessage>(OnRpcMessage);
         }
 
-        // A remote client's own player object: made from the player prefab, where the server put it, with the
-        // start callbacks of an owned local player; its state is not sent.
-        static void OnSpawnMessage(SpawnMessage msg)
+        // A remote client's objects: made first (a scene object found, a prefab instantiated), then their state,
+        // then the start callbacks, so that references between them resolve.
+        static void Spawn(List<SpawnMessage> batch)
         {
-            if (isHostClient || !NetworkManager.singleton || !NetworkManager.singleton.playerPrefab) return;
-            GameObject player = UnityEngine.Object.Instantiate(NetworkManager.singleton.playerPrefab, msg.position, msg.rotation);
-            NetworkIdentity identity = player.GetComponent<NetworkIdentity>();
-            identity.netId = msg.netId;
-            identity.isRemoteOwner = msg.isOwner;
-            identity.RefreshBehaviours();
-            spawned[msg.netId] = identity;
-            if (msg.isLocalPlayer) localPlayer = identity;
-            NetworkBehaviour[] behaviours = identity.NetworkBehaviours;
-            foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartClient());
-            if (msg.isOwner) foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartAuthority());
-            if (msg.isLocalPlayer) foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartLocalPlayer());
+            if (isHostClient) return;
+            var made = new List<(NetworkIdentity identity, SpawnMessage msg)>();
+            foreach (SpawnMessage msg in batch)
+            {
+                if (spawned.TryGetValue(msg.netId, out NetworkIdentity existing) && existing) continue;
+                NetworkIdentity identity = msg.sceneId != 0 ? FindSceneObject(msg.sceneId) : Instantiate(msg);
+                if (!identity) continue;
+                identity.netId = msg.netId;
+                identity.isRemoteOwner = msg.isOwner;
+                identity.RefreshBehaviours();
+                identity.transform.SetPositionAndRotation(msg.position, msg.rotation);
+                identity.transform.localScale = msg.scale;
+                spawned[msg.netId] = identity;
+                if (msg.isLocalPlayer) localPlayer = identity;
+                identity.gameObject.SetActive(true);
+                made.Add((identity, msg));
+            }
+            foreach ((NetworkIdentity identity, SpawnMessage msg) in made)
+            {
+                try { identity.Deserialize(new NetworkReader(msg.payload), true); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            foreach ((NetworkIdentity identity, SpawnMessage msg) in made)
+            {
+                NetworkBehaviour[] behaviours = identity.NetworkBehaviours;
+                foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartClient());
+                if (msg.isOwner) foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartAuthority());
+                if (msg.isLocalPlayer) foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartLocalPlayer());
+            }
+        }
+        static NetworkIdentity FindSceneObject(ulong sceneId)
+        {
+            foreach (GameObject go in Engine.AllGameObjects())
+                if (go.GetComponent<NetworkIdentity>() is NetworkIdentity identity && identity.sceneId == sceneId && identity.netId == 0) return identity;
+            Debug.LogWarning($"Spawn scene object not found for {sceneId:X}.");
+            return null;
+        }
+        static NetworkIdentity Instantiate(SpawnMessage msg)
+        {
+            if (_prefabs.TryGetValue(msg.assetId, out GameObject prefab))
+                return UnityEngine.Object.Instantiate(prefab, msg.position, msg.rotation).GetComponent<NetworkIdentity>();
+            Debug.LogError($"Failed to spawn server object, did you forget to add it to the NetworkManager? assetId={msg.assetId} netId={msg.netId}");
+            return null;
+        }
+
+        // Gone from the client's sight: a scene object goes inactive (it may be spawned again), another is destroyed.
+        static void OnObjectDestroy(ObjectDestroyMessage msg)
+        {
+            if (isHostClient || !spawned.TryGetValue(msg.netId, out NetworkIdentity identity)) return;
+            StopClientObject(identity);
+            if (!identity) return;
+            identity.netId = 0;
+            if (identity.sceneId != 0) identity.gameObject.SetActive(false);
+            else UnityEngine.Object.Destroy(identity.gameObject);
+        }
+
+        static void OnRpcMessage(RpcMessage msg)
+        {
+            if (isHostClient) return;
+            if (!spawned.TryGetValue(msg.netId, out NetworkIdentity identity) || !identity || msg.componentIndex >= identity.NetworkBehaviours.Length)
+            {
+                Debug.LogWarning($"Spawned object not found when handling ClientRpc message [netId={msg.netId}]");
+                return;
+            }
+            RemoteCalls.RemoteProcedureCalls.Invoke(msg.functionHash, RemoteCalls.RemoteCallType.ClientRpc, new NetworkReader(msg.payload), identity.NetworkBehaviours[msg.componentIndex], null);
+        }
+
+        // The scene objects of a scene a remote client loads stay inactive until the server spawns them.
+        internal static void PrepareSceneObjects(IEnumerable<GameObject> roots)
+        {
+            if (!active || isHostClient || NetworkServer.active) return;
+            foreach (GameObject root in roots)
+                foreach (NetworkIdentity identity in root.GetComponentsInChildren<NetworkIdentity>(true))
+                    if (identity.sceneId != 0) identity.gameObject.SetActive(false);
+        }
+
+        // Messages wait while a scene the server asked for loads, and are handled once it has.
+        internal static void BeginSceneLoad() => _loadingScene = true;
+        internal static void EndSceneLoad()
+        {
+            _loadingScene = false;
+            while (!_loadingScene && _held.Count > 0) OnData(_held.Dequeue());
         }
 
         // Ends the connection and goes through the NetworkManager's stop (OnStopClient) as a disconnect does.
@@ -79,9 +159,12 @@ namespace Mirror
         internal static void Shutdown()
         {
             transport?.ClientDisconnect();
-            foreach (NetworkIdentity identity in spawned.Values.ToArray()) StopHostObject(identity);
+            foreach (NetworkIdentity identity in spawned.Values.ToArray()) StopClientObject(identity);
             spawned.Clear();
             _handlers.Clear();
+            _held.Clear();
+            _loadingScene = false;
+            _spawnBatch = null;
             localPlayer = null;
             connection = null;
             transport = null;
@@ -111,6 +194,11 @@ namespace Mirror
         internal static void OnData(byte[] data)
         {
             if (connection is null) return;
+            if (_loadingScene)
+            {
+                _held.Enqueue(data);
+                return;
+            }
             try
             {
                 var reader = new NetworkReader(data);
@@ -139,20 +227,21 @@ namespace Mirror
             connection.Send(new NetworkPingMessage { clientTime = NetworkTime.localTime });
         }
 
-        // ---- prefabs: only a client's own player is spawned on it (from the manager's playerPrefab), so a prefab is only checked ----
+        // ---- prefabs: what a remote client makes the server's objects from, by assetId ----
         public static void RegisterPrefab(GameObject prefab)
         {
             if (!prefab) Debug.LogError("Could not register prefab because it was null");
             else if (!prefab.GetComponent<NetworkIdentity>()) Debug.LogError($"Could not register '{prefab.name}' since it contains no NetworkIdentity component");
+            else _prefabs[prefab.GetComponent<NetworkIdentity>().assetId] = prefab;
         }
-        public static void ClearSpawners() { }
+        public static void ClearSpawners() => _prefabs.Clear();
 
         // Stops the client's side of every object it sees; objects the server does not hold are destroyed.
         public static void DestroyAllClientObjects()
         {
             foreach (NetworkIdentity identity in spawned.Values.ToArray())
             {
-                StopHostObject(identity);
+                StopClientObject(identity);
                 if (identity && !identity.isServer && identity.sceneId == 0) UnityEngine.Object.Destroy(identity.gameObject);
             }
             spawned.Clear();
@@ -173,7 +262,7 @@ namespace Mirror
             if (identity.isLocalPlayer)
                 foreach (NetworkBehaviour behaviour in behaviours) NetworkServer.Call(behaviour, b => b.OnStartLocalPlayer());
         }
-        internal static void StopHostObject(NetworkIdentity identity)
+        internal static void StopClientObject(NetworkIdentity identity)
         {
             if (!identity.isClient) return;
             foreach (NetworkBehaviour behaviour in identity.NetworkBehaviours) NetworkServer.Call(behaviour, b => b.OnStopClient());

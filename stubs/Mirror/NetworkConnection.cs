@@ -24,7 +24,8 @@ namespace Mirror
     public class NetworkConnectionToClient : NetworkConnection
     {
         public readonly string address;
-        internal bool spawnSent;
+        // the objects spawned on this (remote) client
+        internal readonly HashSet<NetworkIdentity> observing = new HashSet<NetworkIdentity>();
 
         internal NetworkConnectionToClient(int connectionId, string address) : base(connectionId) { this.address = address; }
 

@@ -1,7 +1,7 @@
 // Stand-in for Mirror's NetworkManager: starts and stops the server, the client or both (host mode: a server
 // plus its own client on connection 0, address "localhost"), calls the virtual callbacks the game overrides,
 // and each frame, early (before Update), hands the TelepathyTransport's incoming connections and messages to
-// NetworkServer and NetworkClient on the main thread.
+// NetworkServer and NetworkClient on the main thread; late in the frame the server broadcasts its changes.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -29,6 +29,12 @@ namespace Mirror
             if (!singleton) return;
             if (singleton._transport) singleton._transport.Poll();
             NetworkClient.Update();
+        }
+
+        // Late in the frame, the server sends its observers what changed.
+        void LateUpdate()
+        {
+            if (singleton == this && NetworkServer.active) NetworkServer.Broadcast();
         }
 
         void OnDestroy()
@@ -84,6 +90,7 @@ namespace Mirror
                 return;
             }
             NetworkClient.Connect(networkAddress, _transport);
+            if (playerPrefab) NetworkClient.RegisterPrefab(playerPrefab);
             OnStartClient();
         }
 
@@ -128,8 +135,8 @@ namespace Mirror
             if (!NetworkClient.ready) NetworkClient.Ready();
         }
 
-        // A scene message: a remote client loads or unloads the scene, then is ready; the host's client shares
-        // the server's scenes, so it only marks itself ready.
+        // A scene message: a remote client loads or unloads the scene (the messages after it wait meanwhile), then is
+        // ready; the host's client shares the server's scenes, so it only marks itself ready.
         internal void OnClientSceneMessage(SceneMessage msg)
         {
             if (NetworkClient.isHostClient || msg.customHandling || string.IsNullOrEmpty(msg.sceneName))
@@ -152,7 +159,11 @@ namespace Mirror
                     break;
             }
             if (op is null) NetworkClient.Ready();
-            else op.completed += _ => NetworkClient.Ready();
+            else
+            {
+                NetworkClient.BeginSceneLoad();
+                op.completed += _ => { NetworkClient.EndSceneLoad(); NetworkClient.Ready(); };
+            }
         }
         static Scene FindLoadedScene(string nameOrPath)
         {

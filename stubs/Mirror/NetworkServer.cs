@@ -4,6 +4,9 @@
 // (OnStartClient, OnStartAuthority, OnStartLocalPlayer) when its connection is ready. A scene object (a
 // NetworkIdentity made while its scene was built) is spawned when the server starts or, for a scene loaded
 // later, as its load completes (or, made active later, on its Start).
+// A ready remote connection with a player observes the objects in its player's scene and its own player: they
+// are spawned on it with their whole state, destroyed there when they leave its sight or are unspawned, and
+// each frame (Broadcast) the observers get what changed; commands from the client run on its owned objects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +35,7 @@ namespace Mirror
             active = true;
             RegisterHandler<ReadyMessage>((conn, msg) => SetClientReady(conn), false);
             RegisterHandler<NetworkPingMessage>((conn, msg) => conn.Send(new NetworkPongMessage { clientTime = msg.clientTime, serverTime = NetworkTime.localTime }), false);
+            RegisterHandler<CommandMessage>(OnCommandMessage);
             if (dontListen) return;
             if (transport) transport.ServerStart();
             else Debug.LogWarning("NetworkServer: no TelepathyTransport on the NetworkManager, so only the host's own client can connect.");
@@ -139,22 +143,12 @@ namespace Mirror
         }
 
         // ---- ready state and players ----
+        // A remote connection sees the objects of its player's scene from the next Broadcast on.
         public static void SetClientReady(NetworkConnectionToClient conn)
         {
             conn.isReady = true;
             if (conn == localConnection && NetworkClient.isHostClient)
                 foreach (NetworkIdentity identity in spawned.Values.ToArray()) NetworkClient.StartHostObject(identity);
-            else SendPlayerSpawn(conn);
-        }
-
-        // A remote client is sent the spawn of its own player object (not its state), once it is ready.
-        static void SendPlayerSpawn(NetworkConnectionToClient conn)
-        {
-            NetworkIdentity identity = conn.identity;
-            if (!identity || !conn.isReady || conn.spawnSent) return;
-            conn.spawnSent = true;
-            Transform t = identity.transform;
-            conn.Send(new SpawnMessage { netId = identity.netId, isLocalPlayer = true, isOwner = true, position = t.position, rotation = t.rotation, scale = t.localScale });
         }
 
         public static bool AddPlayerForConnection(NetworkConnectionToClient conn, GameObject player)
@@ -172,7 +166,6 @@ namespace Mirror
             }
             conn.identity = identity;
             Spawn(player, conn);
-            if (conn != localConnection) SendPlayerSpawn(conn);
             return true;
         }
 
@@ -214,6 +207,9 @@ namespace Mirror
             spawned[identity.netId] = identity;
             foreach (NetworkBehaviour behaviour in identity.NetworkBehaviours) Call(behaviour, b => b.OnStartServer());
             if (localConnection is not null && localConnection.isReady && NetworkClient.isHostClient) NetworkClient.StartHostObject(identity);
+            foreach (NetworkConnectionToClient conn in connections.Values)
+                if (Sees(conn, identity)) Show(conn, identity);
+            identity.ClearDirty();
         }
 
         public static void UnSpawn(GameObject obj)
@@ -226,17 +222,87 @@ namespace Mirror
         internal static void Reset(NetworkIdentity identity)
         {
             if (!identity.isServer) return;
-            NetworkClient.StopHostObject(identity);
+            NetworkClient.StopClientObject(identity);
             foreach (NetworkBehaviour behaviour in identity.NetworkBehaviours) Call(behaviour, b => b.OnStopServer());
             spawned.Remove(identity.netId);
+            foreach (NetworkConnectionToClient conn in connections.Values)
+                if (conn.observing.Remove(identity)) conn.Send(new ObjectDestroyMessage { netId = identity.netId });
             NetworkConnectionToClient owner = identity.connectionToClient;
             if (owner is not null)
             {
                 owner.owned.Remove(identity);
-                if (owner.spawnSent && owner.identity == identity && connections.ContainsKey(owner.connectionId)) owner.Send(new ObjectDestroyMessage { netId = identity.netId });
-                if (owner.identity == identity) { owner.identity = null; owner.spawnSent = false; }
+                if (owner.identity == identity) owner.identity = null;
             }
             identity.connectionToClient = null;
+        }
+
+        // ---- commands from a client ----
+        static void OnCommandMessage(NetworkConnectionToClient conn, CommandMessage msg)
+        {
+            if (!spawned.TryGetValue(msg.netId, out NetworkIdentity identity) || !identity || msg.componentIndex >= identity.NetworkBehaviours.Length)
+            {
+                Debug.LogWarning($"Spawned object not found when handling Command message [netId={msg.netId}]");
+                return;
+            }
+            if (RemoteCalls.RemoteProcedureCalls.RequiresAuthority(msg.functionHash) && identity.connectionToClient != conn)
+            {
+                Debug.LogWarning($"Command for object without authority [netId={msg.netId}]");
+                return;
+            }
+            RemoteCalls.RemoteProcedureCalls.Invoke(msg.functionHash, RemoteCalls.RemoteCallType.Command, new NetworkReader(msg.payload), identity.NetworkBehaviours[msg.componentIndex], conn);
+        }
+
+        // ---- observers ----
+        static bool Sees(NetworkConnectionToClient conn, NetworkIdentity identity)
+            => conn != localConnection && conn.isReady && conn.identity && identity && identity.isServer
+               && (identity == conn.identity || identity.gameObject.scene == conn.identity.gameObject.scene);
+
+        static void Show(NetworkConnectionToClient conn, NetworkIdentity identity)
+        {
+            if (!conn.observing.Add(identity)) return;
+            Transform t = identity.transform;
+            conn.Send(new SpawnMessage
+            {
+                netId = identity.netId, isLocalPlayer = conn.identity == identity, isOwner = identity.connectionToClient == conn,
+                sceneId = identity.sceneId, assetId = identity.assetId, position = t.position, rotation = t.rotation, scale = t.localScale,
+                payload = new ArraySegment<byte>(identity.SerializeAll()),
+            });
+        }
+
+        // Each frame: what changed goes to the objects' observers; each ready remote connection is spawned the objects
+        // that came into its sight (with their whole state, in one batch) and loses those that left it.
+        internal static void Broadcast()
+        {
+            var deltas = new List<(NetworkIdentity identity, byte[] delta)>();
+            bool remote = connections.Values.Any(c => c != localConnection && c.isReady);
+            foreach (NetworkIdentity identity in spawned.Values.ToArray())
+            {
+                if (!identity) continue;
+                if (!remote) identity.ClearDirty();
+                else if (identity.SerializeDelta() is byte[] delta) deltas.Add((identity, delta));
+            }
+            foreach (NetworkConnectionToClient conn in connections.Values.ToArray())
+            {
+                if (conn == localConnection || !conn.isReady) continue;
+                foreach (NetworkIdentity identity in conn.observing.ToArray())
+                    if (!Sees(conn, identity))
+                    {
+                        conn.observing.Remove(identity);
+                        conn.Send(new ObjectDestroyMessage { netId = identity.netId });
+                    }
+                var shown = new List<NetworkIdentity>();
+                foreach (NetworkIdentity identity in spawned.Values.OrderBy(i => i.netId))
+                    if (!conn.observing.Contains(identity) && Sees(conn, identity)) shown.Add(identity);
+                if (shown.Count > 0)
+                {
+                    conn.Send(new ObjectSpawnStartedMessage());
+                    foreach (NetworkIdentity identity in shown) Show(conn, identity);
+                    conn.Send(new ObjectSpawnFinishedMessage());
+                }
+                foreach ((NetworkIdentity identity, byte[] delta) in deltas)
+                    if (conn.observing.Contains(identity) && !shown.Contains(identity))
+                        conn.Send(new EntityStateMessage { netId = identity.netId, payload = new ArraySegment<byte>(delta) });
+            }
         }
 
         internal static void Call(NetworkBehaviour behaviour, Action<NetworkBehaviour> callback)

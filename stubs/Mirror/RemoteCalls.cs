@@ -17,6 +17,7 @@ namespace Mirror.RemoteCalls
             public Type componentType;
             public RemoteCallType callType;
             public RemoteCallDelegate function;
+            public bool requiresAuthority;
         }
         static readonly Dictionary<int, Invoker> _invokers = new Dictionary<int, Invoker>();
 
@@ -28,16 +29,17 @@ namespace Mirror.RemoteCalls
             return (int)hash;
         }
 
-        static void Register(Type componentType, string functionFullName, RemoteCallType callType, RemoteCallDelegate func)
+        static void Register(Type componentType, string functionFullName, RemoteCallType callType, RemoteCallDelegate func, bool requiresAuthority = false)
         {
             int hash = GetMethodHash(functionFullName);
             if (_invokers.TryGetValue(hash, out Invoker old) && (old.componentType != componentType || old.callType != callType))
                 Debug.LogError($"Function {old.componentType}.{functionFullName} and {componentType}.{functionFullName} have the same hash.");
-            _invokers[hash] = new Invoker { componentType = componentType, callType = callType, function = func };
+            _invokers[hash] = new Invoker { componentType = componentType, callType = callType, function = func, requiresAuthority = requiresAuthority };
         }
-        // requiresAuthority is checked by the sender: SendCommandInternal receives it too.
+        // requiresAuthority: the server runs the command only from the connection that owns the object.
         public static void RegisterCommand(Type componentType, string functionFullName, RemoteCallDelegate func, bool requiresAuthority)
-            => Register(componentType, functionFullName, RemoteCallType.Command, func);
+            => Register(componentType, functionFullName, RemoteCallType.Command, func, requiresAuthority);
+        internal static bool RequiresAuthority(int functionHash) => !_invokers.TryGetValue(functionHash, out Invoker invoker) || invoker.requiresAuthority;
         public static void RegisterRpc(Type componentType, string functionFullName, RemoteCallDelegate func)
             => Register(componentType, functionFullName, RemoteCallType.ClientRpc, func);
 

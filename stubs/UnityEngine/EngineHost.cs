@@ -62,7 +62,12 @@ namespace UnityEngine
         {
             bool saved = Engine._buildingPrefab;
             Engine._buildingPrefab = true;
-            try { return build(); }
+            try
+            {
+                GameObject prefab = build();
+                Mirror.NetworkIdentity.MarkPrefab(prefab);
+                return prefab;
+            }
             finally { Engine._buildingPrefab = saved; }
         }
         public static void RegisterPrefab(string resourcesPath, GameObject prefab) => Resources._prefabs[resourcesPath.Trim('/')] = prefab;

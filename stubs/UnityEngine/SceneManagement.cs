@@ -15,6 +15,7 @@ namespace UnityEngine.SceneManagement
         public string name, path;
         public int buildIndex = -1;
         public bool isLoaded, localPhysics;
+        public uint networkIdentities;
         public readonly List<GameObject> roots = new List<GameObject>();
     }
 
@@ -116,6 +117,7 @@ namespace UnityEngine.SceneManagement
             try { scene.build?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { Engine._creationScene = saved; Engine._suspendLifecycle--; }
+            Mirror.NetworkClient.PrepareSceneObjects(data.roots);
             foreach (GameObject root in data.roots.ToArray()) Engine.ActivateTree(root);
             // as the load completes: the server spawns the scene's network objects, and the coroutines waiting on the
             // load resume, before the new objects' Start
