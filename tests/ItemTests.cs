@@ -414,7 +414,10 @@ public class ItemTests
             Assert.Equal(1, Held("Slime Gel")._quantity);
 
             PlayerInventory guestItems = guest.GetComponent<PlayerInventory>();
-            guestItems.Cmd_DropItem(guestItems._heldItems.FindIndex(i => i._itemName == "Health Potion"), 1);
+            // The guest's command as the server runs it on arrival (its process cannot be driven from here, and the host
+            // has no authority to send a command for the guest's object).
+            typeof(PlayerInventory).GetMethod("UserCode_Cmd_DropItem__Int32__Int32", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(guestItems, new object[] { guestItems._heldItems.FindIndex(i => i._itemName == "Health Potion"), 1 });
             Assert.Equal(2, guestItems._heldItems.Find(i => i._itemName == "Health Potion")._quantity);
             TestGame.Frames(2);
             Assert.True(TestGame.Until(() => Dropped.Length == 1 && Dropped[0]._canPickUp, 3));

@@ -1,6 +1,8 @@
-// Stand-in for Mirror's attributes. There is no weaver: [Command], [ClientRpc], [TargetRpc], [Server],
-// [Client], [ServerCallback] and [ClientCallback] are markers (a method called directly runs in place),
-// [SyncVar] marks a field (its hook is named for the reader), [Scene] marks a scene path field.
+// Stand-in for Mirror's attributes, read by the weaver (stubs/Weaver): a [Command], [ClientRpc] or [TargetRpc]
+// method sends its arguments (channel, requiresAuthority, includeOwner/excludeOwner as given here) and its body
+// runs from the registered invoker; a [SyncVar] field is set through its Network_ property (dirty bit, hook) and
+// serialized; a [ServerCallback]/[ClientCallback] method returns at once when the server/client is not active.
+// [Server] and [Client] are unused markers; [Scene] marks a scene path field.
 using System;
 
 namespace Mirror

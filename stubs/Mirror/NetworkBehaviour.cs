@@ -1,8 +1,9 @@
 // Stand-in for Mirror's NetworkBehaviour: the network state of its NetworkIdentity, the start and stop
-// callbacks, and the calls Mirror's generated code makes. There is no weaver: a [Command] or [ClientRpc]
-// method called directly runs in place; the generated path (SendCommandInternal/SendRPCInternal) hands the
-// written payload, read back through a NetworkReader, to the invoker registered in RemoteProcedureCalls,
-// in host mode. GeneratedSyncVarSetter sets the field, marks its dirty bit and, in host mode, fires the hook.
+// callbacks, and the calls the weaver's generated code makes (stubs/Weaver): a [Command], [ClientRpc] or
+// [TargetRpc] method calls SendCommandInternal/SendRPCInternal/SendTargetRPCInternal, which hand the written
+// payload, read back through a NetworkReader, to the invoker registered in RemoteProcedureCalls, in host mode.
+// A [SyncVar] store calls GeneratedSyncVarSetter: it sets the field, marks its dirty bit and, in host mode,
+// fires the hook.
 using System;
 using System.Collections.Generic;
 using Mirror.RemoteCalls;
