@@ -370,20 +370,6 @@ public class ItemTests
         Clean();
     }
 
-    // A second player: the character in slot 1 joins the host from another process (the Launcher's `join`, in a
-    // terminal), its files beside the Launcher's program.
-    static Process Join(int port)
-    {
-        string folder = Path.Combine(AppContext.BaseDirectory, "ATLYSS_Data", "profileCollections");
-        Directory.CreateDirectory(folder);
-        File.Copy(Path.Combine(TestGame.DataPath, "profileCollections", "atl_characterProfile_1"), Path.Combine(folder, "atl_characterProfile_0"), true);
-        File.WriteAllText(Path.Combine(folder, "atl_hostSettingsProfile"), JsonUtility.ToJson(new ServerHostSettings_Profile { _serverName = "Guest Realm", _serverPort = port, _maxAllowedConnections = 4 }));
-        var process = Process.Start(new ProcessStartInfo("script", $"-qfec \"dotnet {Path.Combine(AppContext.BaseDirectory, "Launcher.dll")} join 127.0.0.1\" /dev/null")
-        { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false });
-        process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
-        return process;
-    }
-
     [Fact]
     public void Loot_tagged_for_one_player_waits_for_its_tag_and_what_one_drops_another_picks_up()
     {
@@ -394,7 +380,7 @@ public class ItemTests
         AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)port;
         Player host = TestGame.EnterGame(0, 1);
         Assert.True(TestGame.Until(() => host._currentPlayerCondition == PlayerCondition.Active, 5));
-        using Process client = Join(port);
+        using Process client = TestGame.JoinFromAnotherProcess(port);
         try
         {
             Player guest = null;

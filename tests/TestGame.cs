@@ -98,6 +98,20 @@ public static class TestGame
 
     public static T Field<T>(object target, string name) => (T)Launcher.Blanks.Get(target, name);
 
+    // A second player: the character in slot 1 joins a server on this machine from another process (the Launcher's
+    // `join`, in a terminal), its files beside the Launcher's program.
+    public static System.Diagnostics.Process JoinFromAnotherProcess(int port)
+    {
+        string folder = Path.Combine(AppContext.BaseDirectory, "ATLYSS_Data", "profileCollections");
+        Directory.CreateDirectory(folder);
+        File.Copy(Path.Combine(DataPath, "profileCollections", "atl_characterProfile_1"), Path.Combine(folder, "atl_characterProfile_0"), true);
+        File.WriteAllText(Path.Combine(folder, "atl_hostSettingsProfile"), JsonUtility.ToJson(new ServerHostSettings_Profile { _serverName = "Guest Realm", _serverPort = port, _maxAllowedConnections = 4 }));
+        var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("script", $"-qfec \"dotnet {Path.Combine(AppContext.BaseDirectory, "Launcher.dll")} join 127.0.0.1\" /dev/null")
+        { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false });
+        process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+        return process;
+    }
+
     public static int FreePort()
     {
         var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);

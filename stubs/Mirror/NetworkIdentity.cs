@@ -41,8 +41,9 @@ namespace Mirror
         public bool isServerOnly => isServer && !isClient;
         public bool isClientOnly => isClient && !isServer;
 
-        public NetworkBehaviour[] NetworkBehaviours => _behaviours ??= GetComponentsInChildren<NetworkBehaviour>(true);
-        internal void RefreshBehaviours() => _behaviours = GetComponentsInChildren<NetworkBehaviour>(true);
+        // its own: those of a child with an identity of its own belong to that one
+        public NetworkBehaviour[] NetworkBehaviours => _behaviours ??= Array.FindAll(GetComponentsInChildren<NetworkBehaviour>(true), b => b.netIdentity == this);
+        internal void RefreshBehaviours() => _behaviours = null;
 
         // ---- the state payload ----
         internal byte[] SerializeAll()

@@ -314,6 +314,7 @@ public partial class PlayerCasting : NetworkBehaviour
         _player.Network_currentPlayerAction = PlayerAction.Casting;
         _pCombat.Network_currentSheathCondition = WeaponSheathCondition.Sheathed;
         _skill.Init_SkillInput(_pStatus, _currentCastRank);
+        Cast_Skill(_skill);
         Rpc_StartCastChannelEffect(_skillName);
     }
 
