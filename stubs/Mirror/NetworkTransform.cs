@@ -47,8 +47,8 @@ namespace Mirror
 
         static NetworkTransform()
         {
-            RemoteProcedureCalls.RegisterCommand(typeof(NetworkTransform), "System.Void Mirror.NetworkTransform::CmdClientToServerSync(UnityEngine.Vector3,UnityEngine.Quaternion)", InvokeUserCode_CmdClientToServerSync, true);
-            RemoteProcedureCalls.RegisterRpc(typeof(NetworkTransform), "System.Void Mirror.NetworkTransform::RpcTeleport(UnityEngine.Vector3,UnityEngine.Quaternion)", InvokeUserCode_RpcTeleport);
+            RemoteProcedureCalls.RegisterCommand(typeof(NetworkTransform), "System.Void Mirror.NetworkTransform::CmdClientToServerSync(UnityEngine.Vector3,UnityEngine.Quaternion)", InvokeUserCode_Move, true);
+            RemoteProcedureCalls.RegisterRpc(typeof(NetworkTransform), "System.Void Mirror.NetworkTransform::RpcTeleport(UnityEngine.Vector3,UnityEngine.Quaternion)", InvokeUserCode_Move);
         }
 
         [Command]
@@ -60,8 +60,6 @@ namespace Mirror
             SendCommandInternal("System.Void Mirror.NetworkTransform::CmdClientToServerSync(UnityEngine.Vector3,UnityEngine.Quaternion)", writer, 0, true);
             NetworkWriterPool.Return(writer);
         }
-        static void InvokeUserCode_CmdClientToServerSync(NetworkBehaviour obj, NetworkReader reader, NetworkConnectionToClient senderConnection)
-            => obj.transform.SetPositionAndRotation(reader.ReadVector3(), reader.ReadQuaternion());
 
         [ClientRpc]
         public void RpcTeleport(Vector3 destination, Quaternion rotation)
@@ -73,7 +71,8 @@ namespace Mirror
             SendRPCInternal("System.Void Mirror.NetworkTransform::RpcTeleport(UnityEngine.Vector3,UnityEngine.Quaternion)", writer, 0, true);
             NetworkWriterPool.Return(writer);
         }
-        static void InvokeUserCode_RpcTeleport(NetworkBehaviour obj, NetworkReader reader, NetworkConnectionToClient senderConnection)
+        // both bodies: the object goes to the position and rotation sent
+        static void InvokeUserCode_Move(NetworkBehaviour obj, NetworkReader reader, NetworkConnectionToClient senderConnection)
             => obj.transform.SetPositionAndRotation(reader.ReadVector3(), reader.ReadQuaternion());
     }
 }

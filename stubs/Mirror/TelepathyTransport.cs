@@ -2,9 +2,8 @@
 // all addresses (IPv4 and IPv6); a client connects by address:port. Each message crosses as a frame: a 4-byte
 // big-endian length, then the payload (the message id and its fields). Sockets are read on background
 // threads; their connects, messages and disconnects are queued and handed to NetworkServer/NetworkClient on
-// the main thread by Poll (called each frame by the NetworkManager). Kicking a connection closes its socket.
-// Messages cross, and a client is sent the spawn of its own player object; the state of spawned objects
-// (SyncVars, sync lists) and the other objects are NOT replicated to a remote client.
+// the main thread by Poll (called early in each frame by the NetworkManager). Kicking a connection closes its
+// socket.
 using System;
 using System.Collections.Concurrent;
 using System.Net;
