@@ -213,47 +213,50 @@ public class PlayTests
         Assert.Contains(Object.FindObjectsOfType<MapInstance>(), map => map._mapName == "Sanctum");
 
         using System.Diagnostics.Process other = TestGame.JoinFromAnotherProcess(port);
-        Player buddy = null;
-        Assert.True(TestGame.RealtimeUntil(() => (buddy = Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == "Buddy")) != null && buddy._currentGameCondition == GameCondition.In_Game, 40), server.Output);
-        Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), buddy.transform.position) < 1.5f);
+        try
+        {
+            Player buddy = null;
+            Assert.True(TestGame.RealtimeUntil(() => (buddy = Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == "Buddy")) != null && buddy._currentGameCondition == GameCondition.In_Game, 40), server.Output);
+            Assert.True(Vector3.Distance(new Vector3(0f, 1f, 0f), buddy.transform.position) < 1.5f);
 
-        // a walk reaches the server: the potion dropped there lands where the server has the player
-        TestGame.Press(InputControlManager.current.forward, 30, 1);
-        TestGame.Press(InputControlManager.current.statMenu, 1, 2);
-        var potions = (ItemListDataEntry)TabMenu._current._itemCell._listDataEntries.First(e => ((ItemListDataEntry)e)._itemData._itemName == "Health Potion");
-        var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-        potions.OnPointerEnter(pointer);
-        TestGame.Press(KeyCode.R, 1, 2);
-        potions.OnPointerExit(pointer);
-        TestGame.Press(InputControlManager.current.statMenu, 1, 2);
-        ItemObject potion = null;
-        Assert.True(TestGame.RealtimeUntil(() => (potion = Object.FindObjectOfType<ItemObject>()) != null, 5));
-        Assert.True(Vector3.Distance(player.transform.position, potion.transform.position) < 3f);
-        TestGame.RealtimeUntil(() => false, 2f);
-        TestGame.Press(InputControlManager.current.interact, 1, 2);
-        Assert.True(TestGame.RealtimeUntil(() => !potion && inventory._heldItems.Find(i => i._itemName == "Health Potion")._quantity == 3, 5));
+            // a walk reaches the server: the potion dropped there lands where the server has the player
+            TestGame.Press(InputControlManager.current.forward, 30, 1);
+            TestGame.Press(InputControlManager.current.statMenu, 1, 2);
+            var potions = (ItemListDataEntry)TabMenu._current._itemCell._listDataEntries.First(e => ((ItemListDataEntry)e)._itemData._itemName == "Health Potion");
+            var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            potions.OnPointerEnter(pointer);
+            TestGame.Press(KeyCode.R, 1, 2);
+            potions.OnPointerExit(pointer);
+            TestGame.Press(InputControlManager.current.statMenu, 1, 2);
+            ItemObject potion = null;
+            Assert.True(TestGame.RealtimeUntil(() => (potion = Object.FindObjectOfType<ItemObject>()) != null, 5));
+            Assert.True(Vector3.Distance(player.transform.position, potion.transform.position) < 3f);
+            TestGame.RealtimeUntil(() => false, 2f); // the server lets it be picked up once it has landed
+            TestGame.Press(InputControlManager.current.interact, 1, 2);
+            Assert.True(TestGame.RealtimeUntil(() => !potion && inventory._heldItems.Find(i => i._itemName == "Health Potion")._quantity == 3, 5));
 
-        TestGame.Press(KeyCode.Return, 1, 2);
-        TestGame.Field<InputField>(player.GetComponent<ChatBehaviour>(), "_chatInput").text = "hello there";
-        TestGame.Press(KeyCode.Return, 1, 2);
-        Assert.True(server.WaitFor("Visitor: hello there", 5), server.Output);
-        Assert.True(TestGame.RealtimeUntil(() => player.GetComponent<ChatBehaviour>()._chatMessages.Contains("Visitor: <color=yellow>hello there</color>"), 5));
+            TestGame.Press(KeyCode.Return, 1, 2);
+            TestGame.Field<InputField>(player.GetComponent<ChatBehaviour>(), "_chatInput").text = "hello there";
+            TestGame.Press(KeyCode.Return, 1, 2);
+            Assert.True(server.WaitFor("Visitor: hello there", 5), server.Output);
+            Assert.True(TestGame.RealtimeUntil(() => player.GetComponent<ChatBehaviour>()._chatMessages.Contains("Visitor: <color=yellow>hello there</color>"), 5));
 
-        // an attribute point, a skill rank and a cast, each through its command
-        TestGame.Press(InputControlManager.current.statMenu, 1, 2);
-        ((AttributeListDataEntry)TabMenu._current._statsCell._listDataEntries[3]).Init_ApplyAttributePoint();
-        TestGame.Frames(2);
-        TabMenu._current._statsCell.Apply_AttributePoints();
-        Assert.True(TestGame.RealtimeUntil(() => stats._currentAttributePoints == 1 && stats._playerAttributes[3]._attributeValue == 4 && stats._statStruct._maxHealth == 132, 5));
-        ((SkillListDataEntry)TabMenu._current._skillsCell._listDataEntries[0]).Init_UpgradeSkillRank();
-        PlayerCasting casting = player.GetComponent<PlayerCasting>();
-        Assert.True(TestGame.RealtimeUntil(() => casting._skillLoadoutSlots[0]._scriptSkill?._skillName == "Mend", 5));
-        TestGame.Press(InputControlManager.current.statMenu, 1, 2);
-        TestGame.Press(KeyCode.Alpha1, 1, 1);
-        StatusEntity status = player.GetComponent<StatusEntity>();
-        Assert.True(TestGame.RealtimeUntil(() => status._currentMana == 65 - 8, 3));
-        Assert.True(TestGame.RealtimeUntil(() => !casting._isCasting && status._appliedConditions.Exists(c => c._scriptableCondition._conditionName == "Mend"), 5));
-        Assert.Empty(TestGame.Errors);
-        other.Kill(true);
+            // an attribute point, a skill rank and a cast, each through its command
+            TestGame.Press(InputControlManager.current.statMenu, 1, 2);
+            ((AttributeListDataEntry)TabMenu._current._statsCell._listDataEntries[3]).Init_ApplyAttributePoint();
+            TestGame.Frames(2);
+            TabMenu._current._statsCell.Apply_AttributePoints();
+            Assert.True(TestGame.RealtimeUntil(() => stats._currentAttributePoints == 1 && stats._playerAttributes[3]._attributeValue == 4 && stats._statStruct._maxHealth == 132, 5));
+            ((SkillListDataEntry)TabMenu._current._skillsCell._listDataEntries[0]).Init_UpgradeSkillRank();
+            PlayerCasting casting = player.GetComponent<PlayerCasting>();
+            Assert.True(TestGame.RealtimeUntil(() => casting._skillLoadoutSlots[0]._scriptSkill?._skillName == "Mend", 5));
+            TestGame.Press(InputControlManager.current.statMenu, 1, 2);
+            TestGame.Press(KeyCode.Alpha1, 1, 1);
+            StatusEntity status = player.GetComponent<StatusEntity>();
+            Assert.True(TestGame.RealtimeUntil(() => status._currentMana == 65 - 8, 3));
+            Assert.True(TestGame.RealtimeUntil(() => !casting._isCasting && status._appliedConditions.Exists(c => c._scriptableCondition._conditionName == "Mend"), 5));
+            Assert.Empty(TestGame.Errors);
+        }
+        finally { other.Kill(true); }
     }
 }
