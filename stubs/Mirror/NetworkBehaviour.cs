@@ -135,7 +135,7 @@ namespace Mirror
             int hash = RemoteProcedureCalls.GetMethodHash(functionFullName);
             if (!NetworkClient.isHostClient)
                 NetworkClient.connection.Send(new CommandMessage { netId = netId, componentIndex = (byte)ComponentIndex, functionHash = hash, payload = writer.ToArraySegment() });
-            else if (isServer) RemoteProcedureCalls.Invoke(hash, RemoteCallType.Command, new NetworkReader(writer.ToArraySegment()), this, NetworkServer.localConnection);
+            else if (isServer) InvokeHere(hash, RemoteCallType.Command, writer, NetworkServer.localConnection);
         }
 
         protected void SendRPCInternal(string functionFullName, NetworkWriter writer, int channelId, bool includeOwner)
@@ -152,8 +152,8 @@ namespace Mirror
             }
             int hash = RemoteProcedureCalls.GetMethodHash(functionFullName);
             if (isClient && (includeOwner || !isOwned))
-                RemoteProcedureCalls.Invoke(hash, RemoteCallType.ClientRpc, new NetworkReader(writer.ToArraySegment()), this, null);
-            var message = new RpcMessage { netId = netId, componentIndex = (byte)ComponentIndex, functionHash = hash, payload = writer.ToArraySegment() };
+                InvokeHere(hash, RemoteCallType.ClientRpc, writer, null);
+            RpcMessage message = Rpc(hash, writer);
             foreach (NetworkConnectionToClient conn in NetworkServer.connections.Values)
                 if (conn.observing.Contains(netIdentity) && (includeOwner || conn != connectionToClient)) conn.Send(message);
         }
@@ -172,8 +172,13 @@ namespace Mirror
             }
             conn ??= connectionToClient;
             int hash = RemoteProcedureCalls.GetMethodHash(functionFullName);
-            if (conn is LocalConnectionToClient) { if (isClient) RemoteProcedureCalls.Invoke(hash, RemoteCallType.ClientRpc, new NetworkReader(writer.ToArraySegment()), this, null); }
-            else conn?.Send(new RpcMessage { netId = netId, componentIndex = (byte)ComponentIndex, functionHash = hash, payload = writer.ToArraySegment() });
+            if (conn is LocalConnectionToClient) { if (isClient) InvokeHere(hash, RemoteCallType.ClientRpc, writer, null); }
+            else conn?.Send(Rpc(hash, writer));
         }
+
+        // In host mode the call runs here at once; for a remote client it crosses as an RpcMessage.
+        void InvokeHere(int hash, RemoteCallType callType, NetworkWriter writer, NetworkConnectionToClient sender)
+            => RemoteProcedureCalls.Invoke(hash, callType, new NetworkReader(writer.ToArraySegment()), this, sender);
+        RpcMessage Rpc(int hash, NetworkWriter writer) => new RpcMessage { netId = netId, componentIndex = (byte)ComponentIndex, functionHash = hash, payload = writer.ToArraySegment() };
     }
 }
