@@ -13,12 +13,15 @@ public class CombatTests
 
     static KeyCode Attack => InputControlManager.current.attack;
 
-    // Solo play, then through the hub's portal into the Outer Field once its three creeps are out; before runs first.
+    // Solo play, then through the hub's portal into the Outer Field once its three creeps are out, plain ones (no roll of
+    // 0 to 99 is at most a chance of -1); before runs first and may set a special override's chance again.
     static Player Field(Action before = null)
     {
         TestGame.Start();
         TestGame.CreateCharacter(0, "Fighter");
         AtlyssNetworkManager._current.GetComponent<Mirror.TelepathyTransport>().port = (ushort)TestGame.FreePort();
+        foreach (ScriptableCreep creep in Resources.LoadAll<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP"))
+            foreach (SpecialCreepOverride special in creep._specialCreepOverrides) special._specialCreepOverrideChance = -1;
         before?.Invoke();
         Player player = TestGame.EnterGame(0);
         Assert.True(TestGame.Until(() => player._currentPlayerCondition == PlayerCondition.Active, 5));
@@ -255,9 +258,10 @@ public class CombatTests
         Assert.Equal(("Slime (lv-1)", 1f), (TestGame.Field<Text>(target, "_targetNameField").text, TestGame.Field<CanvasGroup>(target, "_displayGroup").alpha));
         Equip(player, "Weapon", "weapon_woodenSword");
         PlayerStats stats = player.GetComponent<PlayerStats>();
-        foreach (Creep other in Object.FindObjectsOfType<Creep>().Where(c => c != slime && c != boar)) other.transform.position += Vector3.right * 25f; // out of the swings' reach
         for (int i = 0; i < 40 && slime._currentCreepCondition != CreepCondition.Dead; i++)
         {
+            foreach (Creep other in Object.FindObjectsOfType<Creep>().Where(c => c != slime && c != boar))
+                other.transform.position = slime.transform.position + Vector3.right * 25f; // out of the swings' reach, each time it wanders back
             Face(player, slime, 3f);
             Swing(player);
             if (i == 0) Assert.Equal(Status(slime)._currentHealth / 40f, TestGame.Field<Image>(target, "_targetHealthFill").fillAmount);

@@ -78,9 +78,18 @@ public class ItemTests
     }
     static ItemDrop Drop(string name, int weight = 100, int quantity = 1) => new ItemDrop { _item = GameManager._current.LocateItem(name), _dropWeight = weight, _dropQuantity = quantity };
 
+    // The player steps up to each object on the ground, as a user walks to it, and interacts: an item slides up to 1.3
+    // units each way before it settles (the stand-in has no friction), which can take it out of the 2.35 units of reach.
     static void PickUp(int objects = 1)
     {
-        for (int i = 0; i < objects; i++) { TestGame.Press(InputControlManager.current.interact, 1, 2); TestGame.Seconds(0.3f); }
+        for (int i = 0; i < objects; i++)
+        {
+            Player player = Player._mainPlayer;
+            if (Dropped.FirstOrDefault(o => !o._isPickedUp && !o._localPickup) is ItemObject next)
+                TestGame.Move(player, new Vector3(next.transform.position.x, player.transform.position.y, next.transform.position.z));
+            TestGame.Press(InputControlManager.current.interact, 1, 2);
+            TestGame.Seconds(0.3f);
+        }
         TestGame.Seconds(0.7f);
     }
 
