@@ -291,6 +291,17 @@ public class CombatTests
             Assert.Equal(Math.Min(hit, 3), Array.FindIndex(looks, l => l.activeSelf));
         }
         Assert.False(TestGame.Field<Collider>(crate, "_breakableCollider").enabled);
+
+        // a crate as the component comes, one look and one hit: the hit breaks it and hides its look
+        var plain = new GameObject("_plainCrate", typeof(BoxCollider), typeof(BreakableObject)).GetComponent<BreakableObject>();
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(plain.gameObject, crate.gameObject.scene);
+        plain.transform.position = crate.transform.position;
+        plain.GetComponent<Rigidbody>().isKinematic = true;
+        Launcher.Blanks.Set(plain, "_breakableCollider", plain.GetComponent<BoxCollider>());
+        Launcher.Blanks.Fill(plain.gameObject);
+        Swing(player);
+        Assert.Equal(1, plain._currentHit);
+        Assert.False(TestGame.Field<GameObject[]>(plain, "_objectVisualObjects")[0].activeSelf);
         Assert.Empty(TestGame.Errors);
     }
 

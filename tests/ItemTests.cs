@@ -188,6 +188,18 @@ public class ItemTests
         Assert.Null(Slot("Helm")._scriptableEquip);
         Assert.Equal("Removed Leather Cap.", LastMessage);
         Assert.False(display._helms._displayArray[0].activeSelf);
+
+        // a robe (a chestpiece with a skirt that textures the upper legs) keeps them as leggings come and go
+        var robe = Resources.Load<ScriptableChestpiece>("_ITEM/chestPiece_leatherTop");
+        (robe._robeSkirtIndex, robe._cullUpperLegs) = (1, false);
+        RightClick("Leather Top", true);
+        RightClick("Leather Top");
+        Texture UpperLegs() => display._armorBodyMesh.materials[player.GetComponent<PlayerVisual>()._playerRaceModel._scriptablePlayerRace._upperLegMaterialIndex].mainTexture;
+        Assert.Same(robe._armorTexture, UpperLegs());
+        RightClick("Leather Pants", true);
+        Assert.Same(robe._armorTexture, UpperLegs());
+        RightClick("Leather Pants");
+        Assert.Same(robe._armorTexture, UpperLegs());
         Clean();
     }
 

@@ -296,6 +296,50 @@ public class WorldTests
         Assert.True(gate.activeSelf);
         TestGame.Seconds(0.6f);
         Assert.False(gate.activeSelf);
+        InteractTrigger counter = Find(player, "_gateCounter").GetComponent<InteractTrigger>();
+        Launcher.Blanks.Set(counter, "_oneTimeOnly", false); // a counter that runs more than once stays on at its maximum
+        for (int i = 0; i < 3; i++) { TestGame.Frames(1); Assert.True(counter._triggerEnabled); }
+        Assert.Empty(TestGame.Errors);
+    }
+
+    // A plate: a trigger without the interact key, run as a player steps on it and again as it steps off; a creep on it
+    // neither runs it nor holds it back, and a reset timer turns it off while the player stays.
+    [Fact]
+    public void A_plate_runs_as_the_player_steps_on_and_off_and_its_timer_resets_it()
+    {
+        Player player = Solo();
+        var go = new GameObject("_plate", typeof(NetworkIdentity), typeof(SphereCollider), typeof(InteractTrigger));
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(go, player.gameObject.scene);
+        go.transform.position = new Vector3(30f, 1f, -20f);
+        Launcher.Blanks.Fill(go);
+        NetworkServer.Spawn(go);
+        var plate = go.GetComponent<InteractTrigger>();
+        int on = 0, off = 0;
+        ((UnityEngine.Events.UnityEvent)Launcher.Blanks.Get(plate, "_OnTriggerEvent")).AddListener(() => on++);
+        ((UnityEngine.Events.UnityEvent)Launcher.Blanks.Get(plate, "_OffTriggerEvent")).AddListener(() => off++);
+        var creep = new GameObject("_creep", typeof(BoxCollider)) { layer = LayerMask.NameToLayer("CreepObject") };
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(creep, player.gameObject.scene);
+        creep.GetComponent<BoxCollider>().isTrigger = true;
+        creep.transform.position = go.transform.position;
+        TestGame.Frames(5);
+
+        Place(player, go.transform.position);
+        TestGame.Seconds(0.5f);
+        Assert.Equal((1, 0), (on, off));
+        Place(player, go.transform.position + new Vector3(0f, 0f, -5f));
+        TestGame.Seconds(0.5f);
+        Assert.Equal((1, 1, false), (on, off, plate._triggerEnabled));
+
+        Launcher.Blanks.Set(plate, "_resetTimer", 1);
+        Place(player, go.transform.position);
+        Assert.True(TestGame.Until(() => on == 2, 4));
+        Assert.True(TestGame.Until(() => off == 2 && !plate._triggerEnabled, 2));
+
+        Place(player, go.transform.position + new Vector3(0f, 0f, -5f));
+        Launcher.Blanks.Set(plate, "_playerOnlyTrigger", false);
+        plate._requireDungeonKey = true;
+        TestGame.Seconds(3f);
+        Assert.Equal(2, on);
         Assert.Empty(TestGame.Errors);
     }
 

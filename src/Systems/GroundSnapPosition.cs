@@ -44,7 +44,8 @@ public class GroundSnapPosition : MonoBehaviour
             {
                 if (_useLocalPosition)
                 {
-                    _transformObject.localPosition = _hit.point + _snapPositionAdjust;
+                    _transformObject.position = _hit.point;
+                    _transformObject.localPosition += _snapPositionAdjust;
                 }
                 else
                 {

@@ -45,7 +45,7 @@ public class LerpPosition : MonoBehaviour
         Init_ExtractPositionIndex();
 
         _aSrc = GetComponent<AudioSource>();
-        if (!(!_beginMove && !_moveLoop) || _endMove)
+        if (!_aSrc && (!(!_beginMove && !_moveLoop) || _endMove))
         {
             _aSrc = gameObject.AddComponent<AudioSource>();
         }
@@ -67,7 +67,7 @@ public class LerpPosition : MonoBehaviour
 
     private void Init_ExtractPositionIndex()
     {
-        if (_collectChildPoints == false) { return; }
+        if (_collectChildPoints == false) { _CurrentIndex = _startingIndex; return; }
 
         Transform[] _transfomIndex = GetComponentsInChildren<Transform>();
         for(int i = 0; i < _transfomIndex.Length; i++)
@@ -129,12 +129,12 @@ public class LerpPosition : MonoBehaviour
         if (_isSmoothLerp == false)
         {
             transform.position = Vector3.MoveTowards(transform.position, _positionIndex[_currentIndex].position, _lerpSpeed * Time.deltaTime);
-            transform.rotation = Quaternion.RotateTowards(transform.rotation, _positionIndex[_currentIndex].rotation, _lerpSpeed * Time.deltaTime);
+            if (_lerpRotation) transform.rotation = Quaternion.RotateTowards(transform.rotation, _positionIndex[_currentIndex].rotation, _lerpSpeed * Time.deltaTime);
         }
         else
         {
             transform.position = Vector3.Lerp(transform.position, _positionIndex[_currentIndex].position, _lerpSpeed * Time.deltaTime);
-            transform.rotation = Quaternion.Lerp(transform.rotation, _positionIndex[_currentIndex].rotation, _lerpSpeed * Time.deltaTime);
+            if (_lerpRotation) transform.rotation = Quaternion.Lerp(transform.rotation, _positionIndex[_currentIndex].rotation, _lerpSpeed * Time.deltaTime);
         }
 
         if(_isMoving == false) { return; }

@@ -51,7 +51,11 @@ public class BreakableObject : NetworkBehaviour
         {
             _objectVisualObjects[i].SetActive(false);
         }
-        _objectVisualObjects[_newInt].SetActive(true);
+        // past the last visual (broken), all stay hidden
+        if (_newInt < _objectVisualObjects.Length)
+        {
+            _objectVisualObjects[_newInt].SetActive(true);
+        }
     }
 
     private void Update()

@@ -79,7 +79,7 @@ public class InteractTrigger : NetworkBehaviour, IInteractable
 
     private void Update()
     {
-        if (_triggerAtMaxCounterOnly && _currentCounter == _maxCounter)
+        if (_triggerAtMaxCounterOnly && _currentCounter == _maxCounter && !_triggerEnabled)
         {
             Init_InvokeTrigger();
         }
@@ -174,8 +174,6 @@ public class InteractTrigger : NetworkBehaviour, IInteractable
             {
                 return;
             }
-            _timerBuffer = true;
-            Invoke("Reset_TimerBuffer", 2.85f);
 
             if (_playerOnlyTrigger)
             {
@@ -191,6 +189,8 @@ public class InteractTrigger : NetworkBehaviour, IInteractable
                     return;
                 }
             }
+            _timerBuffer = true;
+            Invoke("Reset_TimerBuffer", 2.85f);
 
             if (_oneTimeOnly && _wasInteractedWith)
             {
@@ -201,6 +201,10 @@ public class InteractTrigger : NetworkBehaviour, IInteractable
             {
                 PlayerDungeoneering _pd = other.gameObject.GetComponentInParent<PlayerDungeoneering>();
                 ChatBehaviour _cb = other.gameObject.GetComponentInParent<ChatBehaviour>();
+                if (_pd == null)
+                {
+                    return;
+                }
 
                 switch (_dungeonKeyType)
                 {
@@ -243,6 +247,9 @@ public class InteractTrigger : NetworkBehaviour, IInteractable
 
             if(_resetTimer > 0)
             {
+                // The timer holds the buffer in place of the stay's own wait.
+                CancelInvoke("Reset_TimerBuffer");
+                _timerBuffer = false;
                 StartCoroutine(TriggerTimer(_resetTimer));
             }
         }
@@ -264,7 +271,7 @@ public class InteractTrigger : NetworkBehaviour, IInteractable
             {
                 return;
             }
-            if (_timerBuffer)
+            if (_timerBuffer && _resetTimer > 0)
             {
                 return;
             }
@@ -331,7 +338,11 @@ public class InteractTrigger : NetworkBehaviour, IInteractable
         Reset_TimerBuffer();
     }
 
-    public void OnInteract(NetworkIdentity _netID) => Init_InvokeTrigger();
+    public void OnInteract(NetworkIdentity _netID)
+    {
+        _lastNetID = _netID;
+        Init_InvokeTrigger();
+    }
 
     private void OnDrawGizmos()
     {

@@ -87,6 +87,10 @@ public class PlayerInteract : NetworkBehaviour
         // ====== If the player instance is not locally owned, ignore the following code. ======
         if (!isLocalPlayer) { return; }
 
+        // ====== If player is buffering or not active, hide the reticle and prompt before abandoning the update function. ======
+        if (_player._bufferingStatus || _player._currentPlayerCondition != PlayerCondition.Active)
+        { DisableReticleObject(); InGameUI._current.ContextPrompt(false, string.Empty); }
+
         // ====== If player is buffering, abandon the update function. ======
         if (_player._bufferingStatus) { return; }
 
@@ -314,7 +318,10 @@ public class PlayerInteract : NetworkBehaviour
     [Command]
     private void Cmd_InteractWithTrigger(NetworkIdentity _triggerID)
     {
-        InteractTrigger _foundTrigger = _triggerID.GetComponent<InteractTrigger>();
+        InteractTrigger _foundTrigger = _triggerID ? _triggerID.GetComponent<InteractTrigger>() : null;
+
+        // ====== If the trigger is not within the player's reach, or was already interacted with, ignore the following code. ======
+        if (!Is_WithinInteractReach(_foundTrigger) || _foundTrigger._wasInteractedWith) { return; }
 
         // ====== Get reference to objects dungeoneer component. ======
         PlayerDungeoneering _pDungeon = GetComponent<PlayerDungeoneering>();
@@ -411,11 +418,14 @@ public class PlayerInteract : NetworkBehaviour
     [Command]
     private void Cmd_InteractWithPortal(NetworkIdentity _playerID, Portal _portal)
     {
+        // ====== If the portal is not within the player's reach, or is not open, ignore the following code. ======
+        if (!Is_WithinInteractReach(_portal) || !_portal._isPortalOpen) { return; }
+
         // ====== Sheathes player weapon.
         _pCombat.Network_currentSheathCondition = WeaponSheathCondition.Sheathed;
 
-        // SERVER -> CLIENT - Invokes the unityevent on the client.
-        _portal.OnInteract(_playerID);
+        // SERVER -> CLIENT - Invokes the unityevent on the client, for the sending player.
+        _portal.OnInteract(netIdentity);
 
         // ====== Set command buffer value. ======
         _currentCommandBuffer = 2.35f;
@@ -539,11 +549,17 @@ public class PlayerInteract : NetworkBehaviour
         // ====== Get the found itemObject. ======
         ItemObject _itemObj = _itemObjNetdID.GetComponent<ItemObject>();
 
+        // ====== If the item object is not within the player's reach, ignore the following code. ======
+        if (!Is_WithinInteractReach(_itemObj)) { return; }
+
         // ====== If the item object is already picked up, ignore the following code. ======
         if (_itemObj._isPickedUp) { return; }
 
         // ====== If the itemobject is not pickupable, ignore the following code. ======
         if (!_itemObj._canPickUp) { return; }
+
+        // ====== If the item object is tagged to another player, ignore the following code. ======
+        if (_itemObj._taggedID && _itemObj._taggedID != netIdentity) { return; }
 
         // ====== If the currency drop amount value is more than 0 ... ======
         if (_itemObj._currencyDropAmount > 0)
@@ -559,8 +575,8 @@ public class PlayerInteract : NetworkBehaviour
         // SERVER -> CLIENT - Pick up item function, plays item pick up sound.
         Target_PickupItem(_itemObj);
 
-        // SERVER -> CLIENT - Invokes unityevent on the pickable object.
-        _itemObj.OnInteract(_playerID);
+        // SERVER -> CLIENT - Invokes unityevent on the pickable object, for the sending player.
+        _itemObj.OnInteract(netIdentity);
 
         // ====== Set the item obj is picked up bool to true. ======
         _itemObj._isPickedUp = true;
@@ -593,6 +609,15 @@ public class PlayerInteract : NetworkBehaviour
             // Causes client sided item pickup functions.
             _pInventory.Cmd_GetItem(_itemStruct, 0, false);
         }
+    }
+
+    // ====== SERVER - Whether the object is in the player's scene, its collider within the client's interact reach (2.35),
+    // ====== with as much again for the server's view of a moving player, a few frames behind its client. ======
+    private bool Is_WithinInteractReach(Component _obj)
+    {
+        Collider _collider = _obj ? _obj.GetComponent<Collider>() : null;
+        return _collider && _obj.gameObject.scene == gameObject.scene
+            && _collider.bounds.SqrDistance(transform.position) <= 4.7f * 4.7f;
     }
 
     // ====== Re-parents, resets and hides the reticle object if it is currently shown. ======

@@ -400,6 +400,12 @@ public class RaceModelEquipDisplay : MonoBehaviour
 
             for (int i = 0; i < _robeSkirtObjects.Length; i++)
             {
+                //An active skirt keeps the chestpiece's upper legs.
+                if (_robeSkirtObjects[i].gameObject.activeInHierarchy)
+                {
+                    break;
+                }
+
                 if (i == _robeSkirtObjects.Length - 1 && _robeSkirtObjects[i].gameObject.activeInHierarchy == false)
                 {
                     t_raceBodyMaterials[t_raceSO._upperLegMaterialIndex].mainTexture = _scriptArmor._armorTexture;
@@ -524,6 +530,12 @@ public class RaceModelEquipDisplay : MonoBehaviour
 
         for (int i = 0; i < _robeSkirtObjects.Length; i++)
         {
+            //An active skirt keeps the chestpiece's upper legs.
+            if (_robeSkirtObjects[i].gameObject.activeInHierarchy)
+            {
+                break;
+            }
+
             if (i >= _robeSkirtObjects.Length - 1 && _robeSkirtObjects[i].gameObject.activeInHierarchy == false)
             {
                 t_raceBodyMaterials[t_raceSO._upperLegMaterialIndex].mainTexture = _clearTexture;

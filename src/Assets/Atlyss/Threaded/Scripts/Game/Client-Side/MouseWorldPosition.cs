@@ -49,7 +49,7 @@ public class MouseWorldPosition : MonoBehaviour
 
             if (_IP._measureDistanceFromPlayer)
             {
-                _distanceFromPlayer = Vector3.Distance(_displayObj.position, Player._mainPlayer.transform.position);
+                _distanceFromPlayer = Vector3.Distance(worldPosition, Player._mainPlayer.transform.position);
                 if (_distanceFromPlayer >= _IP._distanceToDeny)
                 {
                     _objRend.material.SetColor("_TintColor", _IP._denyColor);
