@@ -108,6 +108,16 @@ public class ItemTests
         Assert.Contains("Got Slime Gel. (+4)", Get<ChatBehaviour>()._gameLogicMessages);
         Assert.Equal(ItemMenuCell.InventoryTab.Trade, Entry("Slime Gel")._itemTypeTab);
         Assert.Equal(0, Held("Slime Gel")._slotNumber);
+
+        // a tumbled item flies to the player all the same
+        Spawn("Slime Gel", 1);
+        ItemObject tumbled = Dropped.Single();
+        tumbled.transform.rotation = Quaternion.Euler(0f, 0f, 180f);
+        TestGame.Press(InputControlManager.current.interact, 1, 0);
+        Assert.True(TestGame.Until(() => tumbled.GetComponent<ItemObjectVisual>()._followPlayerOnPickup, 1));
+        float away = Vector3.Distance(tumbled.transform.position, player.transform.position);
+        TestGame.Frames(5);
+        Assert.True(Vector3.Distance(tumbled.transform.position, player.transform.position) < away);
         Clean();
     }
 
@@ -131,10 +141,14 @@ public class ItemTests
 
         Inventory.AddCurrency(40);
         TestGame.Seconds(0.6f);
+        MenuElement quantityPrompt = TestGame.Field<MenuElement>(TabMenu._current._itemCell, "_itemCell_quantityDropPromptElement");
+        TabMenu._current._itemCell.PromptEnable_QuantityPrompt(true);
+        Assert.True(quantityPrompt.isEnabled);
         TestGame.Field<InputField>(TabMenu._current._itemCell, "_itemCell_quantityDropInputField").text = "15";
         TabMenu._current._itemCell.PromptCmd_DropItemQuantity_InputField();
         TestGame.Frames(2);
         Assert.Equal(25, Inventory._currentCurrency);
+        Assert.False(quantityPrompt.isEnabled);
         Assert.Contains(Dropped, o => o._currencyDropAmount == 15);
         Clean();
     }
@@ -177,17 +191,23 @@ public class ItemTests
         var display = player.GetComponent<PlayerVisual>()._raceModelED;
         Assert.True(display._helms._displayArray[0].activeSelf);
 
+        // the sword has 3 to 5 attack: what is sent beyond that is not kept
         Give("Wooden Sword", 1, new StatStruct { _attack = 6 });
         int attack = Stats._attack;
         RightClick("Wooden Sword");
-        Assert.Equal(6, Slot("Weapon")._heldItem._statStruct._attack);
+        Assert.Equal(5, Slot("Weapon")._heldItem._statStruct._attack);
         Assert.Single(Inventory._heldItems, i => i._itemName == "Wooden Sword" && i._isEquipped);
-        Assert.Equal(attack + 3, Stats._attack);
+        Assert.Equal(attack + 2, Stats._attack);
 
         RightClick("Leather Cap", true);
         Assert.Null(Slot("Helm")._scriptableEquip);
         Assert.Equal("Removed Leather Cap.", LastMessage);
         Assert.False(display._helms._displayArray[0].activeSelf);
+
+        // the equip prompt's confirm takes the item last chosen
+        TabMenu._current._itemCell.PromptCmd_EquipReservedID();
+        TestGame.Seconds(0.6f);
+        Assert.Equal("Leather Cap", Slot("Helm")._scriptableEquip._itemName);
         Clean();
     }
 
@@ -254,6 +274,15 @@ public class ItemTests
         Assert.Equal(Color.red, TestGame.Field<Text>(tip, "_equipLevelRequirement").color);
         Assert.Equal("<color=red>5 Mind</color> \n", TestGame.Field<Text[]>(tip, "_equipAttributeRequirement")[0].text);
         Assert.Equal("<color=lime>+2 MGK</color> \n<color=lime>+1 DEF</color> \n", TestGame.Field<Text>(tip, "_equipStatsDisplay").text);
+        // more requirements than slots fill the slots; fewer leave the rest empty
+        var ring = (ScriptableEquipment)GameManager._current.LocateItem("Sapphire Ring");
+        EquipAttributeRequirement[] needs = ring._attributeRequirements;
+        ring._attributeRequirements = new[] { needs[0], needs[0], needs[0], needs[0] };
+        TestGame.Frames(1);
+        Assert.All(TestGame.Field<Text[]>(tip, "_equipAttributeRequirement"), t => Assert.Equal("<color=red>5 Mind</color> \n", t.text));
+        ring._attributeRequirements = needs;
+        TestGame.Frames(1);
+        Assert.Equal(string.Empty, TestGame.Field<Text[]>(tip, "_equipAttributeRequirement")[1].text);
         Entry("Sapphire Ring").OnPointerExit(Pointer());
         Assert.False(TestGame.Field<MenuElement>(tip, "_toolTipMenuElement").isEnabled);
         Clean();
@@ -300,7 +329,7 @@ public class ItemTests
         Assert.Equal(3, Dropped.Length);
         Assert.All(Dropped, o => Assert.Equal(player.netIdentity, o._taggedID));
         ItemObject gel = Dropped.Single(o => o._itemStruct._itemName == "Slime Gel");
-        Assert.InRange(gel._itemStruct._quantity, 1, 3);
+        Assert.InRange(gel._itemStruct._quantity, 1, 4);
         Assert.InRange(Dropped.Single(o => o._itemStruct._itemName == "Leather Cap")._itemStruct._statStruct._defense, 1, 1);
         ItemObject coins = Dropped.Single(o => o._currencyDropAmount > 0);
         int amount = coins._currencyDropAmount;
@@ -311,6 +340,15 @@ public class ItemTests
         PickUp(2);
         Assert.Equal(gel._itemStruct._quantity, Held("Slime Gel")._quantity);
         Assert.NotNull(Held("Leather Cap"));
+
+        // an interacted drop table drops its items once, then its coins in bursts
+        ItemDropEntity chest = Breakable(new Vector3(-1.2f, 0f, 0f), Drop("Leather Cap"));
+        chest.gameObject.AddComponent<InteractTrigger>()._lastNetID = player.netIdentity;
+        chest._currencyMedian = 20;
+        chest.Interactable_DropItems();
+        TestGame.Seconds(1f);
+        Assert.Single(Dropped, o => o._itemStruct._itemName == "Leather Cap");
+        Assert.Equal(2, Dropped.Count(o => o._currencyDropAmount > 0));
         Clean();
     }
 
@@ -328,6 +366,11 @@ public class ItemTests
         Assert.Equal(2, Inventory._heldItems.Count(i => i._itemName == "Leather Cap"));
         Assert.Equal((5, 1, 2), (Inventory._usedEquipmentSlots, Inventory._usedConsumableItemSlots, Inventory._usedTradeItemSlots));
         Assert.Equal(Inventory._heldItems.Count, Entries.Length);
+
+        // a struct that names only the item gives one of it, in a stack as large as the item's own
+        Inventory.Cmd_GetItem(new ItemStruct { _itemName = "Mana Potion" }, 0, false);
+        Give("Mana Potion", 5);
+        Assert.Equal(new[] { 6 }, Inventory._heldItems.Where(i => i._itemName == "Mana Potion").Select(i => i._quantity));
         Clean();
     }
 

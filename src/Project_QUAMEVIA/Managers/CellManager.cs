@@ -154,6 +154,9 @@ public class EquipMenuCell : TabMenuCell
                     else _listData.gameObject.SetActive(false);
                 }
                 break;
+            case EquipListFilter.Cape:
+                _listData.gameObject.SetActive(_listData_itemEntry._scriptableItem.GetType () == typeof (ScriptableCape));
+                break;
             case EquipListFilter.Ring:
                 if (_listData_itemEntry._scriptableItem.GetType () == typeof (ScriptableWeapon)) _listData.gameObject.SetActive (false);
                 if (_listData_itemEntry._scriptableItem.GetType () == typeof (ScriptableShield)) _listData.gameObject.SetActive(false);

@@ -164,7 +164,7 @@ public class ItemMenuCell : TabMenuCell
     // @
     public void PromptEnable_QuantityPrompt (bool _isTrue)
     {
-        _menuCellPromptElement.isEnabled = _isTrue;
+        _itemCell_quantityDropPromptElement.isEnabled = _isTrue;
     }
 
     // @
@@ -359,6 +359,7 @@ public class ItemMenuCell : TabMenuCell
         if (!_mainPlayer) return;
         if (_bufferCommandRequest) return;
         
+        _reservedEquipID = TabMenu._current._selectedListID;
         PromptCmd_EquipItem(_reservedEquipID);
     }
 }

@@ -33,13 +33,13 @@ public class ItemDropEntity : NetworkBehaviour
         do
         {
             _currentCoinRate--;
-            DropItem(GetComponent<InteractTrigger>()._lastNetID);
+            DropItem(GetComponent<InteractTrigger>()._lastNetID, true);
             yield return new WaitForSeconds(0.20f);
         } while (_currentCoinRate > 0);
     }
 
     [ServerCallback]
-    public void DropItem(NetworkIdentity _netIDTag)
+    public void DropItem(NetworkIdentity _netIDTag, bool _currencyOnly = false)
     {
         if (!NetworkServer.active) { return; }
         if (!GameManager._current) { return; }
@@ -51,13 +51,14 @@ public class ItemDropEntity : NetworkBehaviour
         ItemStruct _itemStruct = new ItemStruct();
         int _quantityOfCurrency = 0;
 
-        for (int i = 0; i < _itemDrops.Length; i++)
+        for (int i = 0; !_currencyOnly && i < _itemDrops.Length; i++)
         {
             int _currentWeight = Random.Range(0, 101);
             bool _dropItem = _currentWeight <= _itemDrops[i]._dropWeight;
 
             if (_dropItem)
             {
+                _itemStruct = new ItemStruct();
                 _itemStruct._itemName = _itemDrops[i]._item._itemName;
                 bool _isEquipment = _itemDrops[i]._item.GetType() == typeof(ScriptableWeapon)
                                     || _itemDrops[i]._item is ScriptableArmor
@@ -73,7 +74,7 @@ public class ItemDropEntity : NetworkBehaviour
                 else
                 {
                     _itemStruct._maxQuantity = _itemDrops[i]._item._maxStackAmount;
-                    _itemStruct._quantity = Random.Range(1, _itemDrops[i]._dropQuantity);
+                    _itemStruct._quantity = Random.Range(1, _itemDrops[i]._dropQuantity + 1);
                 }
                 if (!_netIDTag){ _GM.SpawnItemObject(_itemStruct, null, _spawnPos, 0, gameObject.scene); } else { _GM.SpawnItemObject(_itemStruct, _netIDTag, _spawnPos, 0, gameObject.scene); };
             }

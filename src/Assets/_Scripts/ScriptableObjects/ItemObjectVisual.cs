@@ -87,7 +87,7 @@ public class ItemObjectVisual : NetworkBehaviour
 
         for (int i = 0; i < _aSrcCache.Length; i++)
         {
-            _aSrcCache[i].enabled = Player._mainPlayer.gameObject.scene == gameObject.scene;
+            _aSrcCache[i].enabled = Player._mainPlayer && Player._mainPlayer.gameObject.scene == gameObject.scene;
         }
     }
 
@@ -226,7 +226,7 @@ public class ItemObjectVisual : NetworkBehaviour
         {
             _itemObject._rb.isKinematic = true;
             Vector3 direction = _itemObject._playerPickupParentID.transform.position - transform.position;
-            transform.Translate(17.85f * Time.deltaTime * direction);
+            transform.Translate(17.85f * Time.deltaTime * direction, Space.World);
         }
 
         HandleNametagVisual();
@@ -238,7 +238,7 @@ public class ItemObjectVisual : NetworkBehaviour
 
         if (_itemObject.Network_taggedID)
         {
-            if (_itemObject.Network_taggedID != Player._mainPlayer.netIdentity)
+            if (!Player._mainPlayer || _itemObject.Network_taggedID != Player._mainPlayer.netIdentity)
             {
                 _itemVisualSpriteRend.color = Color.Lerp(_itemVisualSpriteRend.color, Color.grey, 0.25f * Time.deltaTime);
             }

@@ -69,8 +69,9 @@ public class EquipToolTip : TooltipElement
         //Attribute Requirements
         if (_scriptEquip._attributeRequirements.Length > 0)
         {
-            for (int a = 0; a < _scriptEquip._attributeRequirements.Length; a++)
+            for (int a = 0; a < _equipAttributeRequirement.Length; a++)
             {
+                if (a >= _scriptEquip._attributeRequirements.Length) { _equipAttributeRequirement[a].text = string.Empty; continue; }
                 AttributeStruct _attribut = new AttributeStruct();
                 for(int b = 0; b < _playerStats._playerAttributes.Count; b++)
                 {
@@ -191,19 +192,19 @@ public class EquipToolTip : TooltipElement
 
         if (_heldEquipData._scriptableEquip)
         {
-            if (_heldEquipData._heldItem._statStruct._attack > _itemData._statStruct._attack) _equipStatsDisplay.text += "<color=red>-" + _itemData._statStruct._attack + " ATK</color> \n";
+            if (_heldEquipData._heldItem._statStruct._attack > _itemData._statStruct._attack) _equipStatsDisplay.text += "<color=red>-" + (_heldEquipData._heldItem._statStruct._attack - _itemData._statStruct._attack) + " ATK</color> \n";
             if (_heldEquipData._heldItem._statStruct._attack == _itemData._statStruct._attack && _itemData._statStruct._attack > 0) _equipStatsDisplay.text += "+" + _itemData._statStruct._attack + " ATK \n";
             if (_heldEquipData._heldItem._statStruct._attack < _itemData._statStruct._attack) _equipStatsDisplay.text += "<color=lime>+" + _itemData._statStruct._attack + " ATK</color> \n";
 
-            if (_heldEquipData._heldItem._statStruct._magicAttack > _itemData._statStruct._magicAttack) _equipStatsDisplay.text += "<color=red>-" + _itemData._statStruct._magicAttack + " MGK</color> \n";
+            if (_heldEquipData._heldItem._statStruct._magicAttack > _itemData._statStruct._magicAttack) _equipStatsDisplay.text += "<color=red>-" + (_heldEquipData._heldItem._statStruct._magicAttack - _itemData._statStruct._magicAttack) + " MGK</color> \n";
             if (_heldEquipData._heldItem._statStruct._magicAttack == _itemData._statStruct._magicAttack && _itemData._statStruct._magicAttack > 0) _equipStatsDisplay.text += "+" + _itemData._statStruct._magicAttack + " MGK \n";
             if (_heldEquipData._heldItem._statStruct._magicAttack < _itemData._statStruct._magicAttack) _equipStatsDisplay.text += "<color=lime>+" + _itemData._statStruct._magicAttack + " MGK</color> \n";
 
-            if (_heldEquipData._heldItem._statStruct._rangedAttack > _itemData._statStruct._rangedAttack) _equipStatsDisplay.text += "<color=red>-" + _itemData._statStruct._rangedAttack + " RGK</color> \n";
+            if (_heldEquipData._heldItem._statStruct._rangedAttack > _itemData._statStruct._rangedAttack) _equipStatsDisplay.text += "<color=red>-" + (_heldEquipData._heldItem._statStruct._rangedAttack - _itemData._statStruct._rangedAttack) + " RGK</color> \n";
             if (_heldEquipData._heldItem._statStruct._rangedAttack == _itemData._statStruct._rangedAttack && _itemData._statStruct._rangedAttack > 0) _equipStatsDisplay.text += "+" + _itemData._statStruct._rangedAttack + " RGK \n";
             if (_heldEquipData._heldItem._statStruct._rangedAttack < _itemData._statStruct._rangedAttack) _equipStatsDisplay.text += "<color=lime>+" + _itemData._statStruct._rangedAttack + " RGK</color> \n";
 
-            if (_heldEquipData._heldItem._statStruct._defense > _itemData._statStruct._defense) _equipStatsDisplay.text += "<color=red>-" + _itemData._statStruct._defense + " DEF</color> \n";
+            if (_heldEquipData._heldItem._statStruct._defense > _itemData._statStruct._defense) _equipStatsDisplay.text += "<color=red>-" + (_heldEquipData._heldItem._statStruct._defense - _itemData._statStruct._defense) + " DEF</color> \n";
             if (_heldEquipData._heldItem._statStruct._defense == _itemData._statStruct._defense && _itemData._statStruct._defense > 0) _equipStatsDisplay.text += "+" + _itemData._statStruct._defense + " DEF \n";
             if (_heldEquipData._heldItem._statStruct._defense < _itemData._statStruct._defense) _equipStatsDisplay.text += "<color=lime>+" + _itemData._statStruct._defense + " DEF</color> \n";
         }

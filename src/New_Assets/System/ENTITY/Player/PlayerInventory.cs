@@ -220,7 +220,12 @@ public partial class PlayerInventory : NetworkBehaviour
             } else if (_foundItem._isEquipmentItem == true)
             {
                 ScriptableEquipment _equipItem = (ScriptableEquipment)_foundItem;
-                ItemStruct _addItemStruct = new ItemStruct() { _itemName = _foundItem._itemName, _quantity = _interimQuantity, _maxQuantity = 1, _isEquipped = _equipOnObtain, _statStruct = _itemStruct._statStruct };
+                StatStruct _stats = _itemStruct._statStruct, _min = _equipItem._statArray, _range = _equipItem._statArrayRange; //The stats sent are kept within the item's own rolls
+                _stats._attack = Mathf.Clamp(_stats._attack, _min._attack, _min._attack + _range._attack);
+                _stats._defense = Mathf.Clamp(_stats._defense, _min._defense, _min._defense + _range._defense);
+                _stats._magicAttack = Mathf.Clamp(_stats._magicAttack, _min._magicAttack, _min._magicAttack + _range._magicAttack);
+                _stats._rangedAttack = Mathf.Clamp(_stats._rangedAttack, _min._rangedAttack, _min._rangedAttack + _range._rangedAttack);
+                ItemStruct _addItemStruct = new ItemStruct() { _itemName = _foundItem._itemName, _quantity = _interimQuantity, _maxQuantity = 1, _isEquipped = _equipOnObtain, _statStruct = _stats };
                 _syncInventory.Add(_addItemStruct);
 
                 _foundItem = null;
@@ -228,7 +233,7 @@ public partial class PlayerInventory : NetworkBehaviour
 
             }
 
-            _syncInventory.Add(_itemStruct);
+            _syncInventory.Add(new ItemStruct() { _itemName = _foundItem._itemName, _quantity = Mathf.Min(_interimQuantity, _foundItem._maxStackAmount), _maxQuantity = _foundItem._maxStackAmount });
             _foundItem = null;
         }
     }
