@@ -202,6 +202,7 @@ public class PlayTests
         TestGame.Press(KeyCode.F12, 2);
         Assert.True(TestGame.Until(() => MainMenuManager._current != null && MainMenuManager._current._mainMenuCondition == MainMenuCondition.MainMenu && !NetworkServer.active, 5));
         TestGame.CreateCharacter(1, "Buddy");
+        ProfileDataManager._current._characterFiles[0]._statsProfile._skillPoints = 2; // both of level 2's points unspent
         int port = TestGame.FreePort();
         using var server = new ServerProcess(port);
         Join(port, create: false);
@@ -255,6 +256,13 @@ public class PlayTests
             StatusEntity status = player.GetComponent<StatusEntity>();
             Assert.True(TestGame.RealtimeUntil(() => status._currentMana == 65 - 8, 3));
             Assert.True(TestGame.RealtimeUntil(() => !casting._isCasting && status._appliedConditions.Exists(c => c._scriptableCondition._conditionName == "Mend"), 5));
+
+            // a cleared loadout is empty on the server too: the next skill learnt takes the first slot
+            TestGame.Press(InputControlManager.current.statMenu, 1, 2);
+            TabMenu._current._skillsCell.Clear_SkillLoadout();
+            Assert.True(TestGame.RealtimeUntil(() => !casting._playerSkillStructs[0]._isAppliedToLoadout, 5));
+            ((SkillListDataEntry)TabMenu._current._skillsCell._listDataEntries[1]).Init_UpgradeSkillRank();
+            Assert.True(TestGame.RealtimeUntil(() => casting._skillLoadoutSlots[0]._scriptSkill?._skillName == "Quickstep", 5));
             Assert.Empty(TestGame.Errors);
         }
         finally { other.Kill(true); }

@@ -186,6 +186,9 @@ public class SkillTests
         Image cooldown = TestGame.Field<Image[]>(bar, "_skillCoolDowns")[0];
         Assert.True(cooldown.enabled);
         Assert.InRange(cooldown.fillAmount, 0.9f, 1f);
+        ToggleMenu();
+        Drag(0, 0); // attuning the skill again keeps its cooldown
+        ToggleMenu();
         TestGame.Press(KeyCode.Alpha1, 1, 1);
         Assert.Equal("On Cooldown", Prompt);
         Assert.False(casting._isCasting);
@@ -361,7 +364,9 @@ public class SkillTests
         TestGame.Press(KeyCode.Alpha2, 1, 1);
         Assert.Equal("On Cooldown", Prompt); // the global cooldown
         Assert.Equal("Bulwark", casting._currentCastSkill._skillName);
-        TestGame.Seconds(0.6f);
+        TestGame.Seconds(0.25f);
+        casting.Cmd_InitSkill("Mend", 0, 1); // a late request while Bulwark channels leaves its cooldown slot alone
+        TestGame.Seconds(0.35f);
         Assert.Equal(4, player.GetComponent<PlayerStats>()._bonusStatStruct._defense);
         Assert.InRange(casting._skillCoolDowns[0], 29f, 30f);
 
@@ -410,6 +415,12 @@ public class SkillTests
         Assert.Equal((PlayerAction.Idle, 40), (player._currentPlayerAction, status._currentMana));
         casting.Cmd_InitSkill("Mend", 0, 0);
         Assert.Equal((PlayerAction.Casting, 32), (player._currentPlayerAction, status._currentMana));
+        casting.Cmd_InitCastInterrupt();
+        casting.Cmd_InitSkill("Mend", 0, 0); // within the global cooldown the command started
+        Assert.Equal((PlayerAction.Idle, 32), (player._currentPlayerAction, status._currentMana));
+        TestGame.Seconds(0.3f);
+        casting.Cmd_InitSkill("Mend", 0, 0);
+        Assert.Equal((PlayerAction.Casting, 24), (player._currentPlayerAction, status._currentMana));
         Assert.Empty(TestGame.Errors);
     }
 }

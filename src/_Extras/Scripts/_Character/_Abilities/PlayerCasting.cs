@@ -205,7 +205,7 @@ public partial class PlayerCasting : NetworkBehaviour
         for (int i = 0; i < _skillLoadoutSlots.Length; i++) 
         { 
             if (_skillLoadoutSlots[i]._scriptSkill == null) { continue; }
-            if (_skillCoolDowns[i] > 0) { continue; }
+            if (_skillCoolDowns[i] > 0) { _skillCoolDowns[i] = 0; }
             _skillLoadoutSlots[i]._scriptSkill = null;
             _skillLoadoutSlots[i]._skillStruct = new SkillStruct();
             ActionBarManager._current._actionSlotTransforms[i].GetComponentInChildren<CanvasGroup>().alpha = 1;
@@ -237,10 +237,13 @@ public partial class PlayerCasting : NetworkBehaviour
             } 
             else //SET NULL
             {
-                if (_playerSkillStructs[i]._loadoutIndex >= 0) 
-                { 
-                    _skillLoadoutSlots[_playerSkillStructs[i]._loadoutIndex]._scriptSkill = null;
-                    _skillLoadoutSlots[_playerSkillStructs[i]._loadoutIndex]._skillStruct = new SkillStruct();
+                for (int j = 0; j < _skillLoadoutSlots.Length; j++)
+                {
+                    if (_skillLoadoutSlots[j]._skillStruct._skillLibraryIndex == _playerSkillStructs[i]._skillLibraryIndex) 
+                    { 
+                        _skillLoadoutSlots[j]._scriptSkill = null;
+                        _skillLoadoutSlots[j]._skillStruct = new SkillStruct();
+                    }
                 }
             }
         }
@@ -304,14 +307,16 @@ public partial class PlayerCasting : NetworkBehaviour
         if (!_slotSkill || _slotSkill._skillName != _skillName) { return; }
         if (_rank != _skillLoadoutSlots[_cooldownIndex]._skillStruct._rank - 1) { return; }
         if (_rank < 0 || _rank >= _slotSkill._skillRanks.Length) { return; }
-        if (_skillCoolDowns[_cooldownIndex] > 0) { return; }
+        if (_player._currentPlayerCondition == PlayerCondition.Dead) { return; }
+        if (_cooldownTimer > 0 || _skillCoolDowns[_cooldownIndex] > 0) { return; }
         if (_pStatus._currentMana < _slotSkill._skillRanks[_rank]._manaCost) { return; }
+        if (_player._currentPlayerAction != PlayerAction.Idle) { return; }
         _currentCastRank = _rank;
         _currentCoolDownIndex = _cooldownIndex;
-        if (_player._currentPlayerAction != PlayerAction.Idle) { return; }
         ScriptableSkill _skill = GameManager._current.LocateSkill(_skillName);
         if (!_skill) { return; }
         _player.Network_currentPlayerAction = PlayerAction.Casting;
+        _cooldownTimer = _globalCooldown;
         _pCombat.Network_currentSheathCondition = WeaponSheathCondition.Sheathed;
         _skill.Init_SkillInput(_pStatus, _currentCastRank);
         Cast_Skill(_skill);
