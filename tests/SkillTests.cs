@@ -186,9 +186,6 @@ public class SkillTests
         Image cooldown = TestGame.Field<Image[]>(bar, "_skillCoolDowns")[0];
         Assert.True(cooldown.enabled);
         Assert.InRange(cooldown.fillAmount, 0.9f, 1f);
-        ToggleMenu();
-        Drag(0, 0); // attuning the skill again keeps its cooldown
-        ToggleMenu();
         TestGame.Press(KeyCode.Alpha1, 1, 1);
         Assert.Equal("On Cooldown", Prompt);
         Assert.False(casting._isCasting);

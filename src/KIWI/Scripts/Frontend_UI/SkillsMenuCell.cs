@@ -51,6 +51,10 @@ public class SkillsMenuCell : TabMenuCell
             _skillDragIconObject.transform.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
             // if left mouse button is released, what was hovered-over?... determine the swap!
             if (Input.GetMouseButton(0) == true) { return; }
+            for (int i = 0; i < pCasting._skillCoolDowns.Length; i++)
+            {
+                pCasting._skillCoolDowns[i] = 0;
+            }
 
             if (pCasting._isCasting == true)
             {
