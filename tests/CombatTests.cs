@@ -38,12 +38,29 @@ public class CombatTests
         TestGame.Frames(1);
     }
     // what equipping ends with (PlayerEquipment.Apply_EquipItem): the item in its slot
-    static void Equip(Player player, string slot, string item)
+    static void Equip(Player player, string slot, string item) => Equip(player, slot, Resources.Load<ScriptableEquipment>("_ITEM/" + item));
+    static void Equip(Player player, string slot, ScriptableEquipment item)
     {
         EquipData equip = player.GetComponent<PlayerEquipment>()._equips.First(e => e._equipTag == slot);
-        equip._scriptableEquip = Resources.Load<ScriptableEquipment>("_ITEM/" + item);
+        equip._scriptableEquip = item;
         equip._heldItem = new ItemData { _itemName = equip._scriptableEquip._itemName, _statStruct = equip._scriptableEquip._statArray };
         TestGame.Frames(2);
+    }
+    // a bow whose one projectile is a particle effect
+    static ScriptableWeapon ParticleBow(string projectile)
+    {
+        ScriptableWeapon bow = ScriptableObject.CreateInstance<ScriptableWeapon>(), shortBow = Resources.Load<ScriptableWeapon>("_ITEM/weapon_shortBow");
+        (bow._itemName, bow.weaponType, bow.weaponMesh) = (projectile + " Bow", shortBow.weaponType, shortBow.weaponMesh);
+        bow._weaponProjectiles = new[] { EngineHost.BuildPrefab(() => new GameObject(projectile, typeof(ParticleSystem), typeof(DamageCollider))) };
+        return bow;
+    }
+    // a combat stat condition, found by its name as the data's are
+    static ScriptableCombatStatCondition Condition(string name, float duration, StatStruct addition)
+    {
+        var condition = ScriptableObject.CreateInstance<ScriptableCombatStatCondition>();
+        (condition._conditionName, condition._duration, condition._statStructAddition) = (name, duration, addition);
+        TestGame.Field<System.Collections.Generic.List<ScriptableCondition>>(GameManager._current, "_cachedScriptableConditions").Add(condition);
+        return condition;
     }
     static Creep Creep(string name) => Object.FindObjectsOfType<Creep>().First(c => c._creepBaseName == name);
     static StatusEntity Status(Component c) => c.GetComponent<StatusEntity>();
@@ -111,6 +128,13 @@ public class CombatTests
         Assert.Equal(SwingState.Swing_Three, combat._currentSwingState);
         Swing(player);
         Assert.Equal(SwingState.Swing_One, combat._currentSwingState);
+        Clips(player).Init_HitboxCollider();
+        TestGame.Frames(6);
+        Clips(player).Init_HitboxCollider(); // a quick second swing: its hitbox stays its own time
+        TestGame.Frames(6);
+        Assert.True(combat._meleeHitBox.enabled);
+        TestGame.Frames(6);
+        Assert.False(combat._meleeHitBox.enabled);
 
         Equip(player, "Weapon", "weapon_shortBow");
         EngineHost.SetKey(Attack, true);
@@ -137,6 +161,12 @@ public class CombatTests
         Landed(health, () => { Clips(player).Init_RangedWeaponAttack((int)combat._currentSwingState); TestGame.Seconds(0.5f); });
         Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "_hitEffect_Fire");
         Assert.Equal(mana, Status(player)._currentMana); // weapon attacks cost no mana as written; skills do
+
+        ParticleSystem[] particles = TestGame.Field<ParticleSystem[]>(combat, "_rangeProjectileParticles");
+        Equip(player, "Weapon", ParticleBow("_projectile_spark")); // one projectile for three slots
+        Assert.Equal("_projectile_spark(Clone)", particles[0].name);
+        Equip(player, "Weapon", ParticleBow("_projectile_ember"));
+        Assert.Equal("_projectile_ember(Clone)", particles[0].name);
         Assert.Empty(TestGame.Errors);
     }
 
@@ -202,11 +232,23 @@ public class CombatTests
             Resources.Load<ScriptableCondition>("_CONDITION/" + name).Apply_ConditionToEntity(self);
         TestGame.Frames(1);
         Assert.Equal((4, speed + 8f, 3), (stats._bonusStatStruct._defense, move._movSpeed, InGameUI._current._conditionDataEntires.Count));
-        CreepHit(boar, player); // the critter form ends on a hit
-        Assert.DoesNotContain(self._appliedConditions, c => c._scriptableCondition._conditionName == "Critter Form");
+        ScriptableCombatStatCondition guard = Condition("Guard", 10f, new StatStruct { _attack = 2 });
+        guard._cancelOnHit = true;
+        guard.Apply_ConditionToEntity(self);
+        TestGame.Frames(1);
+        CreepHit(boar, player); // the critter form and the guard end on a hit
+        Assert.DoesNotContain(self._appliedConditions, c => c._scriptableCondition._cancelOnHit);
         Assert.True(TestGame.Until(() => move._movSpeed == speed, 9));
         Assert.True(TestGame.Until(() => stats._bonusStatStruct._defense == 0, 5));
         Assert.True(self._currentMana > 42); // regenerating since 7.5 s after it was spent
+
+        // a creep's conditions run out as a player's do; one ending leaves the other's bonus and the creep's other stats
+        Resources.Load<ScriptableCondition>("_CONDITION/combatStatCondition_bulwark").Apply_ConditionToEntity(Status(boar));
+        Condition("Ward", 1f, new StatStruct { _attack = 2 }).Apply_ConditionToEntity(Status(boar));
+        TestGame.Frames(1);
+        Assert.Equal((10, 7, 2f), (boar._creepStatStruct._attack, boar._creepStatStruct._defense, boar._creepStatStruct._critChance));
+        Assert.True(TestGame.Until(() => Status(boar)._appliedConditions.Count == 1, 3));
+        Assert.Equal((8, 7, 2f), (boar._creepStatStruct._attack, boar._creepStatStruct._defense, boar._creepStatStruct._critChance));
         Assert.Empty(TestGame.Errors);
     }
 
@@ -216,10 +258,13 @@ public class CombatTests
         Player player = Field();
         StatusEntity self = Status(player);
         Creep boar = Creep("Rageboar");
+        (boar._parentCreepSpawner, boar._aggroedNetObj) = (null, player.netIdentity); // a creep spawned without a spawner, after the player
         self.Change_Health(1);
         CreepHit(boar, player);
         Assert.Equal((PlayerCondition.Dead, 0), (player._currentPlayerCondition, self._currentMana));
         Assert.Contains("Fighter has died.", TestGame.Field<Text>(HostConsole._current, "_consoleTextField").text);
+        TestGame.Frames(2);
+        Assert.False(boar._isDeAggroed); // given up where it is
         DeathPromptManager prompt = Object.FindObjectOfType<DeathPromptManager>();
         Assert.False(TestGame.Field<MenuElement>(prompt, "_deathPromptElement").isEnabled);
         TestGame.Seconds(1.5f);
@@ -234,7 +279,11 @@ public class CombatTests
     [Fact]
     public void Creeps_spawn_wander_see_chase_attack_and_die_for_experience_and_coins_then_respawn()
     {
-        Player player = Field(() => Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_rageboar")._specialCreepOverrides[0]._specialCreepOverrideChance = 100);
+        Player player = Field(() =>
+        {
+            Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_rageboar")._specialCreepOverrides[0]._specialCreepOverrideChance = 100;
+            Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime")._showHealthBar = false;
+        });
         Creep boar = Creep("Rageboar"), slime = Creep("Slime");
         Assert.Equal((1, 40, "Slime"), (slime._creepLevel, Status(slime)._currentHealth, slime._creepDisplayName));
         Assert.Equal((true, "Elder Rageboar", 5, 180), (boar._isSpecialCreep, boar._creepDisplayName, boar._creepLevel, Status(boar)._currentHealth)); // its override's
@@ -249,6 +298,9 @@ public class CombatTests
         Assert.True(TestGame.Until(() => boar._pathFindCtrl._isStoppedAndNearTarget && Vector3.Distance(boar.transform.position, player.transform.position) < 7f, 10));
         var combatCreep = (CombatCreep)boar._creepBehavior;
         Assert.True(TestGame.Until(() => TestGame.Field<float>(combatCreep, "_currentAttackRateBuffer") > 2.9f, 4)); // an attack clip began
+        Launcher.Blanks.Set(combatCreep, "_randomizeSwingState", false); // then its clips in turn, up to its three swings
+        Assert.True(TestGame.Until(() => TestGame.Field<SwingState>(combatCreep, "_currentSwingState") == SwingState.Swing_Three, 7));
+        Assert.True(TestGame.Until(() => TestGame.Field<SwingState>(combatCreep, "_currentSwingState") == SwingState.Swing_One, 4));
         CreepHit(boar, player);
         Assert.True(Status(player)._currentHealth < 100);
 
@@ -265,6 +317,7 @@ public class CombatTests
             Face(player, slime, 3f);
             Swing(player);
             if (i == 0) Assert.Equal(Status(slime)._currentHealth / 40f, TestGame.Field<Image>(target, "_targetHealthFill").fillAmount);
+            if (i == 0) Assert.False(TestGame.Field<GameObject>(Status(slime), "_healthBarObject").activeSelf); // a slime shows no health bar
         }
         Assert.Equal(CreepCondition.Dead, slime._currentCreepCondition);
         Assert.Equal((int)(0.25f * (int)(100 * Mathf.Pow(1.12f, 1))), stats._currentExp); // 25 % of the level's experience by the table
@@ -272,6 +325,15 @@ public class CombatTests
         Assert.Equal(0f, TestGame.Field<CanvasGroup>(target, "_displayGroup").alpha);
         Assert.True(TestGame.Until(() => slime._currentCreepCondition == CreepCondition.Active, 5));
         Assert.Equal(40, Status(slime)._currentHealth);
+
+        // a spawner by distance takes its creeps away while no player is near, and brings as many back
+        CreepSpawner spawner = slime._parentCreepSpawner;
+        Launcher.Blanks.Set(spawner, "_spawnByDistance", true);
+        Launcher.Blanks.Set(spawner, "_distanceDetectionRadius", 30f);
+        Move(player, spawner.transform.position + new Vector3(60f, 1f, 0f), Vector3.forward);
+        Assert.True(TestGame.Until(() => !Object.FindObjectsOfType<Creep>().Any(c => c._creepBaseName == "Slime"), 2));
+        Move(player, spawner.transform.position + Vector3.up, Vector3.forward);
+        Assert.True(TestGame.Until(() => Object.FindObjectsOfType<Creep>().Count(c => c._creepBaseName == "Slime" && c._currentCreepCondition == CreepCondition.Active) == 2, 10));
         Assert.Empty(TestGame.Errors);
     }
 
@@ -324,6 +386,18 @@ public class CombatTests
         Assert.Contains("Critical!", Floating());
         Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "critHit");
         Assert.True(boar._creepRB.velocity.y > 0.5f && boar._pathFindCtrl._disablePathing); // knocked back
+
+        DamageCollider pure = new GameObject("_pureDamage", typeof(BoxCollider), typeof(DamageCollider)).GetComponent<DamageCollider>();
+        pure.GetComponent<BoxCollider>().isTrigger = true;
+        Launcher.Blanks.Set(pure, "_isPureDamage", true);
+        Launcher.Blanks.Set(pure, "_damage", 7);
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(pure.gameObject, boar.gameObject.scene);
+        before = health._currentHealth;
+        Move(player, player.transform.position - boar.transform.forward * 10f, -boar.transform.forward);
+        pure.transform.position = boar.transform.position;
+        TestGame.Frames(2);
+        Assert.Equal(before - 7, health._currentHealth); // pure damage, as it is
+        Object.Destroy(pure.gameObject);
 
         StatusEntity self = Status(player);
         TestGame.Frames(10);

@@ -111,6 +111,13 @@ public class HudTests
         TestGame.Seconds(2);
         Assert.False(number.activeSelf);
         Assert.Same(number, PoolManager._current.RequestObject("damageNumber", 1f));
+
+        GameObject[] hits = new GameObject[5]; // the fifth past the pool's four, made, for the time asked too
+        for (int i = 0; i < hits.Length; i++) hits[i] = PoolManager._current.RequestObject("blockHit", 2f);
+        TestGame.Seconds(1.5f);
+        Assert.All(hits, h => Assert.True(h.activeSelf));
+        TestGame.Seconds(1f);
+        Assert.All(hits, h => Assert.False(h.activeSelf));
         Assert.Empty(TestGame.Errors);
     }
 

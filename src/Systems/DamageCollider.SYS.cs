@@ -87,7 +87,7 @@ public class DamageCollider : MonoBehaviour
             return;
 
 
-        for (int i = 0; i < _pooledBuffers.Count; i++)
+        for (int i = _pooledBuffers.Count - 1; i >= 0; i--)
         {
             if (_pooledBuffers[i] != null)
             {
@@ -291,6 +291,7 @@ public class DamageCollider : MonoBehaviour
         if (_isPureDamage)
         {
             _dmgCalc = _damage;
+            Apply_Damage(_damageable, _dmgCalc, false, _combatElement);
         }
         else
         {

@@ -190,9 +190,9 @@ public class PoolManager : MonoBehaviour
 
         requestedObjectPool._objectPool.Add(newObj);
 
-        if (requestedObjectPool._timer > 0)
+        if (_time > 0)
         {
-            StartCoroutine(DisableObject_Timer(newObj, requestedObjectPool._timer));
+            StartCoroutine(DisableObject_Timer(newObj, _time));
         }
         return newObj;
     }

@@ -70,11 +70,11 @@ public class CombatCreep : CreepBehavior
 
         if (_currentAttackRateBuffer <= 0)
         {
-            if (_randomizeSwingState) { _baseCreep.Server_CrossFadeAnim($"Attack0{Random.Range(1, 4)}", 0.1f, 1); }
+            if (_randomizeSwingState) { _baseCreep.Server_CrossFadeAnim($"Attack0{Random.Range(1, _maxAttackSwings + 1)}", 0.1f, 1); }
             else 
             {
-                _baseCreep.Server_CrossFadeAnim($"Attack0{_currentSwingState + 1}", 0.1f, 1);
-                _currentSwingState++;
+                _baseCreep.Server_CrossFadeAnim($"Attack0{(int)_currentSwingState + 1}", 0.1f, 1);
+                _currentSwingState = (SwingState)(((int)_currentSwingState + 1) % _maxAttackSwings);
             }
 
             if (_stopMovementWhileAttacking) 

@@ -111,9 +111,9 @@ public class CreepLineOfSight : MonoBehaviour
                     continue; 
                 }
 
-                if (_colliders[0].gameObject.GetComponent<Player>()._currentPlayerCondition != PlayerCondition.Active) { continue; }
+                if (_colliders[i].gameObject.GetComponent<Player>()._currentPlayerCondition != PlayerCondition.Active) { continue; }
 
-                _pointOfInterestSpot = _colliders[0].transform.position;
+                _pointOfInterestSpot = _colliders[i].transform.position;
                 _pointOfInterestSpot.y = 0f;
 
                 _coneCollider.transform.localScale = new Vector3(0, 0, 0);

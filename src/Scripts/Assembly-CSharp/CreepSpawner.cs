@@ -125,7 +125,15 @@ public class CreepSpawner : NetworkBehaviour
         if (!NetworkServer.active) { return; }
 
         if (!(_spawnedCreeps.Count > 0)) { return; }
+        foreach (Creep _creep in _spawnedCreeps)
+        {
+            if (!_creep) { continue; }
+            NetworkServer.UnSpawn(_creep.gameObject);
+            Destroy(_creep._creepObject);
+            Destroy(_creep.gameObject);
+        }
         _spawnedCreeps.Clear();
+        _spawnedSingleCreep = false;
     }
 
     [ServerCallback]

@@ -30,7 +30,7 @@ public class ScriptableCombatStatCondition : ScriptableCondition
         //If condition target is Creep
         if (_targetEntity._isCreep)
         {
-            StatStruct _localReplicatedStats = new StatStruct();
+            StatStruct _localReplicatedStats = _targetEntity._isCreep._creepStatStruct;
             _localReplicatedStats._attack = _targetEntity._isCreep._creepStatStruct._attack += _statStructAddition._attack;
             _localReplicatedStats._defense = _targetEntity._isCreep._creepStatStruct._defense += _statStructAddition._defense;
             _localReplicatedStats._magicAttack = _targetEntity._isCreep._creepStatStruct._magicAttack += _statStructAddition._magicAttack;
@@ -72,6 +72,10 @@ public class ScriptableCombatStatCondition : ScriptableCondition
             {
                 _targetEntity._isCreep.Network_creepStatStruct = _targetEntity._isCreep._scriptCreep._creepStatStruct;
             }
+
+            //Base stats again, with the combat conditions still applied
+            foreach (ConditionData _condition in _targetEntity._appliedConditions)
+                if (_condition._scriptableCondition is ScriptableCombatStatCondition) _condition._scriptableCondition.Init_ConditionEffect(_targetEntity);
         }
     }
 

@@ -275,6 +275,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
             else
             {
                 _healthBarObject.SetActive(false);
+                return;
             }
         }
        
@@ -398,7 +399,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
         //Creature Dies? Then clear conditions
         if (_currentHealth <= 0)
         {
-            for (int i = 0; i < _appliedConditions.Count; i++)
+            for (int i = _appliedConditions.Count - 1; i >= 0; i--)
             {
                 ConditionData _condition = _appliedConditions[i];
 
@@ -416,7 +417,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
         }
 
         //Apply all conditions to self
-        for (int i = 0; i < _appliedConditions.Count; i++)
+        for (int i = _appliedConditions.Count - 1; i >= 0; i--)
         {
             ConditionData _condition = _appliedConditions[i];
 
@@ -429,7 +430,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
             if (!_condition._scriptableCondition._isPermanent)
             {
                 //Process Durational Time
-                if (_condition._currentDuration > 0 && !_isPlayer._bufferingStatus)
+                if (_condition._currentDuration > 0 && !(_isPlayer && _isPlayer._bufferingStatus))
                 {
                     _condition._currentDuration -= Time.deltaTime;
                 }
@@ -444,7 +445,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
             if (_condition._currentRepeatRate < _condition._scriptableCondition._repeatRate)
             {
                 //Process Fire Ticks
-                if (!_isPlayer._bufferingStatus)
+                if (!(_isPlayer && _isPlayer._bufferingStatus))
                 {
                     _condition._currentRepeatRate += Time.deltaTime;
                 }
@@ -652,7 +653,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
             if (_syncConditions.Count <= 0)
                 return;
 
-            for (int i = 0; i < _appliedConditions.Count; i++)
+            for (int i = _appliedConditions.Count - 1; i >= 0; i--)
             {
                 if (_appliedConditions[i]._scriptableCondition._cancelOnHit)
                 {

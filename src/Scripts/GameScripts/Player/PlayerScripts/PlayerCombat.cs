@@ -648,6 +648,7 @@ public class PlayerCombat : NetworkBehaviour {
 
     private void Apply_EquippedWeaponry()
     {
+        ScriptableWeapon _lastWeapon = _equippedWeapon;
         if (_isUsingAltWeapon)
         {
             _equippedWeapon = (ScriptableWeapon)_foundAltWeaponEquip._scriptableEquip;
@@ -673,9 +674,16 @@ public class PlayerCombat : NetworkBehaviour {
         {
             for (int i = 0; i < _rangeProjectileParticles.Length; i++)
             {
+                //The weapon before's particles go with it
+                if (_rangeProjectileParticles[i] != null && _equippedWeapon != _lastWeapon)
+                {
+                    Destroy(_rangeProjectileParticles[i].gameObject);
+                    _rangeProjectileParticles[i] = null;
+                }
+
                 if (_rangeProjectileParticles[i] == null)
                 {
-                    if (_equippedWeapon._weaponProjectiles[i].GetComponent<ParticleSystem>())
+                    if (i < _equippedWeapon._weaponProjectiles.Length && _equippedWeapon._weaponProjectiles[i] && _equippedWeapon._weaponProjectiles[i].GetComponent<ParticleSystem>())
                     {
                         GameObject _rProjObj = Instantiate(_equippedWeapon._weaponProjectiles[i]);
                         _rProjObj.transform.SetParent(_rangeWeaponBulletPos);
@@ -989,7 +997,7 @@ public class PlayerCombat : NetworkBehaviour {
         }
         else
         {
-            if (_equippedWeapon._weaponProjectiles[_swingState] == null)
+            if (_swingState >= _equippedWeapon._weaponProjectiles.Length || _equippedWeapon._weaponProjectiles[_swingState] == null)
             {
                 Debug.LogWarning("No weapon projectile object found on the scriptable weapon. Check it to make sure it does.");
                 return;

@@ -358,6 +358,7 @@ public class PathfindController : NetworkBehaviour
         if (!_isJumping && !_initJump)
         {
             _initJump = true;
+            _canJump = false;
             airTime = 0f;
             _rb.AddRelativeForce(0, _force, _forwardForce, ForceMode.Impulse);
             Invoke(nameof(Refresh_JumpAction), 0.65f);

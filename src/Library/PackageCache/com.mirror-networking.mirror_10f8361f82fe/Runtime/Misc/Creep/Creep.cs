@@ -252,7 +252,7 @@ public class Creep : NetworkBehaviour {
     }
 
     private void Handle_AudioCache() {
-        if (_aSrcCache.Length == 0) {
+        if (_aSrcCache == null || _aSrcCache.Length == 0) {
             return;
         }
 
@@ -306,11 +306,11 @@ public class Creep : NetworkBehaviour {
 
         for (int i = 0; i < _creepThreatSlots.Count; i++) {
             if(_creepThreatSlots[i]._netObj == null) {
-                _creepThreatSlots.RemoveAt(i);
+                _creepThreatSlots.RemoveAt(i--);
                 continue;
             }
             else if(_creepThreatSlots[i]._netObj.GetComponent<Player>() && !_creepThreatSlots[i]._netObj.GetComponent<Player>()._currentPlayerCondition.Equals(PlayerCondition.Active)) {
-                _creepThreatSlots.RemoveAt(i);
+                _creepThreatSlots.RemoveAt(i--);
                 continue;
             }
             else if (_creepThreatSlots[i]._currentThreat >= 140f) {
@@ -686,7 +686,7 @@ public class Creep : NetworkBehaviour {
         }
 
         if (isServer && isClient) {
-            if (gameObject.scene != Player._mainPlayer.gameObject.scene) {
+            if (Player._mainPlayer && gameObject.scene != Player._mainPlayer.gameObject.scene) {
                 return;
             }
         }
@@ -700,9 +700,10 @@ public class Creep : NetworkBehaviour {
     }
 
     private void DeAggro() {
-        float spawnerDist = Vector3.Distance(transform.position, _parentCreepSpawner.transform.position);
+        // Without a spawner (test spawned) the creep settles where it is
+        float spawnerDist = _parentCreepSpawner ? Vector3.Distance(transform.position, _parentCreepSpawner.transform.position) : 0f;
 
-        _pathFindCtrl._target = _parentCreepSpawner.transform;
+        _pathFindCtrl._target = _parentCreepSpawner ? _parentCreepSpawner.transform : null;
         _playerTagged = null;
         _aggroedNetObj = null;
         _pathFindCtrl._pushCollider.enabled = false;
@@ -720,7 +721,7 @@ public class Creep : NetworkBehaviour {
                 _pathFindCtrl._target = _pathFindCtrl._pathFindNodes[0];
             }
 
-            if (_scriptCreep._pathfindParams._wanderingPathfinder && !_parentCreepSpawner._suppressWandererBehavior) {
+            if (_scriptCreep._pathfindParams._wanderingPathfinder && !(_parentCreepSpawner && _parentCreepSpawner._suppressWandererBehavior)) {
                 _wanderBehavior._disableWanderBehavior = false;
             }
 
