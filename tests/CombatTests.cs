@@ -413,7 +413,7 @@ public class CombatTests
         Assert.Empty(TestGame.Errors);
     }
 
-    // Threat: an attacker new to a creep gets its threat twice, the others lose what one gains, and 140 or the most
+    // Threat: an attacker new to a creep gets its threat once, the others lose what one gains, and 140 or the most
     // threat takes the aggro; a creep led past its distance from the spawner gives up, heals, goes home and cannot be hurt.
     [Fact]
     public void Threat_picks_the_target_and_a_creep_too_far_from_its_spawner_gives_up()
@@ -425,11 +425,11 @@ public class CombatTests
         Face(player, boar, 3f);
         TestGame.Press(KeyCode.Z);
         Landed(health, () => { Clips(player).Init_HitboxCollider(); TestGame.Frames(12); });
-        Assert.Equal(10f, Assert.Single(boar._creepThreatSlots)._currentThreat);
+        Assert.Equal(5f, Assert.Single(boar._creepThreatSlots)._currentThreat);
         Assert.Equal(player.netIdentity, boar._aggroedNetObj);
         boar.Add_Threat(slime.netIdentity, 150f);
         TestGame.Frames(1);
-        Assert.Equal(new[] { -140f, 300f }, boar._creepThreatSlots.Select(t => t._currentThreat));
+        Assert.Equal(new[] { -145f, 150f }, boar._creepThreatSlots.Select(t => t._currentThreat));
         Assert.Equal(slime.netIdentity, boar._aggroedNetObj);
         Assert.Equal(slime.transform, boar._pathFindCtrl._target);
 

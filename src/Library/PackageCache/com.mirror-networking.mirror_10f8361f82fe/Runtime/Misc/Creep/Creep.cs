@@ -352,6 +352,7 @@ public class Creep : NetworkBehaviour {
                 _currentThreat = _value,
             };
             _creepThreatSlots.Add(cTs);
+            return;
         }
 
         for (int i = 0; i < _creepThreatSlots.Count; i++) {
@@ -372,6 +373,7 @@ public class Creep : NetworkBehaviour {
                     _currentThreat = _value,
                 };
                 _creepThreatSlots.Add(cTs);
+                return;
             }
         }
     }
