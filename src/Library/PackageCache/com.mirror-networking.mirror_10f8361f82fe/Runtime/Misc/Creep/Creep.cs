@@ -702,7 +702,7 @@ public class Creep : NetworkBehaviour {
     }
 
     private void DeAggro() {
-        // Without a spawner (test spawned) the creep settles where it is
+        // Without a parent spawner the creep settles where it is
         float spawnerDist = _parentCreepSpawner ? Vector3.Distance(transform.position, _parentCreepSpawner.transform.position) : 0f;
 
         _pathFindCtrl._target = _parentCreepSpawner ? _parentCreepSpawner.transform : null;
