@@ -452,7 +452,7 @@ public class ItemTests
                 && guest.GetComponent<PlayerInventory>()._heldItems.Count == 4 && guest.gameObject.scene == host.gameObject.scene, 40));
             TestGame.Move(host, guest.transform.position + new Vector3(1.5f, 0f, 0f));
 
-            ItemDropEntity drops = Breakable(new Vector3(1.2f, -1.85f, 0f), Drop("Slime Gel", 100, 2));
+            ItemDropEntity drops = Breakable(new Vector3(1.2f, -1.85f, 0f), Drop("Slime Gel"));
             drops._currencyRange = 0;
             drops.DropItem(guest.netIdentity);
             TestGame.Seconds(1.7f);
