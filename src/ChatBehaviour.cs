@@ -109,7 +109,7 @@ public class ChatBehaviour : NetworkBehaviour
 	public override void OnStartAuthority()
 	{
 		_current = this;
-		_onChatMessage += new Action<string>(this.New_ChatMessage);
+		_onChatMessage = new Action<string>(this.New_ChatMessage);
 
 		this.New_ChatMessage("<b>Welcome to ATLYSS. (version: " + Application.version + ")</b>");
 		

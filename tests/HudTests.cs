@@ -122,6 +122,8 @@ public class HudTests
         bool night = hub._isCurrentlyNight;
         TestGame.Seconds(13);
         Assert.NotEqual(night, hub._isCurrentlyNight);
+        Launcher.Blanks.Set(hub, "_directionalLightObj", null); // a map without a directional light
+        TestGame.Frames(10);
         Assert.Empty(TestGame.Errors);
     }
 }

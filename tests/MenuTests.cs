@@ -1,6 +1,5 @@
 // The main menu (issue 5): host settings, menu conditions, character creation, character select and delete, each
 // pressed through the methods the menu's buttons, fields and sliders call; then the rules they rest on.
-using System;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -246,9 +245,9 @@ public class MenuTests
         {
             Type("_serverNameInput", "Renamed");
             Type(field, typed);
-            Assert.Throws<FormatException>(() => Menu.Save_HostSettingsToProfile());
+            Menu.Save_HostSettingsToProfile();
             Menu.Set_MenuCondition(0);
-            Assert.Equal(saved, HostFieldTexts);
+            Assert.Equal(saved.Skip(1).Prepend("Renamed"), HostFieldTexts);
         }
         Type("_serverPortInput", " 7000 ");
         Menu.Save_HostSettingsToProfile();

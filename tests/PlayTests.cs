@@ -102,7 +102,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void A_wrong_password_is_refused()
+    public void A_wrong_password_is_refused_and_a_client_gone_while_loading_is_not_set_up()
     {
         TestGame.Start();
         int port = TestGame.FreePort();
@@ -111,12 +111,23 @@ public class PlayTests
         Assert.True(server.WaitFor("connection ID 1 disconnected, incorrect password was recieved.", 20), server.Output);
         Assert.True(TestGame.RealtimeUntil(() => !NetworkClient.active, 10));
         Assert.DoesNotContain("Visitor connected", server.Output);
+
+        TestGame.Frames(2);
+        Join(port, "opensesame", create: false);
+        Assert.True(server.WaitFor("Profile player data recieved from connection ID 2.", 20), server.Output);
+        AtlyssNetworkManager._current.StopClient();
+        TestGame.RealtimeUntil(() => false, 5f);
+        Assert.DoesNotContain("[ID 2] Stats profile applied", server.Output);
     }
 
     [Fact]
     public void A_portal_sends_the_player_to_another_instance_and_the_recall_brings_it_back()
     {
         Player player = Solo();
+        Collider[] HostColliders() => Object.FindObjectsOfType<Collider>().Where(c => c.name.StartsWith("_hostCameraCollider_")).ToArray();
+        Assert.Contains(HostColliders(), c => c is BoxCollider box && box.size == new Vector3(200f, 1f, 200f) && box.transform.position == new Vector3(0f, -0.5f, 0f));
+        SphereCollider rock = Launcher.Blanks.Make<SphereCollider>("_rock", GameManager._current._loadedHubScene._environmentGroup.transform);
+        (rock.radius, rock.center) = (3f, Vector3.up);
         TestGame.Move(player, new Vector3(0f, 1f, 23.5f));
         TestGame.Frames(3);
         EngineHost.SetKey(InputControlManager.current.interact, true);
@@ -133,6 +144,25 @@ public class PlayTests
         Assert.True(TestGame.Until(() => HostConsole._current._instanceListEntries.Count == 1, 15));
         Assert.Contains("Outer Field [ID: 0] is empty. Unloading instance.", Log);
         Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.sceneCount);
+        Assert.Contains(HostColliders(), c => c is SphereCollider sphere && (sphere.radius, sphere.center) == (3f, Vector3.up));
+
+        // a forced abstract instance: a fresh copy is loaded for the next entry, and the player is sent to it
+        void ToField()
+        {
+            TestGame.Move(player, new Vector3(0f, 1f, 23.5f));
+            TestGame.Frames(3);
+            TestGame.Press(InputControlManager.current.interact, 2);
+            Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Field && player._currentGameCondition == GameCondition.In_Game, 10));
+        }
+        ToField();
+        MapInstance first = Object.FindObjectsOfType<MapInstance>().Single(m => m.gameObject.scene == player.gameObject.scene);
+        first._forceAbstractInstance = true;
+        player.Cmd_Recall_ToHubMap();
+        Assert.True(TestGame.Until(() => player.gameObject.scene.path == Launcher.MapScenes.Hub && player._currentGameCondition == GameCondition.In_Game, 10));
+        TestGame.Seconds(2.5f); // the portal's command buffer runs out
+        ToField();
+        Assert.Equal(2, Object.FindObjectsOfType<MapInstance>().Count(m => m._mapName == "Outer Field"));
+        Assert.NotEqual(first.gameObject.scene, player.gameObject.scene);
         Assert.Empty(TestGame.Errors);
     }
 

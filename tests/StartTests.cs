@@ -89,6 +89,8 @@ public class StartTests
         Assert.Contains("Server is already running.", Log);
         TestGame.Type("hello realm");
         Assert.Matches(@"\] hello realm\n", Log);
+        TestGame.Type("see you at 5/6");
+        Assert.DoesNotContain("'/you' is invalid command.", Log);
         TestGame.Type("/savelog");
         Assert.Single(Directory.GetFiles(Path.Combine(TestGame.DataPath, "AuditLogs"), "AuditLog_*.rtf"));
         TestGame.Type("/clear");

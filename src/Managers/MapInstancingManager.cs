@@ -68,7 +68,7 @@ public class MapInstancingManager : MonoBehaviour
 
     IEnumerator Server_UnloadAllSubScenes()
     {
-        for (int i = 0; i < _loadedInstances.Count; i++)
+        for (int i = _loadedInstances.Count - 1; i >= 0; i--)
         {
             if (_loadedInstances[i]._loadedScene.IsValid())
             {
@@ -116,6 +116,8 @@ public class MapInstancingManager : MonoBehaviour
 
         SceneManager.MoveGameObjectToScene(_player.gameObject, SceneManager.GetActiveScene());
 
+        if (_loadedInstances.Count <= 0) yield return Server_LoadScene(_newScene); //no instance loaded yet. create scene now.
+
         for (int i = 0; i < _loadedInstances.Count; i++)
         {
             if (_loadedInstances[i]._loadedScene.path == _newScene) //destination scene already exists within instance.
@@ -135,7 +137,7 @@ public class MapInstancingManager : MonoBehaviour
 
         MapInstance _newInstance = null;
 
-        for (int i = 0; i < _loadedInstances.Count; i++)
+        for (int i = _loadedInstances.Count - 1; i >= 0; i--) //latest first, so a freshly loaded abstract instance is used.
         {
             if (_loadedInstances[i]._loadedScene.path == _newScene)
             {

@@ -102,7 +102,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(0.65f);
 
-        if (_conn == null) yield break;
+        if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
         GameObject _pObj = Instantiate(_nM.playerPrefab);
         Player _pPlayer = _pObj.GetComponent<Player>();
@@ -127,7 +127,7 @@ public class ProfileDataSender : MonoBehaviour
         /// </summary>
         yield return new WaitForSeconds(0.65f);
 
-        if (_conn == null) yield break;
+        if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
         Assign_PlayerStats(_pPlayer, _pStatEntity, _message);
 
@@ -145,7 +145,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(0.65f);
 
-        if (_conn == null) yield break;
+        if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
         Assign_PlayerVisual(_pVisual, _message);
 
@@ -153,7 +153,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(0.65f);
 
-        if (_conn == null) yield break;
+        if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
         Assign_PlayerInventory(_pInventory, _message);
 
@@ -163,7 +163,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(0.65f);
 
-        if (_conn == null) yield break;
+        if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
         if (_pStatEntity)
         {
@@ -175,7 +175,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(0.65f);
 
-        if (_conn == null) yield break;
+        if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
         Assign_PlayerSkill(_pPlayer, _pCasting, _message);
 
@@ -183,7 +183,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(0.65f);
 
-        if (_conn == null) yield break;
+        if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
         if (_nM._mapInstanceManager._loadedInstances.Count <= 0)
         {

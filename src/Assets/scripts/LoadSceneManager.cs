@@ -101,6 +101,7 @@ public class LoadSceneManager : MonoBehaviour
 
     public void Disable_LoadScreen()
     {
+        CancelInvoke();
         _loadSwirlEffect.Stop();
         _loadCursorEffect.Stop();
         _loadIcoEffect.Stop();

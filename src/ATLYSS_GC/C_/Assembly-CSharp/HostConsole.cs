@@ -174,7 +174,7 @@ public class HostConsole : MonoBehaviour
 		if(_commandSplit.Length > 1) { _cmdParent = _commandSplit[1]; }
 		if(_messageSplit.Length > 1) { _cmdChild = _messageSplit[1]; }
 //============================================================================//
-		bool _consoleCommand = ((_cmdParent != string.Empty) && (_message.Contains('/')));
+		bool _consoleCommand = ((_cmdParent != string.Empty) && (_message.StartsWith('/')));
 //============================================================================//
 		if(_consoleCommand) { this.New_LogMessage(_message); _cmdManager.Init_ConsoleCommand(_cmdParent, _cmdChild); } else
 		{

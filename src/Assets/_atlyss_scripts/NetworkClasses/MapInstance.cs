@@ -309,6 +309,7 @@ public class MapInstance : NetworkBehaviour
         }
         else if (_environmentHostColliders.Count > 0)
         {
+            Destroy_HostCameraColliders();
             _environmentHostColliders.Clear();
         }
     }
@@ -382,7 +383,8 @@ public class MapInstance : NetworkBehaviour
                     _hostCameraCollider        = new GameObject($"_hostCameraCollider_{i}");
                     BoxCollider _boxCollider
                         = _hostCameraCollider.AddComponent<BoxCollider>();
-                    _boxCollider               = _box;
+                    _boxCollider.size          = _box.size;
+                    _boxCollider.center        = _box.center;
                 }
             }
             if (_environmentColliders[i].gameObject.TryGetComponent(out MeshCollider _mesh))
@@ -403,7 +405,8 @@ public class MapInstance : NetworkBehaviour
                     _hostCameraCollider        = new GameObject($"_hostCameraCollider_{i}");
                     SphereCollider _sphereCollider 
                         = _hostCameraCollider.AddComponent<SphereCollider>();
-                    _sphereCollider            = _sphere;
+                    _sphereCollider.radius     = _sphere.radius;
+                    _sphereCollider.center     = _sphere.center;
                 }
             }
 
@@ -529,12 +532,12 @@ public class MapInstance : NetworkBehaviour
         if (_isCurrentlyNight)
         {
             _skyboxCamera.backgroundColor = Color.Lerp(_skyboxCamera.backgroundColor, _mapVisuals._skySolidNightColor, _mapVisuals._dayNightCycleTransitionSmoothing * Time.deltaTime);
-            _directionalLightObj.transform.rotation = Quaternion.Lerp(_directionalLightObj.transform.rotation, Quaternion.Euler(_mapVisuals._directionalLightNightRotation), _mapVisuals._dayNightCycleTransitionSmoothing * Time.deltaTime);
+            if (_directionalLightObj) _directionalLightObj.transform.rotation = Quaternion.Lerp(_directionalLightObj.transform.rotation, Quaternion.Euler(_mapVisuals._directionalLightNightRotation), _mapVisuals._dayNightCycleTransitionSmoothing * Time.deltaTime);
         }
         else
         {
             _skyboxCamera.backgroundColor = Color.Lerp(_skyboxCamera.backgroundColor, _mapVisuals._skySolidColor, _mapVisuals._dayNightCycleTransitionSmoothing * Time.deltaTime);
-            _directionalLightObj.transform.rotation = Quaternion.Lerp(_directionalLightObj.transform.rotation, Quaternion.Euler(_originDirectionalLightRotation), _mapVisuals._dayNightCycleTransitionSmoothing * Time.deltaTime);
+            if (_directionalLightObj) _directionalLightObj.transform.rotation = Quaternion.Lerp(_directionalLightObj.transform.rotation, Quaternion.Euler(_originDirectionalLightRotation), _mapVisuals._dayNightCycleTransitionSmoothing * Time.deltaTime);
         }
 
         Handle_RenderSettings();
@@ -550,16 +553,16 @@ public class MapInstance : NetworkBehaviour
         if (_isCurrentlyNight)
         {
             _skyboxCamera.backgroundColor = _mapVisuals._skySolidNightColor;
-            _directionalLightObj.transform.rotation = Quaternion.Euler(_mapVisuals._directionalLightNightRotation);
-            _directionalLightObj.color = _mapVisuals._directionalLightNightColor;
+            if (_directionalLightObj) _directionalLightObj.transform.rotation = Quaternion.Euler(_mapVisuals._directionalLightNightRotation);
+            if (_directionalLightObj) _directionalLightObj.color = _mapVisuals._directionalLightNightColor;
             RenderSettings.ambientSkyColor = _mapVisuals._ambientNightColor;
             RenderSettings.fogColor = _mapVisuals._skySolidNightColor;
         }
         else
         {
             _skyboxCamera.backgroundColor = _mapVisuals._skySolidColor;
-            _directionalLightObj.transform.rotation = Quaternion.Euler(_originDirectionalLightRotation);
-            _directionalLightObj.color = _mapVisuals._directionalLightColor;
+            if (_directionalLightObj) _directionalLightObj.transform.rotation = Quaternion.Euler(_originDirectionalLightRotation);
+            if (_directionalLightObj) _directionalLightObj.color = _mapVisuals._directionalLightColor;
             RenderSettings.ambientSkyColor = _mapVisuals._ambientColor;
             RenderSettings.fogColor = _mapVisuals._skySolidColor;
         }

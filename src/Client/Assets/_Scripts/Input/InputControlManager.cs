@@ -107,7 +107,7 @@ public class InputControlManager : MonoBehaviour
 
     private void Start()
     {
-        if (!Directory.Exists(dataPath))
+        if (!Directory.Exists(dataPath) || !File.Exists(dataPath + "/inputProfile.json"))
         {
             Debug.Log("Directory 'profileCollections/inputControl' not found. Creating directory...");
             Directory.CreateDirectory(dataPath);

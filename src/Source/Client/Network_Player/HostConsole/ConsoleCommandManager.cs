@@ -94,6 +94,7 @@ public class ConsoleCommandManager : MonoBehaviour
             {
                 _hostConsole.Init_ServerMessage("Server shutdown cancelled.");
 
+                StopAllCoroutines();
                 _isEmittingShutdown = false;
             }
 

@@ -292,13 +292,13 @@ public class CharacterSelectManager : MonoBehaviour
 	public void Send_CharacterFile()
 	{
 		if (!NetworkClient.active || _isSendingCharacterFile) return;
-		StartCoroutine(this.Process_SendCharacterFile());
 		_isSendingCharacterFile = true;
+		StartCoroutine(this.Process_SendCharacterFile());
 	}
 
 	private IEnumerator Process_SendCharacterFile()
 	{
-		if (!NetworkClient.isConnected) yield break;
+		if (!NetworkClient.isConnected) { _isSendingCharacterFile = false; yield break; }
 		_loadCameraEffect = true;
 		yield return new WaitForSeconds(1.6f);
 		this._mainMenuManager.Set_MenuCondition(5);

@@ -135,8 +135,8 @@ public class MainMenuManager : MonoBehaviour
 		{
 			_serverName = this._serverNameInput.text,
 			_serverPassword = this._serverPasswordInput.text,
-			_maxAllowedConnections = int.Parse(this._serverMaxConnectionsInput.text),
-			_serverPort = int.Parse(this._serverPortInput.text),
+			_maxAllowedConnections = int.TryParse(this._serverMaxConnectionsInput.text, out int i_maxConnections) ? i_maxConnections : ProfileDataManager._current._hostSettingsProfile._maxAllowedConnections,
+			_serverPort = int.TryParse(this._serverPortInput.text, out int i_port) ? i_port : ProfileDataManager._current._hostSettingsProfile._serverPort,
 			_motd_1 = this._serverMotd1Input.text,
 			_motd_2 = this._serverMotd2Input.text,
 			_motd_3 = this._serverMotd3Input.text
