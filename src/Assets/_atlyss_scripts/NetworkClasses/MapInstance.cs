@@ -553,16 +553,22 @@ public class MapInstance : NetworkBehaviour
         if (_isCurrentlyNight)
         {
             _skyboxCamera.backgroundColor = _mapVisuals._skySolidNightColor;
-            if (_directionalLightObj) _directionalLightObj.transform.rotation = Quaternion.Euler(_mapVisuals._directionalLightNightRotation);
-            if (_directionalLightObj) _directionalLightObj.color = _mapVisuals._directionalLightNightColor;
+            if (_directionalLightObj)
+            {
+                _directionalLightObj.transform.rotation = Quaternion.Euler(_mapVisuals._directionalLightNightRotation);
+                _directionalLightObj.color = _mapVisuals._directionalLightNightColor;
+            }
             RenderSettings.ambientSkyColor = _mapVisuals._ambientNightColor;
             RenderSettings.fogColor = _mapVisuals._skySolidNightColor;
         }
         else
         {
             _skyboxCamera.backgroundColor = _mapVisuals._skySolidColor;
-            if (_directionalLightObj) _directionalLightObj.transform.rotation = Quaternion.Euler(_originDirectionalLightRotation);
-            if (_directionalLightObj) _directionalLightObj.color = _mapVisuals._directionalLightColor;
+            if (_directionalLightObj)
+            {
+                _directionalLightObj.transform.rotation = Quaternion.Euler(_originDirectionalLightRotation);
+                _directionalLightObj.color = _mapVisuals._directionalLightColor;
+            }
             RenderSettings.ambientSkyColor = _mapVisuals._ambientColor;
             RenderSettings.fogColor = _mapVisuals._skySolidColor;
         }
