@@ -73,7 +73,7 @@ public class PlayerMove : NetworkBehaviour
     private float _jumpForce = 20f;
     private float _bounceForce = 0f;
     private float _bounceForwardForce = 0f;
-    private float _bouncGravMultiply = 0f;
+    private float _bounceGravMultiply = 0f;
     [SerializeField]
     private float _standardJumpForce = 20f;
     private float _jumpForwardForce;
@@ -175,7 +175,7 @@ public class PlayerMove : NetworkBehaviour
 
                     if (_movementLockType == MovementLockType.Soft_lock_bounce)// special bounce type of movelock
                     {
-                        Init_Jump(_bounceForce, _bounceForwardForce, _bouncGravMultiply);
+                        Init_Jump(_bounceForce, _bounceForwardForce, _bounceGravMultiply);
                         _pVisual.Cmd_CrossFadeAnim("hurt_small", 0f, 1);
                     }
                 }
@@ -766,7 +766,7 @@ public class PlayerMove : NetworkBehaviour
     {
         _bounceForce = _force;
         _bounceForwardForce = _forwardForce;
-        _bouncGravMultiply = _gravityMultiply;
+        _bounceGravMultiply = _gravityMultiply;
     }
 
     [ClientCallback]
