@@ -524,23 +524,23 @@ public class PlayerRaceModel : MonoBehaviour
         }
     }
 
-    void AssSet(float in_g)
+    void AssSet(float _weight)
     {
         if (_isCharacterCreationDisplay)
         {
             return;
         }
-        _assDynamicBones[0].enabled = (in_g >= 45f);
-        _assDynamicBones[1].enabled = (in_g >= 45f);
+        _assDynamicBones[0].enabled = (_weight >= 45f);
+        _assDynamicBones[1].enabled = (_weight >= 45f);
     }
 
-    void BellySet(float in_g)
+    void BellySet(float _weight)
     {
         if (_isCharacterCreationDisplay)
         {
             return;
         }
-        _bellyDynamicBone[0].enabled = (in_g >= 45f);
+        _bellyDynamicBone[0].enabled = (_weight >= 45f);
     }
     #endregion
     #region Public Functions: // ------------------------------------------------------------------
