@@ -540,14 +540,14 @@ public class PlayerInteract : NetworkBehaviour
     }
 
     [Command]
-    private void Cmd_InteractWithItemObject(NetworkIdentity _playerID, NetworkIdentity _itemObjNetdID)
+    private void Cmd_InteractWithItemObject(NetworkIdentity _playerID, NetworkIdentity _itemObjNetID)
     {
         // ====== Error check - 
         // ====== If the found item object has not network ID, ignore the following code. ======
-        if (_itemObjNetdID == null) { return; }
+        if (_itemObjNetID == null) { return; }
 
         // ====== Get the found itemObject. ======
-        ItemObject _itemObj = _itemObjNetdID.GetComponent<ItemObject>();
+        ItemObject _itemObj = _itemObjNetID.GetComponent<ItemObject>();
 
         // ====== If the item object is not within the player's reach, ignore the following code. ======
         if (!Is_WithinInteractReach(_itemObj)) { return; }
