@@ -202,8 +202,8 @@ public class PlayerVisual : NetworkBehaviour
             {
                 if (_pEquip._equips[i]._scriptableEquip._isArmor)
                 {
-                    ScriptableArmor _formAmor = (ScriptableArmor)_pEquip._equips[i]._scriptableEquip;
-                    _raceModelED.Apply_ArmorDisplay(_formAmor);
+                    ScriptableArmor _formArmor = (ScriptableArmor)_pEquip._equips[i]._scriptableEquip;
+                    _raceModelED.Apply_ArmorDisplay(_formArmor);
                 }
 
                 if (_pEquip._equips[i]._scriptableEquip.GetType() == typeof(ScriptableWeapon))
