@@ -44,7 +44,7 @@ public class DungeonKey : NetworkBehaviour
     {
         if (_isPickedUp) { return; }
 
-        _interactTrigger._lastNetID.gameObject.GetComponent<PlayerDungeoneering>().Recieve_DungeonKey(_keyType);
+        _interactTrigger._lastNetID.gameObject.GetComponent<PlayerDungeoneering>().Receive_DungeonKey(_keyType);
         Network_isPickedUp = true;
 
 

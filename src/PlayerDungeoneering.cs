@@ -20,7 +20,7 @@ public class PlayerDungeoneering: NetworkBehaviour
     }
 
     [ServerCallback]
-    public void Recieve_DungeonKey(DungeonKey_Type _key)
+    public void Receive_DungeonKey(DungeonKey_Type _key)
     {
         _cB.Target_RecieveMessage($"You recieved a {_key} Key.");
 
