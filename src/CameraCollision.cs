@@ -26,10 +26,10 @@ public class CameraCollision : MonoBehaviour
 
     public bool Handle_DetectGroundLayer()
     {
-        LayerMask ignoreLayer = LayerMask.GetMask("Ground");
+        LayerMask groundLayer = LayerMask.GetMask("Ground");
         Vector3 desiredCameraPos = transform.parent.TransformPoint(dollyDir * maxDistance);
 
-        if(Physics.Linecast(transform.parent.position, desiredCameraPos, out hit, ignoreLayer, QueryTriggerInteraction.Ignore))
+        if(Physics.Linecast(transform.parent.position, desiredCameraPos, out hit, groundLayer, QueryTriggerInteraction.Ignore))
         {
             return true;
         }
