@@ -69,12 +69,12 @@ public class LerpPosition : MonoBehaviour
     {
         if (_collectChildPoints == false) { _CurrentIndex = _startingIndex; return; }
 
-        Transform[] _transfomIndex = GetComponentsInChildren<Transform>();
-        for(int i = 0; i < _transfomIndex.Length; i++)
+        Transform[] _transformIndex = GetComponentsInChildren<Transform>();
+        for(int i = 0; i < _transformIndex.Length; i++)
         {
-            if(_transfomIndex[i] != transform)
+            if(_transformIndex[i] != transform)
             {
-                _positionIndex.Add(_transfomIndex[i]);
+                _positionIndex.Add(_transformIndex[i]);
             }
         }
 
@@ -171,11 +171,11 @@ public class LerpPosition : MonoBehaviour
     private void OnDrawGizmos()
     {
         Gizmos.color = Color.magenta;
-        Transform[] _transfomIndex = GetComponentsInChildren<Transform>();
+        Transform[] _transformIndex = GetComponentsInChildren<Transform>();
 
-        for (int i = 0; i < _transfomIndex.Length; i++)
+        for (int i = 0; i < _transformIndex.Length; i++)
         {
-            Gizmos.matrix = _transfomIndex[i].localToWorldMatrix;
+            Gizmos.matrix = _transformIndex[i].localToWorldMatrix;
             Gizmos.DrawWireCube(Vector3.zero, Vector3.one);
         }
     }
