@@ -281,12 +281,12 @@ public class PlayerModelAnimManager : MonoBehaviour
         if (_raceModel._eyeConditionIsInfinite)
             return;
 
-        _raceModel.Set_EyeCondition((EyeCondition)(byte)_index, 1.25f);
+        _raceModel.Set_EyeCondition((EyeCondition)_index, 1.25f);
     }
     public void Init_MouthCondition(int _index) {
         if (_raceModel._mouthConditionIsInfinite)
             return;
 
-        _raceModel.Set_MouthCondition((MouthCondition)(byte)_index, 1.25f);
+        _raceModel.Set_MouthCondition((MouthCondition)_index, 1.25f);
     }
 }
