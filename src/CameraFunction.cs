@@ -170,9 +170,7 @@ public class CameraFunction : MonoBehaviour
     {
         if (!_CameraFollowObj) return;
 
-        Transform follTransform = _CameraFollowObj;
-
-        transform.position = Vector3.Lerp(transform.position, follTransform.position + positionAdjust, step * Time.deltaTime);
+        transform.position = Vector3.Lerp(transform.position, _CameraFollowObj.position + positionAdjust, step * Time.deltaTime);
     }
     #endregion
 }
