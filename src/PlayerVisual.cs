@@ -78,8 +78,7 @@ public class PlayerVisual : NetworkBehaviour
         ScriptablePlayerRace _findRace = GameManager._current.LocateRace(_playerAppearanceStruct._setRaceTag);
         if (_findRace)
         {
-            GameObject _rModel = Instantiate(_findRace._raceModel);
-            _raceModelObject = _rModel;
+            _raceModelObject = Instantiate(_findRace._raceModel);
             _raceModelObject.transform.SetParent(_raceModelContainer);
             _raceModelRenderMod = _raceModelObject.GetComponentInChildren<RenderModify>();
             _visualAnimator = _raceModelObject.GetComponentInChildren<Animator>();
@@ -180,14 +179,13 @@ public class PlayerVisual : NetworkBehaviour
         _playerRaceModel._SetEyeIndex = _playerAppearanceStruct._eyeID;
         _playerRaceModel._SetMouthIndex = _playerAppearanceStruct._mouthID;
         _playerRaceModel._SetTailIndex = _playerAppearanceStruct._tailID;
-        ColorAdjustShader_Profile _playerColorProfile = new ColorAdjustShader_Profile
+        _playerRaceModel._setSkinColorProfile = new ColorAdjustShader_Profile
         {
             _hue = _playerAppearanceStruct._bodyColorHue,
             _brightness = _playerAppearanceStruct._bodyColorBrightness,
             _contrast = _playerAppearanceStruct._bodyColorContrast,
             _saturation = _playerAppearanceStruct._bodyColorSaturation,
         };
-        _playerRaceModel._setSkinColorProfile = _playerColorProfile;
         _playerRaceModel._setHairStyleHue = _playerAppearanceStruct._hairStyleHue;
         _playerRaceModel._setMiscHue = _playerAppearanceStruct._miscHue;
         _raceModelED._helmDyeIndex = _playerAppearanceStruct._helmDyeIndex;
