@@ -27,7 +27,6 @@ public class ItemDropEntity : NetworkBehaviour
     IEnumerator Init_CoinRate(int _rate)
     {
         if (!NetworkServer.active) { yield break; }
-        ItemDrop[] _noIDTags = new ItemDrop[0];
         _currentCoinRate = _rate;
         yield return new WaitForSeconds(0.40f);
         do
