@@ -126,8 +126,7 @@ public class ItemObjectVisual : NetworkBehaviour
     {
         if (!NetworkClient.active) return;
 
-        bool toggle = _itemObject._currencyDropAmount > 0;
-        if (toggle)
+        if (_itemObject._currencyDropAmount > 0)
         {
             HandleCurrencyObjectVisual();
         }
