@@ -142,10 +142,10 @@ public class ItemObjectVisual : NetworkBehaviour
         if (!NetworkClient.active) return;
 
         _equipMeshVisualContainer.SetActive(true);
-        var foundItem = _itemObject._foundItem.GetType();
+        var foundItemType = _itemObject._foundItem.GetType();
 
         // Chest
-        if (foundItem == typeof(ScriptableChestpiece))
+        if (foundItemType == typeof(ScriptableChestpiece))
         {
             var chest = (ScriptableChestpiece)_itemObject._foundItem;
             if (chest._textureArms)
@@ -179,7 +179,7 @@ public class ItemObjectVisual : NetworkBehaviour
         }
 
         // Leggings
-        if (foundItem == typeof(ScriptableLeggings))
+        if (foundItemType == typeof(ScriptableLeggings))
         {
             var leggings = (ScriptableLeggings)_itemObject._foundItem;
             if (!leggings._textureUpperLegOnly)
@@ -201,7 +201,7 @@ public class ItemObjectVisual : NetworkBehaviour
         }
 
         // Weapon
-        if (foundItem == typeof(ScriptableWeapon))
+        if (foundItemType == typeof(ScriptableWeapon))
         {
             var weapon = (ScriptableWeapon)_itemObject._foundItem;
 
