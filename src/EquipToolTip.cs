@@ -72,16 +72,16 @@ public class EquipToolTip : TooltipElement
             for (int a = 0; a < _equipAttributeRequirement.Length; a++)
             {
                 if (a >= _scriptEquip._attributeRequirements.Length) { _equipAttributeRequirement[a].text = string.Empty; continue; }
-                AttributeStruct _attribut = new AttributeStruct();
+                AttributeStruct _attribute = new AttributeStruct();
                 for(int b = 0; b < _playerStats._playerAttributes.Count; b++)
                 {
                     if(_playerStats._playerAttributes[b]._attributeName == _scriptEquip._attributeRequirements[a]._scriptAttribute._attributeName)
                     {
-                        _attribut = _playerStats._playerAttributes[b];
+                        _attribute = _playerStats._playerAttributes[b];
                     }
                 }
 
-                if(_scriptEquip._attributeRequirements[a]._requiredAttributePoints > _attribut._attributeValue)
+                if(_scriptEquip._attributeRequirements[a]._requiredAttributePoints > _attribute._attributeValue)
                 {
                     _equipAttributeRequirement[a].text = "<color=red>" + _scriptEquip._attributeRequirements[a]._requiredAttributePoints + " " + _scriptEquip._attributeRequirements[a]._scriptAttribute._attributeName + "</color> \n";
                 }
