@@ -252,13 +252,13 @@ public class PlayerEquipment : NetworkBehaviour
         }
         if(_scriptableItems[_index].GetType() == typeof(ScriptableShield))
         {
-            ScriptableShield _newWeapon = (ScriptableShield)_scriptableItems[_index];
+            ScriptableShield _newShield = (ScriptableShield)_scriptableItems[_index];
 
             _setEquipSlot = _shieldSlot;
 
             Try_UnEquipPrevious(_index);
 
-            _setEquipSlot._scriptableEquip = _newWeapon;
+            _setEquipSlot._scriptableEquip = _newShield;
         }
 
         if(_scriptableItems[_index]._isArmor)
