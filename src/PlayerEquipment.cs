@@ -129,11 +129,11 @@ public class PlayerEquipment : NetworkBehaviour
 
                 if(_equips[i]._scriptableEquip._isArmor)
                 {
-                    ScriptableArmor _newArmor = (ScriptableArmor)_equips[i]._scriptableEquip;
+                    ScriptableArmor _removedArmor = (ScriptableArmor)_equips[i]._scriptableEquip;
 
                     if(_pVisual._playerRaceModel)
                     {
-                        _pVisual._raceModelED.Remove_ArmorDisplay(_newArmor);
+                        _pVisual._raceModelED.Remove_ArmorDisplay(_removedArmor);
                     }
                 }
                 else
