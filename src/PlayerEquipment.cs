@@ -140,9 +140,9 @@ public class PlayerEquipment : NetworkBehaviour
                 {
                     if(_equips[i]._equipTag == "Alt Weapon" && _pCombat._isUsingAltWeapon == true)
                     {
-                        ScriptableWeapon _newWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
+                        ScriptableWeapon _removedWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
 
-                        if(_newWeapon != null)
+                        if(_removedWeapon != null)
                         {
                             if(_pVisual._playerRaceModel)
                             {
@@ -152,9 +152,9 @@ public class PlayerEquipment : NetworkBehaviour
                     }
                     if(_equips[i]._equipTag == "Weapon" && _pCombat._isUsingAltWeapon == false)
                     {
-                        ScriptableWeapon _newWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
+                        ScriptableWeapon _removedWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
 
-                        if(_newWeapon != null)
+                        if(_removedWeapon != null)
                         {
                             if(_pVisual._playerRaceModel)
                             {
