@@ -70,7 +70,7 @@ public class EquipMenuCell : TabMenuCell
     }
     
     // UTILITY
-    public void Set_EquipListFilter (int _index) => _currentEquipListFilter = (EquipListFilter) (byte) _index;
+    public void Set_EquipListFilter (int _index) => _currentEquipListFilter = (EquipListFilter) _index;
     private int _reservedEquipID = 0;
 
     /* ---------------------------------------
