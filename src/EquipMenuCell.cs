@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /* ######################################################
 -----------------------------------------
   CLASS:  EquipMenuCell_EquipSlot
-  FILE:  CellManager.cs
+  FILE:  EquipMenuCell.cs
 -----------------------------------------
  - Data structure to handle the manipulation of an
   EquipMenuCell's equip slots.
@@ -22,7 +22,7 @@ public class EquipMenuCell_EquipSlot
 
 /* ---------------------------------------
   CLASS:  EquipMenuCell
-  FILE:  CellManager.cs
+  FILE:  EquipMenuCell.cs
 --------------------------------------- */
 
 public class EquipMenuCell : TabMenuCell
