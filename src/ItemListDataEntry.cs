@@ -203,7 +203,7 @@ public class ItemListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerEx
                     quickSlot.GetComponent<MenuElement>().transform.localScale = Vector2.one * 2.5f; // The 2.5 is 25% * 10;
                     quickSlot._setItemName = string.Empty;
                     quickSlot._setItemName = this._itemData._itemName;
-                    quickSlot._originParentIDLE = this;
+                    quickSlot._originItemListDataEntry = this;
                     Relocate_DataEntryToEmptySlot();
                 }
 

@@ -13,7 +13,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
     ScriptableItem _setScriptItem = null;
     PlayerInventory _pInventory;
 
-    public ItemListDataEntry _originParentIDLE = null;
+    public ItemListDataEntry _originItemListDataEntry = null;
 
     void Update()
     {
@@ -40,7 +40,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
 
             _quantityCounter.enabled = false;
 
-            _originParentIDLE = null;
+            _originItemListDataEntry = null;
         }
 
         else
@@ -76,7 +76,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
                     {
                         ItemListDataEntry _entry = (ItemListDataEntry)TabMenu._current._itemCell._listDataEntries[i];
 
-                        if (_entry == _originParentIDLE)
+                        if (_entry == _originItemListDataEntry)
                         {
                             _quantityFound = 1;
                             break;
@@ -84,7 +84,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
 
                         if (i >= TabMenu._current._itemCell._listDataEntries.Count)
                         {
-                            if (_entry != _originParentIDLE)
+                            if (_entry != _originItemListDataEntry)
                             {
                                 _quantityFound = 0;
                                 break;
@@ -200,7 +200,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
 
             if (_setScriptItem._isEquipmentItem == true)
             {
-                TabMenu._current._itemCell.PromptCmd_EquipItem(_originParentIDLE._dataID);
+                TabMenu._current._itemCell.PromptCmd_EquipItem(_originItemListDataEntry._dataID);
             }
         }
     }
