@@ -26,7 +26,7 @@ public partial class PlayerInventory : NetworkBehaviour
 
     //****************\\
     #region /// SERVERSIDE QUERIES \\\\\
-    //Add currency valueToModify to the held inventory currency amount if less than the maximum allowed
+    //Add currency value to the held inventory currency amount if less than the maximum allowed
     [ServerCallback]
     public void AddCurrency(int value)
     {
@@ -48,7 +48,7 @@ public partial class PlayerInventory : NetworkBehaviour
         }
     }
 
-    //Subtract currency valueToModify from held inventory currency amount if result is greater than 0
+    //Subtract currency value from held inventory currency amount if result is greater than 0
     [ServerCallback]
     public void SubtractCurrency(int value)
     {
