@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /* ######################################################
 -----------------------------------------
   CLASS:  EquipMenuCell_EquipSlot
-  FILE:  CellManager.cs
+  FILE:  EquipMenuCell.cs
 -----------------------------------------
  - Data structure to handle the manipulation of an
   EquipMenuCell's equip slots.
@@ -22,7 +22,7 @@ public class EquipMenuCell_EquipSlot
 
 /* ---------------------------------------
   CLASS:  EquipMenuCell
-  FILE:  CellManager.cs
+  FILE:  EquipMenuCell.cs
 --------------------------------------- */
 
 public class EquipMenuCell : TabMenuCell
@@ -70,7 +70,7 @@ public class EquipMenuCell : TabMenuCell
     }
     
     // UTILITY
-    public void Set_EquipListFilter (int _index) => _currentEquipListFilter = (EquipListFilter) (byte) _index;
+    public void Set_EquipListFilter (int _index) => _currentEquipListFilter = (EquipListFilter) _index;
     private int _reservedEquipID = 0;
 
     /* ---------------------------------------

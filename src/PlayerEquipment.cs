@@ -129,20 +129,20 @@ public class PlayerEquipment : NetworkBehaviour
 
                 if(_equips[i]._scriptableEquip._isArmor)
                 {
-                    ScriptableArmor _newArmor = (ScriptableArmor)_equips[i]._scriptableEquip;
+                    ScriptableArmor _removedArmor = (ScriptableArmor)_equips[i]._scriptableEquip;
 
                     if(_pVisual._playerRaceModel)
                     {
-                        _pVisual._raceModelED.Remove_ArmorDisplay(_newArmor);
+                        _pVisual._raceModelED.Remove_ArmorDisplay(_removedArmor);
                     }
                 }
                 else
                 {
                     if(_equips[i]._equipTag == "Alt Weapon" && _pCombat._isUsingAltWeapon == true)
                     {
-                        ScriptableWeapon _newWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
+                        ScriptableWeapon _removedWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
 
-                        if(_newWeapon != null)
+                        if(_removedWeapon != null)
                         {
                             if(_pVisual._playerRaceModel)
                             {
@@ -152,9 +152,9 @@ public class PlayerEquipment : NetworkBehaviour
                     }
                     if(_equips[i]._equipTag == "Weapon" && _pCombat._isUsingAltWeapon == false)
                     {
-                        ScriptableWeapon _newWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
+                        ScriptableWeapon _removedWeapon = (ScriptableWeapon)_equips[i]._scriptableEquip;
 
-                        if(_newWeapon != null)
+                        if(_removedWeapon != null)
                         {
                             if(_pVisual._playerRaceModel)
                             {
@@ -252,13 +252,13 @@ public class PlayerEquipment : NetworkBehaviour
         }
         if(_scriptableItems[_index].GetType() == typeof(ScriptableShield))
         {
-            ScriptableShield _newWeapon = (ScriptableShield)_scriptableItems[_index];
+            ScriptableShield _newShield = (ScriptableShield)_scriptableItems[_index];
 
             _setEquipSlot = _shieldSlot;
 
             Try_UnEquipPrevious(_index);
 
-            _setEquipSlot._scriptableEquip = _newWeapon;
+            _setEquipSlot._scriptableEquip = _newShield;
         }
 
         if(_scriptableItems[_index]._isArmor)
