@@ -56,7 +56,7 @@ public partial class PlayerCasting : NetworkBehaviour
     {
         // /*Setup Skill Loadout*/
         _syncSkills.Callback += OnSkillsUpdated;
-        for (int i = 0; i < _syncSkills.Count; i++) { OnSkillsUpdated(0, i, new SkillStruct(), _syncSkills[i]); }
+        for (int i = 0; i < _syncSkills.Count; i++) { OnSkillsUpdated(SyncList<SkillStruct>.Operation.OP_ADD, i, new SkillStruct(), _syncSkills[i]); }
     }
 
     void OnSkillsUpdated(SyncList<SkillStruct>.Operation _op, int _index, SkillStruct _oldSkill, SkillStruct _newSkill)
