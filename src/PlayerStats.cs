@@ -668,8 +668,8 @@ public partial class PlayerStats : NetworkBehaviour
 
     protected void UserCode_Rpc_LevelUpEffect()
     {
-        Player component = GetComponent<Player>();
-        if (!component._bufferingStatus)
+        Player player = GetComponent<Player>();
+        if (!player._bufferingStatus)
         {
             _pVisual._levelupEffect.gameObject.SetActive(value: true);
             _pVisual._levelupEffect.gameObject.GetComponentInChildren<LerpScale>().gameObject.transform.localScale = new Vector3(0f, 1f, 1f);
