@@ -113,7 +113,7 @@ public partial class PlayerStats : NetworkBehaviour
         }
 
         // Variable Declarations
-        int maxAttributePoints = GameManager._current._statLogics._attributePointsEachLevel;
+        int attributePointsEachLevel = GameManager._current._statLogics._attributePointsEachLevel;
         int maxSkillPoints = GameManager._current._statLogics._skillPointsEachLevel;
 
 
@@ -121,9 +121,9 @@ public partial class PlayerStats : NetworkBehaviour
         if (_currentExp <= 0)
             Network_currentExp = 0;
 
-        if (_currentAttributePoints > _currentLevel * maxAttributePoints)
+        if (_currentAttributePoints > _currentLevel * attributePointsEachLevel)
         {
-            Network_currentAttributePoints = _currentLevel * maxAttributePoints;
+            Network_currentAttributePoints = _currentLevel * attributePointsEachLevel;
         }
         if (_currentSkillPoints > _currentLevel * maxSkillPoints)
         {
