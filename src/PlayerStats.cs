@@ -114,7 +114,7 @@ public partial class PlayerStats : NetworkBehaviour
 
         // Variable Declarations
         int attributePointsEachLevel = GameManager._current._statLogics._attributePointsEachLevel;
-        int maxSkillPoints = GameManager._current._statLogics._skillPointsEachLevel;
+        int skillPointsEachLevel = GameManager._current._statLogics._skillPointsEachLevel;
 
 
         // Constant Resets
@@ -125,9 +125,9 @@ public partial class PlayerStats : NetworkBehaviour
         {
             Network_currentAttributePoints = _currentLevel * attributePointsEachLevel;
         }
-        if (_currentSkillPoints > _currentLevel * maxSkillPoints)
+        if (_currentSkillPoints > _currentLevel * skillPointsEachLevel)
         {
-            Network_currentSkillPoints = _currentLevel * maxSkillPoints;
+            Network_currentSkillPoints = _currentLevel * skillPointsEachLevel;
         }
         if (_currentAttributePoints < 0)
         {
