@@ -109,11 +109,11 @@ public class ActionBarManager : MonoBehaviour
         {
             if (_pCast._skillLoadoutSlots[i]._scriptSkill != null)
             {
-                int _ranks = _pCast._skillLoadoutSlots[i]._skillStruct._rank - 1;
+                int _rankIndex = _pCast._skillLoadoutSlots[i]._skillStruct._rank - 1;
 
-                _actionSlotManaCounters[i].text = string.Format("{0}", _pCast._skillLoadoutSlots[i]._scriptSkill._skillRanks[_ranks]._manaCost);
+                _actionSlotManaCounters[i].text = string.Format("{0}", _pCast._skillLoadoutSlots[i]._scriptSkill._skillRanks[_rankIndex]._manaCost);
 
-                if (_statusEntity._currentMana < _pCast._skillLoadoutSlots[i]._scriptSkill._skillRanks[_ranks]._manaCost)
+                if (_statusEntity._currentMana < _pCast._skillLoadoutSlots[i]._scriptSkill._skillRanks[_rankIndex]._manaCost)
                 {
                     _actionSlotManaCounters[i].color = Color.red;
                 }
