@@ -51,13 +51,13 @@ public class SkillToolTip : TooltipElement
         _toolTipSubName.text = "[Rank " + _skillStruct._rank + " / " + _scriptSkill._skillRanks.Length + "]";
 
         //Base Stats
-        int _outputStats = 0;
-        if (_skillStruct._rank > 0) _outputStats = _skillStruct._rank - 1;
+        int _rankIndex = 0;
+        if (_skillStruct._rank > 0) _rankIndex = _skillStruct._rank - 1;
 
-        _manaCost.text = _scriptSkill._skillRanks[_outputStats]._manaCost + " Mana";
-        if (_scriptSkill._skillRanks[_outputStats]._castTime <= 0) _castTime.text = "Instant Cast";
-        else _castTime.text = _scriptSkill._skillRanks[_outputStats]._castTime + " sec Cast";
-        _coolDown.text = _scriptSkill._skillRanks[_outputStats]._coolDown + " sec Cooldown";
+        _manaCost.text = _scriptSkill._skillRanks[_rankIndex]._manaCost + " Mana";
+        if (_scriptSkill._skillRanks[_rankIndex]._castTime <= 0) _castTime.text = "Instant Cast";
+        else _castTime.text = _scriptSkill._skillRanks[_rankIndex]._castTime + " sec Cast";
+        _coolDown.text = _scriptSkill._skillRanks[_rankIndex]._coolDown + " sec Cooldown";
 
         //Description
         if (!string.IsNullOrEmpty(_scriptSkill._skillDescription))
