@@ -97,12 +97,12 @@ public class StatsMenuCell : TabMenuCell
             _statsCell_defenseCounter.text = string.Format("{0}", totalStatStruct._defense);
         }
 
-        float evasionInt = totalStatStruct._evasionChance;
-        evasionInt = Mathf.Round(evasionInt * 10) * 0.1f;
+        float evasionChance = totalStatStruct._evasionChance;
+        evasionChance = Mathf.Round(evasionChance * 10) * 0.1f;
         float critInt = totalStatStruct._critChance;
         critInt = Mathf.Round(critInt * 10) * 0.1f;
 
-        _statsCell_evasionCounter.text = string.Format("{0}%", evasionInt);
+        _statsCell_evasionCounter.text = string.Format("{0}%", evasionChance);
         _statsCell_critCounter.text = string.Format("{0}%", critInt);
 
         // ... holding while distributing attributes
