@@ -99,11 +99,11 @@ public class StatsMenuCell : TabMenuCell
 
         float evasionChance = totalStatStruct._evasionChance;
         evasionChance = Mathf.Round(evasionChance * 10) * 0.1f;
-        float critInt = totalStatStruct._critChance;
-        critInt = Mathf.Round(critInt * 10) * 0.1f;
+        float critChance = totalStatStruct._critChance;
+        critChance = Mathf.Round(critChance * 10) * 0.1f;
 
         _statsCell_evasionCounter.text = string.Format("{0}%", evasionChance);
-        _statsCell_critCounter.text = string.Format("{0}%", critInt);
+        _statsCell_critCounter.text = string.Format("{0}%", critChance);
 
         // ... holding while distributing attributes
         if (_phantomAtbPoints <= 0)
