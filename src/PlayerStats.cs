@@ -642,13 +642,13 @@ public partial class PlayerStats : NetworkBehaviour
                 continue;
             }
             ScriptableStatAttribute scriptableStatAttribute = statAttributes[i];
-            AttributeStruct item = new AttributeStruct
+            AttributeStruct attributeStruct = new AttributeStruct
             {
                 _attributeName = scriptableStatAttribute._attributeName,
                 _attributeID = i,
                 _attributeValue = _attributeValues[i]
             };
-            _syncAttributes[i] = item;
+            _syncAttributes[i] = attributeStruct;
             Network_currentAttributePoints -= spent;
         }
         Apply_StatCalculations();
