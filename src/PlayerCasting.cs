@@ -399,9 +399,9 @@ public partial class PlayerCasting : NetworkBehaviour
 
         if (_initCastInterruptInput) { return; }
         InputControlManager _inputConMan = InputControlManager.current;
-        bool _castinterruptInput = (Input.GetKeyDown(_inputConMan.attack) || Input.GetKeyDown(_inputConMan.dash) || Input.GetKeyDown(_inputConMan.interact)) && !_player._inUI;
+        bool _castInterruptInput = (Input.GetKeyDown(_inputConMan.attack) || Input.GetKeyDown(_inputConMan.dash) || Input.GetKeyDown(_inputConMan.interact)) && !_player._inUI;
         
-        if (_inputConMan.axisType == AnalogAxisType.Axis_Mouse & _castinterruptInput)
+        if (_inputConMan.axisType == AnalogAxisType.Axis_Mouse & _castInterruptInput)
         {
             Cmd_InitCastInterrupt();
             _initCastInterruptInput = true;
