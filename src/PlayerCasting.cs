@@ -56,7 +56,7 @@ public partial class PlayerCasting : NetworkBehaviour
     {
         // /*Setup Skill Loadout*/
         _syncSkills.Callback += OnSkillsUpdated;
-        for (int i = 0; i < _syncSkills.Count; i++) { OnSkillsUpdated(0, i, new SkillStruct(), _syncSkills[i]); }
+        for (int i = 0; i < _syncSkills.Count; i++) { OnSkillsUpdated(SyncList<SkillStruct>.Operation.OP_ADD, i, new SkillStruct(), _syncSkills[i]); }
     }
 
     void OnSkillsUpdated(SyncList<SkillStruct>.Operation _op, int _index, SkillStruct _oldSkill, SkillStruct _newSkill)
@@ -399,9 +399,9 @@ public partial class PlayerCasting : NetworkBehaviour
 
         if (_initCastInterruptInput) { return; }
         InputControlManager _inputConMan = InputControlManager.current;
-        bool _castinterruptInput = (Input.GetKeyDown(_inputConMan.attack) || Input.GetKeyDown(_inputConMan.dash) || Input.GetKeyDown(_inputConMan.interact)) && !_player._inUI;
+        bool _castInterruptInput = (Input.GetKeyDown(_inputConMan.attack) || Input.GetKeyDown(_inputConMan.dash) || Input.GetKeyDown(_inputConMan.interact)) && !_player._inUI;
         
-        if (_inputConMan.axisType == AnalogAxisType.Axis_Mouse & _castinterruptInput)
+        if (_inputConMan.axisType == AnalogAxisType.Axis_Mouse & _castInterruptInput)
         {
             Cmd_InitCastInterrupt();
             _initCastInterruptInput = true;

@@ -113,21 +113,21 @@ public partial class PlayerStats : NetworkBehaviour
         }
 
         // Variable Declarations
-        int maxAttributePoints = GameManager._current._statLogics._attributePointsEachLevel;
-        int maxSkillPoints = GameManager._current._statLogics._skillPointsEachLevel;
+        int attributePointsEachLevel = GameManager._current._statLogics._attributePointsEachLevel;
+        int skillPointsEachLevel = GameManager._current._statLogics._skillPointsEachLevel;
 
 
         // Constant Resets
         if (_currentExp <= 0)
             Network_currentExp = 0;
 
-        if (_currentAttributePoints > _currentLevel * maxAttributePoints)
+        if (_currentAttributePoints > _currentLevel * attributePointsEachLevel)
         {
-            Network_currentAttributePoints = _currentLevel * maxAttributePoints;
+            Network_currentAttributePoints = _currentLevel * attributePointsEachLevel;
         }
-        if (_currentSkillPoints > _currentLevel * maxSkillPoints)
+        if (_currentSkillPoints > _currentLevel * skillPointsEachLevel)
         {
-            Network_currentSkillPoints = _currentLevel * maxSkillPoints;
+            Network_currentSkillPoints = _currentLevel * skillPointsEachLevel;
         }
         if (_currentAttributePoints < 0)
         {
@@ -642,13 +642,13 @@ public partial class PlayerStats : NetworkBehaviour
                 continue;
             }
             ScriptableStatAttribute scriptableStatAttribute = statAttributes[i];
-            AttributeStruct item = new AttributeStruct
+            AttributeStruct attributeStruct = new AttributeStruct
             {
                 _attributeName = scriptableStatAttribute._attributeName,
                 _attributeID = i,
                 _attributeValue = _attributeValues[i]
             };
-            _syncAttributes[i] = item;
+            _syncAttributes[i] = attributeStruct;
             Network_currentAttributePoints -= spent;
         }
         Apply_StatCalculations();
@@ -668,8 +668,8 @@ public partial class PlayerStats : NetworkBehaviour
 
     protected void UserCode_Rpc_LevelUpEffect()
     {
-        Player component = GetComponent<Player>();
-        if (!component._bufferingStatus)
+        Player player = GetComponent<Player>();
+        if (!player._bufferingStatus)
         {
             _pVisual._levelupEffect.gameObject.SetActive(value: true);
             _pVisual._levelupEffect.gameObject.GetComponentInChildren<LerpScale>().gameObject.transform.localScale = new Vector3(0f, 1f, 1f);
