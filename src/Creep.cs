@@ -461,7 +461,7 @@ public class Creep : NetworkBehaviour {
     public void BaseCreep_OnSpawn() {
         if (isServer) {
             if (_scriptCreep._specialCreepOverrides.Length != 0) {
-                Init_ChanceToSpecalizeCreep();
+                Init_ChanceToSpecializeCreep();
             }
             else {
                 _statusEntity._currentHealth = _creepStatStruct._maxHealth;
@@ -485,7 +485,7 @@ public class Creep : NetworkBehaviour {
     }
 
     [ServerCallback]
-    private void Init_ChanceToSpecalizeCreep() {
+    private void Init_ChanceToSpecializeCreep() {
         if(_suppressSpecialCreepOverride) {
             DefaultCreepInit();
             return;
