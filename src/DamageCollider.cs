@@ -21,7 +21,7 @@ public class DamageCollider : MonoBehaviour
     public DamageWeight _dmgWeight = DamageWeight.Medium;
     [Range(0f, 85.65f)] public float _damageForce = 0f;
     [SerializeField] private bool _applyDirectionalForce = false;
-    private PlayerStats _isParentPlayer = null;
+    private PlayerStats _parentPlayerStats = null;
     private Creep _isParentCreep = null;
     private PlayerStats _hitPlayer = null;
     private Creep _hitCreep = null;
@@ -113,7 +113,7 @@ public class DamageCollider : MonoBehaviour
     {
         if (_obj.transform.root.TryGetComponent(out PlayerStats _player))
         {
-            _isParentPlayer = _player;
+            _parentPlayerStats = _player;
         }
 
         if (_obj.TryGetComponent(out CreepBehavior _behavior))
@@ -190,9 +190,9 @@ public class DamageCollider : MonoBehaviour
         float _eva = 0f;
         float _crt = 0f;
 
-        if (_isParentPlayer)
+        if (_parentPlayerStats)
         {
-            _crt = _isParentPlayer._statStruct._critChance;
+            _crt = _parentPlayerStats._statStruct._critChance;
         }
 
         if (_isParentCreep)
@@ -215,7 +215,7 @@ public class DamageCollider : MonoBehaviour
                 }
             }
 
-            if(_isParentPlayer != null)
+            if(_parentPlayerStats != null)
             {
 
                 Player _pl = _stats.GetComponent<Player>();
@@ -300,20 +300,20 @@ public class DamageCollider : MonoBehaviour
             float _appliedCrit = 0;
 
             // establish parent where necessary for attack calculations
-            if (_isParentPlayer)
+            if (_parentPlayerStats)
             {
                 if (_dmgType == DamageType.Melee)
                 {
-                    _appliedAttack = _isParentPlayer._statStruct._attack; 
-                    _appliedCrit = _isParentPlayer._statStruct._criticalAttackBonus;
+                    _appliedAttack = _parentPlayerStats._statStruct._attack; 
+                    _appliedCrit = _parentPlayerStats._statStruct._criticalAttackBonus;
                 }
                 if (_dmgType == DamageType.Ranged) { 
-                    _appliedAttack = _isParentPlayer._statStruct._rangedAttack;
-                    _appliedCrit = _isParentPlayer._statStruct._criticalRangedAttackBonus;
+                    _appliedAttack = _parentPlayerStats._statStruct._rangedAttack;
+                    _appliedCrit = _parentPlayerStats._statStruct._criticalRangedAttackBonus;
                 }
                 if (_dmgType == DamageType.Magic) { 
-                    _appliedAttack = _isParentPlayer._statStruct._magicAttack;
-                    _appliedCrit = _isParentPlayer._statStruct._criticalMagicAttackBonus;
+                    _appliedAttack = _parentPlayerStats._statStruct._magicAttack;
+                    _appliedCrit = _parentPlayerStats._statStruct._criticalMagicAttackBonus;
                 }
             }
 
@@ -326,7 +326,7 @@ public class DamageCollider : MonoBehaviour
             if (_passedLevel > 0)
             {
                 // establish parent where necessary for attack calculations
-                if (_isParentPlayer) { _levelDif = _passedLevel - _isParentPlayer._currentLevel; }
+                if (_parentPlayerStats) { _levelDif = _passedLevel - _parentPlayerStats._currentLevel; }
                 if (_isParentCreep) { _levelDif = _passedLevel - _isParentCreep._creepLevel; }
                 if(!(_levelDif > 0)) { _levelDif = 1; }
 
@@ -417,9 +417,9 @@ public class DamageCollider : MonoBehaviour
                 _damageForce = _isParentCreep._scriptCreep._damageForce;
             }
         }
-        if (_isParentPlayer)
+        if (_parentPlayerStats)
         {
-            _parentId = _isParentPlayer.GetComponent<NetworkIdentity>();
+            _parentId = _parentPlayerStats.GetComponent<NetworkIdentity>();
         }
 
         DamageStruct _passedDamageStruct = new DamageStruct()
@@ -436,9 +436,9 @@ public class DamageCollider : MonoBehaviour
 
         if (_hitCreep)
         {
-            if (_hitCreep._playerTagged == null && _isParentPlayer != null && !_hitCreep._isDeAggroed)
+            if (_hitCreep._playerTagged == null && _parentPlayerStats != null && !_hitCreep._isDeAggroed)
             {
-                _hitCreep._playerTagged = _isParentPlayer.GetComponent<Player>();
+                _hitCreep._playerTagged = _parentPlayerStats.GetComponent<Player>();
                 _hitCreep = null;
             }
         }
