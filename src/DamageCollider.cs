@@ -22,7 +22,7 @@ public class DamageCollider : MonoBehaviour
     [Range(0f, 85.65f)] public float _damageForce = 0f;
     [SerializeField] private bool _applyDirectionalForce = false;
     private PlayerStats _parentPlayerStats = null;
-    private Creep _isParentCreep = null;
+    private Creep _parentCreep = null;
     private PlayerStats _hitPlayer = null;
     private Creep _hitCreep = null;
     public ScriptableCombatElement _combatElement = null;
@@ -118,7 +118,7 @@ public class DamageCollider : MonoBehaviour
 
         if (_obj.TryGetComponent(out CreepBehavior _behavior))
         {
-            _isParentCreep = _behavior._baseCreep;
+            _parentCreep = _behavior._baseCreep;
             _combatElement = _behavior._scriptCreep._combatElement;
         }
     }
@@ -195,9 +195,9 @@ public class DamageCollider : MonoBehaviour
             _crt = _parentPlayerStats._statStruct._critChance;
         }
 
-        if (_isParentCreep)
+        if (_parentCreep)
         {
-            _crt = _isParentCreep._creepStatStruct._critChance;
+            _crt = _parentCreep._creepStatStruct._critChance;
         }
 
         if (other.GetComponentInParent<PlayerStats>())
@@ -208,9 +208,9 @@ public class DamageCollider : MonoBehaviour
             _def = _stats._statStruct._defense;
             _eva = _stats._statStruct._evasionChance;
 
-            if(_isParentCreep != null)
+            if(_parentCreep != null)
             {
-                if (_isParentCreep._currentCreepCondition == CreepCondition.Dead || _isParentCreep._currentCreepCondition == CreepCondition.Spawning){
+                if (_parentCreep._currentCreepCondition == CreepCondition.Dead || _parentCreep._currentCreepCondition == CreepCondition.Spawning){
                     return;
                 }
             }
@@ -244,7 +244,7 @@ public class DamageCollider : MonoBehaviour
                 return;
             }
 
-            if (_isParentCreep) { return; }
+            if (_parentCreep) { return; }
         }
 
         // if has ability to take damage
@@ -319,7 +319,7 @@ public class DamageCollider : MonoBehaviour
 
 
             // establish parent where necessary for attack calculations
-            if (_isParentCreep) { _appliedAttack = _isParentCreep._creepStatStruct._attack; }
+            if (_parentCreep) { _appliedAttack = _parentCreep._creepStatStruct._attack; }
 
             // assert, do util for levels
             int _levelDif = 1;
@@ -327,7 +327,7 @@ public class DamageCollider : MonoBehaviour
             {
                 // establish parent where necessary for attack calculations
                 if (_parentPlayerStats) { _levelDif = _passedLevel - _parentPlayerStats._currentLevel; }
-                if (_isParentCreep) { _levelDif = _passedLevel - _isParentCreep._creepLevel; }
+                if (_parentCreep) { _levelDif = _passedLevel - _parentCreep._creepLevel; }
                 if(!(_levelDif > 0)) { _levelDif = 1; }
 
                 // scale the output evasion to the given dampen
@@ -405,16 +405,16 @@ public class DamageCollider : MonoBehaviour
         // apply the damage with all info gathered from the damage calculation process.
         NetworkIdentity _parentId = null;
 
-        if (_isParentCreep)
+        if (_parentCreep)
         {
-            _parentId = _isParentCreep.GetComponent<NetworkIdentity>();
-            if (_isParentCreep._isSpecialCreep)
+            _parentId = _parentCreep.GetComponent<NetworkIdentity>();
+            if (_parentCreep._isSpecialCreep)
             {
-                _damageForce = _isParentCreep._scriptCreep._specialCreepOverrides[_isParentCreep._specialCreepIndex]._specialCreepDamageForce;
+                _damageForce = _parentCreep._scriptCreep._specialCreepOverrides[_parentCreep._specialCreepIndex]._specialCreepDamageForce;
             }
             else
             {
-                _damageForce = _isParentCreep._scriptCreep._damageForce;
+                _damageForce = _parentCreep._scriptCreep._damageForce;
             }
         }
         if (_parentPlayerStats)
