@@ -153,10 +153,10 @@ public class DamageCollider : MonoBehaviour
 
     private void OnParticleCollision(GameObject other)
     {
-        int _cScalar = _particleSystem.GetCollisionEvents(other, _colEvents);
+        int _collisionEventCount = _particleSystem.GetCollisionEvents(other, _colEvents);
         int _eFirer = 0;
 
-        while(_eFirer < _cScalar)
+        while(_eFirer < _collisionEventCount)
         {
             _eFirer++;
         }
