@@ -154,11 +154,11 @@ public class DamageCollider : MonoBehaviour
     private void OnParticleCollision(GameObject other)
     {
         int _collisionEventCount = _particleSystem.GetCollisionEvents(other, _colEvents);
-        int _eFirer = 0;
+        int _eventIndex = 0;
 
-        while(_eFirer < _collisionEventCount)
+        while(_eventIndex < _collisionEventCount)
         {
-            _eFirer++;
+            _eventIndex++;
         }
 
         Init_DamageCollide(other);
