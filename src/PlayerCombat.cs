@@ -140,8 +140,8 @@ public class PlayerCombat : NetworkBehaviour {
 
             if (_staminaReductionRate >= 0.3f)
             {
-                StatusEntity _hitStatusEntity = GetComponent<StatusEntity>();
-                _hitStatusEntity.Network_currentStamina = _hitStatusEntity._currentStamina - 1;
+                StatusEntity _statusEntity = GetComponent<StatusEntity>();
+                _statusEntity.Network_currentStamina = _statusEntity._currentStamina - 1;
                 _staminaReductionRate = 0f;
             }
 
