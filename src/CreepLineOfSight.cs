@@ -125,12 +125,12 @@ public class CreepLineOfSight : MonoBehaviour
 
         if (_isInterested)
         {
-            Vector3 _poistionOfInterestDir = _pointOfInterestSpot - _baseCreep.transform.position;
-            _poistionOfInterestDir.y = 0f;
+            Vector3 _positionOfInterestDir = _pointOfInterestSpot - _baseCreep.transform.position;
+            _positionOfInterestDir.y = 0f;
 
             _baseCreep._pathFindCtrl._target = null;
             _baseCreep._pathFindCtrl.Disable_Pathfinding(0.65f);
-            _baseCreep.transform.rotation = Quaternion.Lerp(_baseCreep.transform.rotation, Quaternion.LookRotation(_poistionOfInterestDir), 9.5f * Time.deltaTime);
+            _baseCreep.transform.rotation = Quaternion.Lerp(_baseCreep.transform.rotation, Quaternion.LookRotation(_positionOfInterestDir), 9.5f * Time.deltaTime);
             _coneCollider.transform.localScale = Vector3.Lerp(_coneCollider.transform.localScale, new Vector3(1f, 1.25f, 1f), 3.5f * Time.deltaTime);
         }
     }
