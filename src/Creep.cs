@@ -624,7 +624,7 @@ public class Creep : NetworkBehaviour {
 
             _eliteProjectionCookie.enabled = false;
         } else {
-            _creepAnim.SetBool(_isMoving ? "_isMoving" : "_isMoving", _isMoving);
+            _creepAnim.SetBool("_isMoving", _isMoving);
             _creepObject.transform.SetPositionAndRotation(Vector3.Lerp(_creepObject.transform.position, transform.position, 20.5f * Time.deltaTime), transform.rotation);
             _creepObject.transform.SetParent(null);
 
