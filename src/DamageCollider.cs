@@ -374,7 +374,7 @@ public class DamageCollider : MonoBehaviour
 
                 if(_passedCritChance >= _calcCheck)
                 {
-                    int _dmgMod = (int)((float)(_appliedAttack + _appliedCrit));
+                    int _dmgMod = (int)(_appliedAttack + _appliedCrit);
                     _dmgCalc += _dmgMod;
 
                     print(_dmgCalc);
