@@ -156,8 +156,6 @@ public class CreepSpawner : NetworkBehaviour
 
         if (_physicsScene.Raycast(_randPoint, Vector3.down, out RaycastHit _hit, Mathf.Infinity, LayerMask.GetMask("Ground"), QueryTriggerInteraction.UseGlobal))
         {
-            ScriptableCreep _creepToUnpackFromCreep = _creepToSpawn;
-
             GameObject _spawnedCreepObject = Instantiate(AtlyssNetworkManager._current._networkObjectLibrary._creepObject);
             _spawnedCreepObject.transform.position = _hit.point + (Vector3.up * 3.65f);
             if (_setSpawnerRotationOnSpawn) { _spawnedCreepObject.transform.rotation = transform.rotation; }
@@ -167,8 +165,8 @@ public class CreepSpawner : NetworkBehaviour
 
             PathfindController _creepPathCtrl = _instantiatedCreep.GetComponent<PathfindController>();
 
-            _instantiatedCreep._scriptCreep = _creepToUnpackFromCreep;
-            _instantiatedCreep.Network_creepBaseName = _creepToUnpackFromCreep._creepName;
+            _instantiatedCreep._scriptCreep = _creepToSpawn;
+            _instantiatedCreep.Network_creepBaseName = _creepToSpawn._creepName;
             _instantiatedCreep._suppressSpecialCreepOverride = _suppressSpecialCreepOverride;
             _instantiatedCreep._suppressWandererBehavior = _suppressWandererBehavior;
             _instantiatedCreep._parentCreepSpawner = this;
