@@ -290,7 +290,7 @@ public class CreepSpawner : NetworkBehaviour
         if (_spawnedCreeps.Count < _creepCount)
         {
             int _timeBetween = Random.Range(_timeBetweenSpawns_floor, _timeBetweenSpawns_ceiling);
-            if (!IsInvoking(nameof(Init_SpawnCreep))) { Invoke(nameof(Init_SpawnCreep), (float)_timeBetween); }
+            if (!IsInvoking(nameof(Init_SpawnCreep))) { Invoke(nameof(Init_SpawnCreep), _timeBetween); }
         }
     }
 
