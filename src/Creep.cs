@@ -461,7 +461,7 @@ public class Creep : NetworkBehaviour {
     public void BaseCreep_OnSpawn() {
         if (isServer) {
             if (_scriptCreep._specialCreepOverrides.Length != 0) {
-                Init_ChanceToSpecalizeCreep();
+                Init_ChanceToSpecializeCreep();
             }
             else {
                 _statusEntity._currentHealth = _creepStatStruct._maxHealth;
@@ -485,7 +485,7 @@ public class Creep : NetworkBehaviour {
     }
 
     [ServerCallback]
-    private void Init_ChanceToSpecalizeCreep() {
+    private void Init_ChanceToSpecializeCreep() {
         if(_suppressSpecialCreepOverride) {
             DefaultCreepInit();
             return;
@@ -624,7 +624,7 @@ public class Creep : NetworkBehaviour {
 
             _eliteProjectionCookie.enabled = false;
         } else {
-            _creepAnim.SetBool(_isMoving ? "_isMoving" : "_isMoving", _isMoving);
+            _creepAnim.SetBool("_isMoving", _isMoving);
             _creepObject.transform.SetPositionAndRotation(Vector3.Lerp(_creepObject.transform.position, transform.position, 20.5f * Time.deltaTime), transform.rotation);
             _creepObject.transform.SetParent(null);
 

@@ -21,8 +21,8 @@ public class DamageCollider : MonoBehaviour
     public DamageWeight _dmgWeight = DamageWeight.Medium;
     [Range(0f, 85.65f)] public float _damageForce = 0f;
     [SerializeField] private bool _applyDirectionalForce = false;
-    private PlayerStats _isParentPlayer = null;
-    private Creep _isParentCreep = null;
+    private PlayerStats _parentPlayerStats = null;
+    private Creep _parentCreep = null;
     private PlayerStats _hitPlayer = null;
     private Creep _hitCreep = null;
     public ScriptableCombatElement _combatElement = null;
@@ -113,12 +113,12 @@ public class DamageCollider : MonoBehaviour
     {
         if (_obj.transform.root.TryGetComponent(out PlayerStats _player))
         {
-            _isParentPlayer = _player;
+            _parentPlayerStats = _player;
         }
 
         if (_obj.TryGetComponent(out CreepBehavior _behavior))
         {
-            _isParentCreep = _behavior._baseCreep;
+            _parentCreep = _behavior._baseCreep;
             _combatElement = _behavior._scriptCreep._combatElement;
         }
     }
@@ -153,12 +153,12 @@ public class DamageCollider : MonoBehaviour
 
     private void OnParticleCollision(GameObject other)
     {
-        int _cScalar = _particleSystem.GetCollisionEvents(other, _colEvents);
-        int _eFirer = 0;
+        int _collisionEventCount = _particleSystem.GetCollisionEvents(other, _colEvents);
+        int _eventIndex = 0;
 
-        while(_eFirer < _cScalar)
+        while(_eventIndex < _collisionEventCount)
         {
-            _eFirer++;
+            _eventIndex++;
         }
 
         Init_DamageCollide(other);
@@ -190,14 +190,14 @@ public class DamageCollider : MonoBehaviour
         float _eva = 0f;
         float _crt = 0f;
 
-        if (_isParentPlayer)
+        if (_parentPlayerStats)
         {
-            _crt = _isParentPlayer._statStruct._critChance;
+            _crt = _parentPlayerStats._statStruct._critChance;
         }
 
-        if (_isParentCreep)
+        if (_parentCreep)
         {
-            _crt = _isParentCreep._creepStatStruct._critChance;
+            _crt = _parentCreep._creepStatStruct._critChance;
         }
 
         if (other.GetComponentInParent<PlayerStats>())
@@ -208,14 +208,14 @@ public class DamageCollider : MonoBehaviour
             _def = _stats._statStruct._defense;
             _eva = _stats._statStruct._evasionChance;
 
-            if(_isParentCreep != null)
+            if(_parentCreep != null)
             {
-                if (_isParentCreep._currentCreepCondition == CreepCondition.Dead || _isParentCreep._currentCreepCondition == CreepCondition.Spawning){
+                if (_parentCreep._currentCreepCondition == CreepCondition.Dead || _parentCreep._currentCreepCondition == CreepCondition.Spawning){
                     return;
                 }
             }
 
-            if(_isParentPlayer != null)
+            if(_parentPlayerStats != null)
             {
 
                 Player _pl = _stats.GetComponent<Player>();
@@ -244,7 +244,7 @@ public class DamageCollider : MonoBehaviour
                 return;
             }
 
-            if (_isParentCreep) { return; }
+            if (_parentCreep) { return; }
         }
 
         // if has ability to take damage
@@ -300,34 +300,34 @@ public class DamageCollider : MonoBehaviour
             float _appliedCrit = 0;
 
             // establish parent where necessary for attack calculations
-            if (_isParentPlayer)
+            if (_parentPlayerStats)
             {
                 if (_dmgType == DamageType.Melee)
                 {
-                    _appliedAttack = _isParentPlayer._statStruct._attack; 
-                    _appliedCrit = _isParentPlayer._statStruct._criticalAttackBonus;
+                    _appliedAttack = _parentPlayerStats._statStruct._attack; 
+                    _appliedCrit = _parentPlayerStats._statStruct._criticalAttackBonus;
                 }
                 if (_dmgType == DamageType.Ranged) { 
-                    _appliedAttack = _isParentPlayer._statStruct._rangedAttack;
-                    _appliedCrit = _isParentPlayer._statStruct._criticalRangedAttackBonus;
+                    _appliedAttack = _parentPlayerStats._statStruct._rangedAttack;
+                    _appliedCrit = _parentPlayerStats._statStruct._criticalRangedAttackBonus;
                 }
                 if (_dmgType == DamageType.Magic) { 
-                    _appliedAttack = _isParentPlayer._statStruct._magicAttack;
-                    _appliedCrit = _isParentPlayer._statStruct._criticalMagicAttackBonus;
+                    _appliedAttack = _parentPlayerStats._statStruct._magicAttack;
+                    _appliedCrit = _parentPlayerStats._statStruct._criticalMagicAttackBonus;
                 }
             }
 
 
             // establish parent where necessary for attack calculations
-            if (_isParentCreep) { _appliedAttack = _isParentCreep._creepStatStruct._attack; }
+            if (_parentCreep) { _appliedAttack = _parentCreep._creepStatStruct._attack; }
 
             // assert, do util for levels
             int _levelDif = 1;
             if (_passedLevel > 0)
             {
                 // establish parent where necessary for attack calculations
-                if (_isParentPlayer) { _levelDif = _passedLevel - _isParentPlayer._currentLevel; }
-                if (_isParentCreep) { _levelDif = _passedLevel - _isParentCreep._creepLevel; }
+                if (_parentPlayerStats) { _levelDif = _passedLevel - _parentPlayerStats._currentLevel; }
+                if (_parentCreep) { _levelDif = _passedLevel - _parentCreep._creepLevel; }
                 if(!(_levelDif > 0)) { _levelDif = 1; }
 
                 // scale the output evasion to the given dampen
@@ -374,7 +374,7 @@ public class DamageCollider : MonoBehaviour
 
                 if(_passedCritChance >= _calcCheck)
                 {
-                    int _dmgMod = (int)((float)(_appliedAttack + _appliedCrit));
+                    int _dmgMod = (int)(_appliedAttack + _appliedCrit);
                     _dmgCalc += _dmgMod;
 
                     print(_dmgCalc);
@@ -405,21 +405,21 @@ public class DamageCollider : MonoBehaviour
         // apply the damage with all info gathered from the damage calculation process.
         NetworkIdentity _parentId = null;
 
-        if (_isParentCreep)
+        if (_parentCreep)
         {
-            _parentId = _isParentCreep.GetComponent<NetworkIdentity>();
-            if (_isParentCreep._isSpecialCreep)
+            _parentId = _parentCreep.GetComponent<NetworkIdentity>();
+            if (_parentCreep._isSpecialCreep)
             {
-                _damageForce = _isParentCreep._scriptCreep._specialCreepOverrides[_isParentCreep._specialCreepIndex]._specialCreepDamageForce;
+                _damageForce = _parentCreep._scriptCreep._specialCreepOverrides[_parentCreep._specialCreepIndex]._specialCreepDamageForce;
             }
             else
             {
-                _damageForce = _isParentCreep._scriptCreep._damageForce;
+                _damageForce = _parentCreep._scriptCreep._damageForce;
             }
         }
-        if (_isParentPlayer)
+        if (_parentPlayerStats)
         {
-            _parentId = _isParentPlayer.GetComponent<NetworkIdentity>();
+            _parentId = _parentPlayerStats.GetComponent<NetworkIdentity>();
         }
 
         DamageStruct _passedDamageStruct = new DamageStruct()
@@ -436,9 +436,9 @@ public class DamageCollider : MonoBehaviour
 
         if (_hitCreep)
         {
-            if (_hitCreep._playerTagged == null && _isParentPlayer != null && !_hitCreep._isDeAggroed)
+            if (_hitCreep._playerTagged == null && _parentPlayerStats != null && !_hitCreep._isDeAggroed)
             {
-                _hitCreep._playerTagged = _isParentPlayer.GetComponent<Player>();
+                _hitCreep._playerTagged = _parentPlayerStats.GetComponent<Player>();
                 _hitCreep = null;
             }
         }
