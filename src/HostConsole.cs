@@ -63,11 +63,11 @@ public class HostConsole : MonoBehaviour
 	private void Update()
 	{
 		this._nM = AtlyssNetworkManager._current;
-		if((!(bool)this._nM)) { return; }
+		if(!this._nM) { return; }
 //============================================================================//
 		this._hostConsoleCamera.enabled = (MainMenuManager._current._mainMenuCondition == (MainMenuCondition.ServerMenu));
-		this._consoleClearFieldButton.interactable = (!string.IsNullOrWhiteSpace((string)this._consoleTextField.text));
-		this._consoleAuditSaveButton.interactable = (!string.IsNullOrWhiteSpace((string)this._consoleTextField.text));
+		this._consoleClearFieldButton.interactable = (!string.IsNullOrWhiteSpace(this._consoleTextField.text));
+		this._consoleAuditSaveButton.interactable = (!string.IsNullOrWhiteSpace(this._consoleTextField.text));
 		this._focusedInInput = ((this._consoleInputField.isFocused) && (_isOpen));
 //============================================================================//
 	 	if(this._currentNetworkStatusTimer > 0.0f) { this._networkStatusGroup.alpha = 1.0f; this._currentNetworkStatusTimer -= Time.deltaTime; } else
@@ -95,7 +95,7 @@ public class HostConsole : MonoBehaviour
 		if(this._isOpen)
 		{
 			if(Input.GetKeyDown(KeyCode.Return))
-			{ if(!(bool)this._consoleInputField.isFocused){ this._consoleInputField.ActivateInputField(); } }
+			{ if(!this._consoleInputField.isFocused){ this._consoleInputField.ActivateInputField(); } }
 		} else { this._consoleInputField.text = string.Empty; }
 		if(this._nM._inServerMode)
 		{ this._hostConsoleElement.isEnabled = true; } else
@@ -140,7 +140,7 @@ public class HostConsole : MonoBehaviour
 	}
 	public void Save_AuditFile()
 	{
-		if(string.IsNullOrWhiteSpace((string)_consoleTextField.text)) { return; }
+		if(string.IsNullOrWhiteSpace(_consoleTextField.text)) { return; }
 		if(!Directory.Exists(_dataPath)) { Directory.CreateDirectory(_dataPath); }
 //============================================================================//
 		string _dataSet = $"AuditLog_[{ System.DateTime.Now.Month }-{ System.DateTime.Now.Day }-{ System.DateTime.Now.Hour }-{ System.DateTime.Now.Minute }].rtf";
@@ -153,7 +153,7 @@ public class HostConsole : MonoBehaviour
 	{
 		bool _failSend = (!Input.GetKeyDown(KeyCode.Return));
 		if(_failSend) { return; }
-		if(!string.IsNullOrWhiteSpace((string)_message))
+		if(!string.IsNullOrWhiteSpace(_message))
 		{
 			EventSystem.current.SetSelectedGameObject(null);
 			bool _checkedMsg = ((_message.Contains('<')) || (_message.Contains('>')));
@@ -231,7 +231,7 @@ public class HostConsole : MonoBehaviour
 //============================================================================//
 	public void Create_InstanceListEntry(NetworkIdentity _netId)
 	{
-		if(!(bool)_netId) { return; }
+		if(!_netId) { return; }
 		GameObject _newEntry = Instantiate(_instanceListDataEntryPrefab);
 		_newEntry.transform.SetParent(_instanceListContent);
 		_newEntry.transform.position = Vector3.zero; _newEntry.transform.localScale = Vector3.one;
