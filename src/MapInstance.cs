@@ -394,8 +394,8 @@ public class MapInstance : NetworkBehaviour
                     _hostCameraCollider = Instantiate(_environmentColliders[i].gameObject);
                     _hostCameraCollider.GetComponent<MeshRenderer>().enabled = false;
                     MeshCollider _hostCamMeshCollider
-                        = (MeshCollider)_hostCameraCollider.AddComponent<MeshCollider>();
-                    _hostCamMeshCollider = (MeshCollider)_mesh;
+                        = _hostCameraCollider.AddComponent<MeshCollider>();
+                    _hostCamMeshCollider = _mesh;
                 }
             }
             if (_environmentColliders[i].gameObject.TryGetComponent(out SphereCollider _sphere))
