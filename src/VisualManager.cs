@@ -32,7 +32,7 @@ public class VisualManager : MonoBehaviour
             tex.anisoLevel = 16;
             tex.filterMode = _filterMode;
         }
-        var ui_materials = Resources.FindObjectsOfTypeAll<Material>().ToList().Select(material => (Material) material)
+        var ui_materials = Resources.FindObjectsOfTypeAll<Material>().ToList()
             .Where(material =>
                 material.shader.name == "Unlit/ColorAdjust_Cutout" && material.mainTexture != null).Select(material => material.mainTexture);
         foreach (var tex in ui_materials)
@@ -41,7 +41,7 @@ public class VisualManager : MonoBehaviour
             tex.filterMode = _filterMode;
         }
         
-        var fx_materials = Resources.FindObjectsOfTypeAll<Material>().ToList().Select(material => (Material) material)
+        var fx_materials = Resources.FindObjectsOfTypeAll<Material>().ToList()
             .Where(material =>
                 material.shader.name == "Unlit/Transparent Cutout" && material.mainTexture != null).Select(material => material.mainTexture);
         foreach (var tex in fx_materials)
