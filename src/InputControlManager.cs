@@ -276,8 +276,8 @@ public class InputControlManager : MonoBehaviour
     KeyCode Get_KeyCode(string _input) => System.Enum.TryParse(_input, out KeyCode _key) ? _key : KeyCode.None;
     public void ChangeAxisType(int type)
     {
-        axisType = (AnalogAxisType)(byte)type;
-        InputProfile_SetDefaults((AnalogAxisType)(byte)type);
+        axisType = (AnalogAxisType)type;
+        InputProfile_SetDefaults((AnalogAxisType)type);
     }
 
     private void Update()
