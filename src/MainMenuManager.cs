@@ -68,7 +68,7 @@ public class MainMenuManager : MonoBehaviour
 
 	public void Set_MenuCondition(int _index)
 	{
-		_mainMenuCondition = (MainMenuCondition)(byte)_index;
+		_mainMenuCondition = (MainMenuCondition)_index;
 		_mainMenuCamera.enabled = _mainMenuCondition == MainMenuCondition.MainMenu;
 
 		_mainMenuParentObject.SetActive(_mainMenuCondition == MainMenuCondition.MainMenu);
@@ -78,7 +78,7 @@ public class MainMenuManager : MonoBehaviour
 		_characterSelectUIObject.SetActive(_mainMenuCondition == MainMenuCondition.CharacterSelect);
 		_characterCreationUIObject.SetActive(_mainMenuCondition == MainMenuCondition.CharacterCreation);
 
-		if ((byte)_index == 0)
+		if (_mainMenuCondition == MainMenuCondition.MainMenu)
 		{
 			RenderSettings.fog = this.enabled;
 			RenderSettings.fogDensity = _mainMenuFogDensity;
@@ -105,7 +105,7 @@ public class MainMenuManager : MonoBehaviour
 			_mainMenuSelectionBarObject.SetActive(false);
 		}
 
-		if ((byte)_index == 1)
+		if (_mainMenuCondition == MainMenuCondition.CharacterSelect)
 		{
 			RenderSettings.fog = this.enabled;
 			RenderSettings.fogDensity = _characterselectFogDensity;
@@ -118,7 +118,7 @@ public class MainMenuManager : MonoBehaviour
 			_characterSelectManager.Reset_CameraRotation();
 		}
 
-		if ((byte)_index == 2)
+		if (_mainMenuCondition == MainMenuCondition.CharacterCreation)
 		{
 			CharacterCreationManager i_createManager = GetComponent<CharacterCreationManager>();
 			i_createManager.SelectCustomizationTab(0);
@@ -158,7 +158,7 @@ public class MainMenuManager : MonoBehaviour
 		this._serverMotd3Input.text = i_data._motd_3;
 	}
 
-	public void Set_HostMode(int _value) => _networkInitCondition = (NetworkInitCondition)((byte)_value);
+	public void Set_HostMode(int _value) => _networkInitCondition = (NetworkInitCondition)_value;
 
 	public void Init_SingleplayerHost()
 	{
