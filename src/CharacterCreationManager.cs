@@ -676,6 +676,6 @@ public class CharacterCreationManager : MonoBehaviour {
 
         ClearCharacterNameInputField();
 
-        MainMenuManager._current.Set_MenuCondition(1);
+        MainMenuManager._current.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
     }
 }

@@ -301,7 +301,7 @@ public class CharacterSelectManager : MonoBehaviour
 		if (!NetworkClient.isConnected) { _isSendingCharacterFile = false; yield break; }
 		_loadCameraEffect = true;
 		yield return new WaitForSeconds(1.6f);
-		this._mainMenuManager.Set_MenuCondition(5);
+		this._mainMenuManager.Set_MenuCondition((int)MainMenuCondition.In_Game);
 		AtlyssNetworkManager._current._profileDataSender.Client_SendCharacterFileData();
 
 		yield return new WaitForSeconds(0.85f);
@@ -314,6 +314,6 @@ public class CharacterSelectManager : MonoBehaviour
 			AtlyssNetworkManager._current.StopHost();
 
 		NetworkClient.Disconnect();
-		this._mainMenuManager.Set_MenuCondition(0);
+		this._mainMenuManager.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 	}
 }

@@ -60,9 +60,9 @@ public class MainMenuManager : MonoBehaviour
 		_current = this;
 	}
 
-	private void Start() => Set_MenuCondition(0);
+	private void Start() => Set_MenuCondition((int)MainMenuCondition.MainMenu);
 
-	public void Reset_MainMenuConditions() => Set_MenuCondition(0);
+	public void Reset_MainMenuConditions() => Set_MenuCondition((int)MainMenuCondition.MainMenu);
 
 	public void Quit_Game() => Application.Quit();
 
@@ -183,7 +183,7 @@ public class MainMenuManager : MonoBehaviour
 		AtlyssNetworkManager._current._inSoloMode = false;
 		AtlyssNetworkManager._current._inServerMode = true;
 		AtlyssNetworkManager._current.StartServer();
-		Set_MenuCondition(3);
+		Set_MenuCondition((int)MainMenuCondition.ServerMenu);
 	}
 
 	public void Connect_ToServer()
@@ -226,7 +226,7 @@ public class MainMenuManager : MonoBehaviour
 		else
 		{
 			HostConsole._current.Init_NetworkStatusMessage("Connection to server failed. (" + _setAddress + ")");
-			this.Set_MenuCondition(0);
+			this.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 		}
 	}
 }
