@@ -82,7 +82,7 @@ public class AtlyssNetworkManager : NetworkManager
 		
 		Console.Clear();
 
-		HostConsole._current.New_InitalizeServerMessage();
+		HostConsole._current.New_InitializeServerMessage();
 		this._allowConsoleInput = true;
 	}
 
@@ -136,7 +136,7 @@ public class AtlyssNetworkManager : NetworkManager
 		base.OnStartServer();
 		this._profileDataSender.Init_RegisterProfileMessage();
 		
-		HostConsole._current.New_InitalizeServerMessage();
+		HostConsole._current.New_InitializeServerMessage();
 
 		if(!this._inSoloMode)
 		{

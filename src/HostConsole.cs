@@ -120,7 +120,7 @@ public class HostConsole : MonoBehaviour
 	}
 //============================================================================//
 	public void Clear_Log() => this._consoleTextField.text = string.Empty;
-	public void New_InitalizeServerMessage()
+	public void New_InitializeServerMessage()
 	{
 		this.New_LogMessage( $"Server ({ this._nM._serverName }) Initialized. Port: { this._nM.GetComponent<TelepathyTransport>().port }." );
 		this.New_LogMessage("Type '/help' for listing of console commands.");
