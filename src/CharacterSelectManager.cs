@@ -224,7 +224,7 @@ public class CharacterSelectManager : MonoBehaviour
 		this.Apply_CharacterSelectDisplay();
 	}
 
-	public void Initalize_CharacterFiles(CharacterFile[] _characterFiles)
+	public void Initialize_CharacterFiles(CharacterFile[] _characterFiles)
 	{
 		if (_characterFiles.Length < 1) return;
 		for (int i = 0; i < _characterFiles.Length; i++)

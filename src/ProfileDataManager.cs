@@ -45,7 +45,7 @@ public class ProfileDataManager : MonoBehaviour
 
         _characterFile = _characterFiles[_selectedFileIndex];
         _characterSelectManager.Clear_SelectEntries();
-        _characterSelectManager.Initalize_CharacterFiles(_characterFiles);
+        _characterSelectManager.Initialize_CharacterFiles(_characterFiles);
     }
 
     public void Set_FileIndex(int _index)
