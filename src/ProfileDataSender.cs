@@ -16,7 +16,7 @@ public class ProfileDataSender : MonoBehaviour
 
     public void Init_RegisterProfileMessage()
     {
-        NetworkServer.RegisterHandler<PlayerProfileDataMessage>(OnRecieve_PlayerProfileData, true);
+        NetworkServer.RegisterHandler<PlayerProfileDataMessage>(OnReceive_PlayerProfileData, true);
     }
 
     bool _isSendingData = false;
@@ -78,7 +78,7 @@ public class ProfileDataSender : MonoBehaviour
     #endregion
 
     #region Server Profile Assignment
-    void OnRecieve_PlayerProfileData(NetworkConnectionToClient _conn, PlayerProfileDataMessage _message)
+    void OnReceive_PlayerProfileData(NetworkConnectionToClient _conn, PlayerProfileDataMessage _message)
     {
         if (!string.IsNullOrEmpty(AtlyssNetworkManager._current._serverPassword)
             && _conn.address != "localhost")
