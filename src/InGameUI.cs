@@ -32,7 +32,7 @@ public class InGameUI : MonoBehaviour
 
     [Header("Player Info Cell")]
     [SerializeField] Text _text_mainPlayerNickname = null;
-    [SerializeField] Text _text_mainPayerClassInfo = null;
+    [SerializeField] Text _text_mainPlayerClassInfo = null;
     [SerializeField] TMP_ColorGradient[] _zoneTypeGradients;
 
     [Header("Player Stats Cell")]
@@ -180,7 +180,7 @@ public class InGameUI : MonoBehaviour
                 _s = $"Lv. {_pStats._currentLevel} {_pStats._baseClass._baseClassName}";
             }
 
-            _text_mainPayerClassInfo.text = _s;
+            _text_mainPlayerClassInfo.text = _s;
 
 
             #region Player Stats
@@ -281,7 +281,7 @@ public class InGameUI : MonoBehaviour
     void ResetParams_PlayerDisplay()
     {
         _text_mainPlayerNickname.text = "-";
-        _text_mainPayerClassInfo.text = "-";
+        _text_mainPlayerClassInfo.text = "-";
 
         _text_currentHealthCounter.text = "- / -";
         _text_currentManaCounter.text = "- / -";

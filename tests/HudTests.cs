@@ -25,7 +25,7 @@ public class HudTests
         StatusEntity status = player.GetComponent<StatusEntity>();
         StatStruct stats = player.GetComponent<PlayerStats>()._statStruct;
         Assert.Equal("Keeper", Text(hud, "_text_mainPlayerNickname"));
-        Assert.Equal("Lv. 1 Novice", Text(hud, "_text_mainPayerClassInfo"));
+        Assert.Equal("Lv. 1 Novice", Text(hud, "_text_mainPlayerClassInfo"));
         Assert.Equal($"{status._currentHealth}", Text(hud, "_text_currentHealthCounter"));
         Assert.Equal($"{stats._maxHealth}", Text(hud, "_text_maxHealthCounter"));
         Assert.Equal($"{stats._maxMana}", Text(hud, "_text_maxManaCounter"));

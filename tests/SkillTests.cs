@@ -124,7 +124,7 @@ public class SkillTests
         Assert.Equal("Novice", Text(TabMenu._current._statsCell, "_statsCell_baseClassTag"));
         LevelTo(player, 2);
         Assert.Equal("Fighter", ProfileDataManager._current._characterFiles[0]._statsProfile._baseClassID);
-        Assert.Equal("Lv. 2 Novice", Text(InGameUI._current, "_text_mainPayerClassInfo"));
+        Assert.Equal("Lv. 2 Novice", Text(InGameUI._current, "_text_mainPlayerClassInfo"));
         Assert.Empty(TestGame.Errors);
     }
 
