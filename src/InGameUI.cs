@@ -51,7 +51,7 @@ public class InGameUI : MonoBehaviour
     [Header("Buffs / Conditions Cell")]
     [SerializeField] GameObject _conditionIconPrefab = null;
     [SerializeField] Transform _conditionIconContent = null;
-    public List<ConditionListDataEntry> _conditionDataEntires = new List<ConditionListDataEntry>();
+    public List<ConditionListDataEntry> _conditionDataEntries = new List<ConditionListDataEntry>();
 
     [Header("Bag Stats Cell")]
     [SerializeField] Text _text_currencyCounter = null;
@@ -319,7 +319,7 @@ public class InGameUI : MonoBehaviour
         ConditionListDataEntry _c = _g.GetComponent<ConditionListDataEntry>();
         _c._conditionData = _conditionData;
 
-        _conditionDataEntires.Add(_c);
+        _conditionDataEntries.Add(_c);
     }
 
     #endregion

@@ -509,10 +509,10 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage
 
             if (isLocalPlayer)
             {
-                ConditionListDataEntry _entry = InGameUI._current._conditionDataEntires.Find(x => x._conditionData == _condition);
+                ConditionListDataEntry _entry = InGameUI._current._conditionDataEntries.Find(x => x._conditionData == _condition);
                 if (_entry)
                 {
-                    InGameUI._current._conditionDataEntires.Remove(_entry);
+                    InGameUI._current._conditionDataEntries.Remove(_entry);
                     Destroy(_entry.gameObject);
                 }
             }

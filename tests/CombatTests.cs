@@ -218,12 +218,12 @@ public class CombatTests
         TestGame.Frames(1);
         Assert.Equal(42, self._currentMana);
         Assert.Equal("Mend", Assert.Single(self._appliedConditions)._scriptableCondition._conditionName);
-        ConditionListDataEntry entry = Assert.Single(InGameUI._current._conditionDataEntires);
+        ConditionListDataEntry entry = Assert.Single(InGameUI._current._conditionDataEntries);
         TestGame.Seconds(1f);
         Assert.Equal("4", TestGame.Field<Text>(entry, "_conditionDurationCounter").text);
         Assert.True(TestGame.Until(() => self._currentHealth == 100, 4));
         Assert.True(TestGame.Until(() => self._appliedConditions.Count == 0, 4));
-        Assert.Empty(InGameUI._current._conditionDataEntires);
+        Assert.Empty(InGameUI._current._conditionDataEntries);
 
         PlayerStats stats = player.GetComponent<PlayerStats>();
         PlayerMove move = player.GetComponent<PlayerMove>();
@@ -231,7 +231,7 @@ public class CombatTests
         foreach (string name in new[] { "combatStatCondition_bulwark", "movementCondition_haste", "polymorphCondition_critter" })
             Resources.Load<ScriptableCondition>("_CONDITION/" + name).Apply_ConditionToEntity(self);
         TestGame.Frames(1);
-        Assert.Equal((4, speed + 8f, 3), (stats._bonusStatStruct._defense, move._movSpeed, InGameUI._current._conditionDataEntires.Count));
+        Assert.Equal((4, speed + 8f, 3), (stats._bonusStatStruct._defense, move._movSpeed, InGameUI._current._conditionDataEntries.Count));
         ScriptableCombatStatCondition guard = Condition("Guard", 10f, new StatStruct { _attack = 2 });
         guard._cancelOnHit = true;
         guard.Apply_ConditionToEntity(self);
