@@ -45,7 +45,7 @@ public class MainMenuManager : MonoBehaviour
 	[Space]
 	[SerializeField] private Color _characterSelectFogColor = Color.white;
 	[SerializeField] private Color _characterSelectAmbientColor = Color.white;
-	[SerializeField] private float _characterselectFogDensity = 0.025f;
+	[SerializeField] private float _characterSelectFogDensity = 0.025f;
 
 	public GameObject _inGameUIObject;
 	public GameObject _inGameMenuUIObject;
@@ -108,7 +108,7 @@ public class MainMenuManager : MonoBehaviour
 		if (_mainMenuCondition == MainMenuCondition.CharacterSelect)
 		{
 			RenderSettings.fog = this.enabled;
-			RenderSettings.fogDensity = _characterselectFogDensity;
+			RenderSettings.fogDensity = _characterSelectFogDensity;
 			RenderSettings.fogColor = _characterSelectFogColor;
 			RenderSettings.ambientMode = AmbientMode.Trilight;
 			RenderSettings.ambientSkyColor = _characterSelectAmbientColor;
