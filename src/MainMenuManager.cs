@@ -39,7 +39,7 @@ public class MainMenuManager : MonoBehaviour
 
 	[Header("Effects")]
 	[SerializeField] private Color _mainMenuFogColor = Color.white;
-	[SerializeField] private Color _mainmenuAmbientColor = Color.white;
+	[SerializeField] private Color _mainMenuAmbientColor = Color.white;
 	[SerializeField] private float _mainMenuFogDensity = 0.025f;
 
 	[Space]
@@ -84,7 +84,7 @@ public class MainMenuManager : MonoBehaviour
 			RenderSettings.fogDensity = _mainMenuFogDensity;
 			RenderSettings.fogColor = _mainMenuFogColor;
 			RenderSettings.ambientMode = AmbientMode.Trilight;
-			RenderSettings.ambientSkyColor = _mainmenuAmbientColor;
+			RenderSettings.ambientSkyColor = _mainMenuAmbientColor;
 
 			Cursor.lockState = CursorLockMode.None;
 			Cursor.visible = true;
