@@ -40,12 +40,12 @@ public class Portal : NetworkBehaviour, IInteractable
         if (!NetworkServer.active) return;
         if (!_isPortalOpen) return;
 
-        MapInstancingManager _mapInstance = AtlyssNetworkManager._current._mapInstanceManager;
+        MapInstancingManager _mapInstanceManager = AtlyssNetworkManager._current._mapInstanceManager;
         Player _player = _netID.GetComponent<Player>();
 
         if (_scenePortal._subScene != string.Empty)
         {
-            _mapInstance.Init_SendPeer_ToScene(_netID.connectionToClient, _player.gameObject.scene.path, _scenePortal._subScene, _scenePortal._spawnPointTag);
+            _mapInstanceManager.Init_SendPeer_ToScene(_netID.connectionToClient, _player.gameObject.scene.path, _scenePortal._subScene, _scenePortal._spawnPointTag);
             return;
         }
 
