@@ -346,12 +346,12 @@ public class ChatBehaviour : NetworkBehaviour
 			return;
         }
 
-		ScriptablePlayerRace saveData = 
+		ScriptablePlayerRace raceData = 
 		pVisual._playerRaceModel._scriptablePlayerRace;
 		
 		this._pVoiceASrc.pitch = pSound._voicePitch;
         this._pVoiceASrc.pitch = UnityEngine.Random.Range(this._pVoiceASrc.pitch - 0.059684F, this._pVoiceASrc.pitch + 0.059473F);
-        this._pVoiceASrc.PlayOneShot(saveData._chatVoiceClips[UnityEngine.Random.Range(0, saveData._chatVoiceClips.Length)]);
+        this._pVoiceASrc.PlayOneShot(raceData._chatVoiceClips[UnityEngine.Random.Range(0, raceData._chatVoiceClips.Length)]);
 
 		pVisual._playerRaceModel.Set_MouthCondition(MouthCondition.Open, 0.45F);
 	}
