@@ -446,9 +446,9 @@ public class ChatBehaviour : NetworkBehaviour
 		this._chatMessages.Add(_message);
 		this._chatText.text = string.Empty;
 
-		foreach (string text2 in this._chatMessages)
+		foreach (string text in this._chatMessages)
 		{
-			this._chatText.text = this._chatText.text + "\n" + text2;
+			this._chatText.text = this._chatText.text + "\n" + text;
 		}
 
 		this._chatboxTextGroup.alpha = 1f;
