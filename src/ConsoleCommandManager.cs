@@ -139,11 +139,11 @@ public class ConsoleCommandManager : MonoBehaviour
             {
                 if (_hostConsole._peerListEntries[i]._dataID == _valueOutput)
                 {
-                    string _output2 = _hostConsole._peerListEntries[i]._peerPlayer._nickname + " was kicked from the server.";
+                    string _kickMessage = _hostConsole._peerListEntries[i]._peerPlayer._nickname + " was kicked from the server.";
 
                     ServerMessage _message = new ServerMessage
                     {
-                        servMsg = _output2,
+                        servMsg = _kickMessage,
                     };
 
                     NetworkServer.SendToAll(_message, Channels.Reliable, false);
