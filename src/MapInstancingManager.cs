@@ -186,14 +186,14 @@ public class MapInstancingManager : MonoBehaviour
 
         if (_oldScene != string.Empty)
         {
-            SceneMessage _message2 = new SceneMessage
+            SceneMessage _unloadMessage = new SceneMessage
             {
                 sceneName = _oldScene,
                 sceneOperation = SceneOperation.UnloadAdditive
             };
 
-            _conn.Send(_message2);
-            _message2 = default;
+            _conn.Send(_unloadMessage);
+            _unloadMessage = default;
         }
 
         _player.Network_currentGameCondition = GameCondition.In_Game;
