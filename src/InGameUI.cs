@@ -109,19 +109,19 @@ public class InGameUI : MonoBehaviour
 
     void Update_FpsCounter()
     {
-        float _maxFPS;
+        float _fps;
 
-        _maxFPS = 1f / Time.unscaledDeltaTime;
-        _maxFPS = Mathf.RoundToInt(_maxFPS);
+        _fps = 1f / Time.unscaledDeltaTime;
+        _fps = Mathf.RoundToInt(_fps);
 
         if(NetworkClient.active == false)
         {
-            fpsCounter.text = $"FPS: {_maxFPS}";
+            fpsCounter.text = $"FPS: {_fps}";
         }
 
         else
         {
-            fpsCounter.text = $"FPS: {_maxFPS} | RTT: {System.Math.Round(NetworkTime.rtt * 1000)}ms";
+            fpsCounter.text = $"FPS: {_fps} | RTT: {System.Math.Round(NetworkTime.rtt * 1000)}ms";
         }
     }
 
