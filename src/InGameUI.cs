@@ -168,19 +168,19 @@ public class InGameUI : MonoBehaviour
 
             _text_mainPlayerNickname.text = _mainPlayer._nickname;
 
-            string _s;
+            string _classInfo;
 
             if (_pStats._baseClass == false)
             {
-                _s = $"Lv. {_pStats._currentLevel} {_gm._statLogics._emptyClassName}";
+                _classInfo = $"Lv. {_pStats._currentLevel} {_gm._statLogics._emptyClassName}";
             }
 
             else
             {
-                _s = $"Lv. {_pStats._currentLevel} {_pStats._baseClass._baseClassName}";
+                _classInfo = $"Lv. {_pStats._currentLevel} {_pStats._baseClass._baseClassName}";
             }
 
-            _text_mainPlayerClassInfo.text = _s;
+            _text_mainPlayerClassInfo.text = _classInfo;
 
 
             #region Player Stats
