@@ -68,7 +68,7 @@ public class CharacterSelectManager : MonoBehaviour
 		if (_mainMenuManager._mainMenuCondition == MainMenuCondition.In_Game) return;
 		if ((_mainMenuManager._mainMenuCondition != MainMenuCondition.CharacterSelect) && (MainMenuManager._current._mainMenuCondition != MainMenuCondition.CharacterCreation)) return;
 		InputControlManager i_cm = InputControlManager.current;
-		float _sensitivityX = i_cm.altHoriz_input;
+		float _inputX = i_cm.altHoriz_input;
 		float _sensitivityY = i_cm.altVert_input;
 
 		// While apart of Main Menu, This is the camera effect
@@ -82,7 +82,7 @@ public class CharacterSelectManager : MonoBehaviour
 		//If right mouse button is held
 		if (Input.GetKey(KeyCode.Mouse1))
 		{
-			_cameraTransform.Rotate(new Vector3(0, _sensitivityX * _cameraSensitivity, 0));
+			_cameraTransform.Rotate(new Vector3(0, _inputX * _cameraSensitivity, 0));
 			Cursor.visible = false;
 			Cursor.lockState = CursorLockMode.Locked;
 			return;
