@@ -69,7 +69,7 @@ public class CharacterSelectManager : MonoBehaviour
 		if ((_mainMenuManager._mainMenuCondition != MainMenuCondition.CharacterSelect) && (MainMenuManager._current._mainMenuCondition != MainMenuCondition.CharacterCreation)) return;
 		InputControlManager i_cm = InputControlManager.current;
 		float _inputX = i_cm.altHoriz_input;
-		float _sensitivityY = i_cm.altVert_input;
+		float _inputY = i_cm.altVert_input;
 
 		// While apart of Main Menu, This is the camera effect
 		if (_loadCameraEffect)
