@@ -95,7 +95,7 @@ public class CharacterSelectManager : MonoBehaviour
 	{
 		if (_mainMenuManager._mainMenuCondition != MainMenuCondition.CharacterSelect || _isSendingCharacterFile) return;
 
-		#region Manager_BranchA: Handle_DeletePrompt()
+		#region Delete Prompt
 		if (_deleteCharacterPrompt)
 		{
 			_characterCreateButton.interactable = false;
