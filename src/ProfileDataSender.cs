@@ -112,7 +112,7 @@ public class ProfileDataSender : MonoBehaviour
         /// </summary>
         PlayerInventory _pInventory = _pPlayer.GetComponent<PlayerInventory>();
         PlayerCombat _pCombat = _pPlayer.GetComponent<PlayerCombat>();
-        PlayerStats _pStatEntity = _pPlayer.GetComponent<PlayerStats>();
+        PlayerStats _pStats = _pPlayer.GetComponent<PlayerStats>();
         PlayerVisual _pVisual = _pPlayer.GetComponent<PlayerVisual>();
         PlayerCasting _pCasting = _pPlayer.GetComponent<PlayerCasting>();
 
@@ -129,7 +129,7 @@ public class ProfileDataSender : MonoBehaviour
 
         if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
-        Assign_PlayerStats(_pPlayer, _pStatEntity, _message);
+        Assign_PlayerStats(_pPlayer, _pStats, _message);
 
         HostConsole._current.New_LogMessage(string.Format("[ID {0}] Stats profile applied for {1}.", _conn.connectionId, _pPlayer._nickname));
 
@@ -165,9 +165,9 @@ public class ProfileDataSender : MonoBehaviour
 
         if (!NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
 
-        if (_pStatEntity)
+        if (_pStats)
         {
-            _pStatEntity.Apply_StatCalculations();
+            _pStats.Apply_StatCalculations();
             HostConsole._current.New_LogMessage(string.Format("[ID {0}] Initial Stat calculations applied for {1}.", _conn.connectionId, _pPlayer._nickname));
         }
         else yield break;
