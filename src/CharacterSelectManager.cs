@@ -68,8 +68,8 @@ public class CharacterSelectManager : MonoBehaviour
 		if (_mainMenuManager._mainMenuCondition == MainMenuCondition.In_Game) return;
 		if ((_mainMenuManager._mainMenuCondition != MainMenuCondition.CharacterSelect) && (MainMenuManager._current._mainMenuCondition != MainMenuCondition.CharacterCreation)) return;
 		InputControlManager i_cm = InputControlManager.current;
-		float _sensitivityX = i_cm.altHoriz_input;
-		float _sensitivityY = i_cm.altVert_input;
+		float _inputX = i_cm.altHoriz_input;
+		float _inputY = i_cm.altVert_input;
 
 		// While apart of Main Menu, This is the camera effect
 		if (_loadCameraEffect)
@@ -82,7 +82,7 @@ public class CharacterSelectManager : MonoBehaviour
 		//If right mouse button is held
 		if (Input.GetKey(KeyCode.Mouse1))
 		{
-			_cameraTransform.Rotate(new Vector3(0, _sensitivityX * _cameraSensitivity, 0));
+			_cameraTransform.Rotate(new Vector3(0, _inputX * _cameraSensitivity, 0));
 			Cursor.visible = false;
 			Cursor.lockState = CursorLockMode.Locked;
 			return;
@@ -95,7 +95,7 @@ public class CharacterSelectManager : MonoBehaviour
 	{
 		if (_mainMenuManager._mainMenuCondition != MainMenuCondition.CharacterSelect || _isSendingCharacterFile) return;
 
-		#region Manager_BranchA: Handle_DeletePrompt()
+		#region Delete Prompt
 		if (_deleteCharacterPrompt)
 		{
 			_characterCreateButton.interactable = false;
@@ -224,7 +224,7 @@ public class CharacterSelectManager : MonoBehaviour
 		this.Apply_CharacterSelectDisplay();
 	}
 
-	public void Initalize_CharacterFiles(CharacterFile[] _characterFiles)
+	public void Initialize_CharacterFiles(CharacterFile[] _characterFiles)
 	{
 		if (_characterFiles.Length < 1) return;
 		for (int i = 0; i < _characterFiles.Length; i++)
@@ -301,7 +301,7 @@ public class CharacterSelectManager : MonoBehaviour
 		if (!NetworkClient.isConnected) { _isSendingCharacterFile = false; yield break; }
 		_loadCameraEffect = true;
 		yield return new WaitForSeconds(1.6f);
-		this._mainMenuManager.Set_MenuCondition(5);
+		this._mainMenuManager.Set_MenuCondition((int)MainMenuCondition.In_Game);
 		AtlyssNetworkManager._current._profileDataSender.Client_SendCharacterFileData();
 
 		yield return new WaitForSeconds(0.85f);
@@ -314,6 +314,6 @@ public class CharacterSelectManager : MonoBehaviour
 			AtlyssNetworkManager._current.StopHost();
 
 		NetworkClient.Disconnect();
-		this._mainMenuManager.Set_MenuCondition(0);
+		this._mainMenuManager.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 	}
 }

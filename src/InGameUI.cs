@@ -32,7 +32,7 @@ public class InGameUI : MonoBehaviour
 
     [Header("Player Info Cell")]
     [SerializeField] Text _text_mainPlayerNickname = null;
-    [SerializeField] Text _text_mainPayerClassInfo = null;
+    [SerializeField] Text _text_mainPlayerClassInfo = null;
     [SerializeField] TMP_ColorGradient[] _zoneTypeGradients;
 
     [Header("Player Stats Cell")]
@@ -51,7 +51,7 @@ public class InGameUI : MonoBehaviour
     [Header("Buffs / Conditions Cell")]
     [SerializeField] GameObject _conditionIconPrefab = null;
     [SerializeField] Transform _conditionIconContent = null;
-    public List<ConditionListDataEntry> _conditionDataEntires = new List<ConditionListDataEntry>();
+    public List<ConditionListDataEntry> _conditionDataEntries = new List<ConditionListDataEntry>();
 
     [Header("Bag Stats Cell")]
     [SerializeField] Text _text_currencyCounter = null;
@@ -109,19 +109,19 @@ public class InGameUI : MonoBehaviour
 
     void Update_FpsCounter()
     {
-        float _maxFPS;
+        float _fps;
 
-        _maxFPS = 1f / Time.unscaledDeltaTime;
-        _maxFPS = Mathf.RoundToInt(_maxFPS);
+        _fps = 1f / Time.unscaledDeltaTime;
+        _fps = Mathf.RoundToInt(_fps);
 
         if(NetworkClient.active == false)
         {
-            fpsCounter.text = $"FPS: {_maxFPS}";
+            fpsCounter.text = $"FPS: {_fps}";
         }
 
         else
         {
-            fpsCounter.text = $"FPS: {_maxFPS} | RTT: {System.Math.Round(NetworkTime.rtt * 1000)}ms";
+            fpsCounter.text = $"FPS: {_fps} | RTT: {System.Math.Round(NetworkTime.rtt * 1000)}ms";
         }
     }
 
@@ -168,19 +168,19 @@ public class InGameUI : MonoBehaviour
 
             _text_mainPlayerNickname.text = _mainPlayer._nickname;
 
-            string _s;
+            string _classInfo;
 
             if (_pStats._baseClass == false)
             {
-                _s = $"Lv. {_pStats._currentLevel} {_gm._statLogics._emptyClassName}";
+                _classInfo = $"Lv. {_pStats._currentLevel} {_gm._statLogics._emptyClassName}";
             }
 
             else
             {
-                _s = $"Lv. {_pStats._currentLevel} {_pStats._baseClass._baseClassName}";
+                _classInfo = $"Lv. {_pStats._currentLevel} {_pStats._baseClass._baseClassName}";
             }
 
-            _text_mainPayerClassInfo.text = _s;
+            _text_mainPlayerClassInfo.text = _classInfo;
 
 
             #region Player Stats
@@ -281,7 +281,7 @@ public class InGameUI : MonoBehaviour
     void ResetParams_PlayerDisplay()
     {
         _text_mainPlayerNickname.text = "-";
-        _text_mainPayerClassInfo.text = "-";
+        _text_mainPlayerClassInfo.text = "-";
 
         _text_currentHealthCounter.text = "- / -";
         _text_currentManaCounter.text = "- / -";
@@ -319,7 +319,7 @@ public class InGameUI : MonoBehaviour
         ConditionListDataEntry _c = _g.GetComponent<ConditionListDataEntry>();
         _c._conditionData = _conditionData;
 
-        _conditionDataEntires.Add(_c);
+        _conditionDataEntries.Add(_c);
     }
 
     #endregion

@@ -39,13 +39,13 @@ public class MainMenuManager : MonoBehaviour
 
 	[Header("Effects")]
 	[SerializeField] private Color _mainMenuFogColor = Color.white;
-	[SerializeField] private Color _mainmenuAmbientColor = Color.white;
+	[SerializeField] private Color _mainMenuAmbientColor = Color.white;
 	[SerializeField] private float _mainMenuFogDensity = 0.025f;
 
 	[Space]
 	[SerializeField] private Color _characterSelectFogColor = Color.white;
 	[SerializeField] private Color _characterSelectAmbientColor = Color.white;
-	[SerializeField] private float _characterselectFogDensity = 0.025f;
+	[SerializeField] private float _characterSelectFogDensity = 0.025f;
 
 	public GameObject _inGameUIObject;
 	public GameObject _inGameMenuUIObject;
@@ -60,15 +60,15 @@ public class MainMenuManager : MonoBehaviour
 		_current = this;
 	}
 
-	private void Start() => Set_MenuCondition(0);
+	private void Start() => Set_MenuCondition((int)MainMenuCondition.MainMenu);
 
-	public void Reset_MainMenuConditions() => Set_MenuCondition(0);
+	public void Reset_MainMenuConditions() => Set_MenuCondition((int)MainMenuCondition.MainMenu);
 
 	public void Quit_Game() => Application.Quit();
 
 	public void Set_MenuCondition(int _index)
 	{
-		_mainMenuCondition = (MainMenuCondition)(byte)_index;
+		_mainMenuCondition = (MainMenuCondition)_index;
 		_mainMenuCamera.enabled = _mainMenuCondition == MainMenuCondition.MainMenu;
 
 		_mainMenuParentObject.SetActive(_mainMenuCondition == MainMenuCondition.MainMenu);
@@ -78,13 +78,13 @@ public class MainMenuManager : MonoBehaviour
 		_characterSelectUIObject.SetActive(_mainMenuCondition == MainMenuCondition.CharacterSelect);
 		_characterCreationUIObject.SetActive(_mainMenuCondition == MainMenuCondition.CharacterCreation);
 
-		if ((byte)_index == 0)
+		if (_mainMenuCondition == MainMenuCondition.MainMenu)
 		{
 			RenderSettings.fog = this.enabled;
 			RenderSettings.fogDensity = _mainMenuFogDensity;
 			RenderSettings.fogColor = _mainMenuFogColor;
 			RenderSettings.ambientMode = AmbientMode.Trilight;
-			RenderSettings.ambientSkyColor = _mainmenuAmbientColor;
+			RenderSettings.ambientSkyColor = _mainMenuAmbientColor;
 
 			Cursor.lockState = CursorLockMode.None;
 			Cursor.visible = true;
@@ -105,10 +105,10 @@ public class MainMenuManager : MonoBehaviour
 			_mainMenuSelectionBarObject.SetActive(false);
 		}
 
-		if ((byte)_index == 1)
+		if (_mainMenuCondition == MainMenuCondition.CharacterSelect)
 		{
 			RenderSettings.fog = this.enabled;
-			RenderSettings.fogDensity = _characterselectFogDensity;
+			RenderSettings.fogDensity = _characterSelectFogDensity;
 			RenderSettings.fogColor = _characterSelectFogColor;
 			RenderSettings.ambientMode = AmbientMode.Trilight;
 			RenderSettings.ambientSkyColor = _characterSelectAmbientColor;
@@ -118,7 +118,7 @@ public class MainMenuManager : MonoBehaviour
 			_characterSelectManager.Reset_CameraRotation();
 		}
 
-		if ((byte)_index == 2)
+		if (_mainMenuCondition == MainMenuCondition.CharacterCreation)
 		{
 			CharacterCreationManager i_createManager = GetComponent<CharacterCreationManager>();
 			i_createManager.SelectCustomizationTab(0);
@@ -158,7 +158,7 @@ public class MainMenuManager : MonoBehaviour
 		this._serverMotd3Input.text = i_data._motd_3;
 	}
 
-	public void Set_HostMode(int _value) => _networkInitCondition = (NetworkInitCondition)((byte)_value);
+	public void Set_HostMode(int _value) => _networkInitCondition = (NetworkInitCondition)_value;
 
 	public void Init_SingleplayerHost()
 	{
@@ -183,7 +183,7 @@ public class MainMenuManager : MonoBehaviour
 		AtlyssNetworkManager._current._inSoloMode = false;
 		AtlyssNetworkManager._current._inServerMode = true;
 		AtlyssNetworkManager._current.StartServer();
-		Set_MenuCondition(3);
+		Set_MenuCondition((int)MainMenuCondition.ServerMenu);
 	}
 
 	public void Connect_ToServer()
@@ -226,7 +226,7 @@ public class MainMenuManager : MonoBehaviour
 		else
 		{
 			HostConsole._current.Init_NetworkStatusMessage("Connection to server failed. (" + _setAddress + ")");
-			this.Set_MenuCondition(0);
+			this.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 		}
 	}
 }
