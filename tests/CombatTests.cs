@@ -1,4 +1,4 @@
-// Combat and creeps (issue 10), solo in the Outer Field: a test a job, then the damage and threat rules. Animation
+// Combat and creeps, solo in the Outer Field: a test a job, then the damage and threat rules. Animation
 // events belong to clips (art): the tests call them as the clips would (the player's hitbox, projectile, force and
 // dash events, a creep's attack hitbox, the slime's jump).
 using System;

@@ -1,4 +1,4 @@
-// The HUD, menus and presentation (issue 11): the HUD's values, the tab menu, an error prompt, the appearance on
+// The HUD, menus and presentation: the HUD's values, the tab menu, an error prompt, the appearance on
 // the race model, the pool, and a map instance's day and night.
 using Mirror;
 using UnityEngine;

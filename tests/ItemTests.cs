@@ -1,4 +1,4 @@
-// Items (issue 8): pick up, drop, use, equip, the item menu with its slots, quick slots and tooltips, drop
+// Items: pick up, drop, use, equip, the item menu with its slots, quick slots and tooltips, drop
 // tables, then the inventory rules (stacking, full inventory, equip requirements, stat changes).
 using System;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-// The main menu (issue 5): host settings, menu conditions, character creation, character select and delete, each
+// The main menu: host settings, menu conditions, character creation, character select and delete, each
 // pressed through the methods the menu's buttons, fields and sliders call; then the rules they rest on.
 using System.IO;
 using System.Linq;

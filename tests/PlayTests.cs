@@ -1,4 +1,4 @@
-// Playing together (issues 6 and 17): solo, host, clients in other processes joining a dedicated server and
+// Playing together: solo, host, clients in other processes joining a dedicated server and
 // playing in its world, travel between map instances, a ban, a wrong password, chat, and leaving.
 using System.Linq;
 using System.Net.Sockets;

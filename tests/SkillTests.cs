@@ -1,4 +1,4 @@
-// Stats and skills (issue 9): experience and levels, attribute points, classes, the skill library, ranks, loadout,
+// Stats and skills: experience and levels, attribute points, classes, the skill library, ranks, loadout,
 // casting from the action bar, the saved profiles and the skill tooltip; then the rules they rest on.
 using System.Linq;
 using Mirror;

@@ -1,4 +1,4 @@
-// The start (issue 4): the main menu, and the dedicated server with its typed console.
+// The start: the main menu, and the dedicated server with its typed console.
 using System.IO;
 using System.Net;
 using System.Net.Sockets;

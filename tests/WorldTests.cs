@@ -1,4 +1,4 @@
-// The player in the world (issue 7): walking with the camera, jumping, swimming, climbing, interact triggers with a
+// The player in the world: walking with the camera, jumping, swimming, climbing, interact triggers with a
 // dungeon key, the lexicon; then the rules they rest on (dash stamina and cooldown, locks, counters, keys).
 using Mirror;
 using UnityEngine;
