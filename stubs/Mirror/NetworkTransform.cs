@@ -57,7 +57,7 @@ namespace Mirror
             NetworkWriterPooled writer = NetworkWriterPool.Get();
             writer.WriteVector3(position);
             writer.WriteQuaternion(rotation);
-            SendCommandInternal("System.Void Mirror.NetworkTransform::CmdClientToServerSync(UnityEngine.Vector3,UnityEngine.Quaternion)", writer, 0, true);
+            SendCommandInternal("System.Void Mirror.NetworkTransform::CmdClientToServerSync(UnityEngine.Vector3,UnityEngine.Quaternion)", writer, Channels.Reliable, true);
             NetworkWriterPool.Return(writer);
         }
 
@@ -68,7 +68,7 @@ namespace Mirror
             NetworkWriterPooled writer = NetworkWriterPool.Get();
             writer.WriteVector3(destination);
             writer.WriteQuaternion(rotation);
-            SendRPCInternal("System.Void Mirror.NetworkTransform::RpcTeleport(UnityEngine.Vector3,UnityEngine.Quaternion)", writer, 0, true);
+            SendRPCInternal("System.Void Mirror.NetworkTransform::RpcTeleport(UnityEngine.Vector3,UnityEngine.Quaternion)", writer, Channels.Reliable, true);
             NetworkWriterPool.Return(writer);
         }
         // both bodies: the object goes to the position and rotation sent
