@@ -14,16 +14,16 @@ public class MenuTests
     static MainMenuManager Menu => MainMenuManager._current;
     static CharacterSelectManager Select => Menu.GetComponent<CharacterSelectManager>();
     static CharacterCreationManager Creation => Menu.GetComponent<CharacterCreationManager>();
-    static T F<T>(object target, string name) => TestGame.Field<T>(target, name);
+    static T Field<T>(object target, string name) => TestGame.Field<T>(target, name);
     static string SlotFile(int slot) => Path.Combine(TestGame.DataPath, "profileCollections", "atl_characterProfile_" + slot);
     static CharacterFile Saved(int slot) => JsonUtility.FromJson<CharacterFile>(File.ReadAllText(SlotFile(slot)));
-    static CharacterSelectListDataEntry[] Entries => F<Transform>(Select, "_characterSelectListContent").GetComponentsInChildren<CharacterSelectListDataEntry>(true);
-    static string EntryText(int slot) => F<Text>(Entries[slot], "_characterNicknameText").text + " | " + F<Text>(Entries[slot], "_characterInfoText").text;
-    static bool Interactable(object target, string button) => F<Selectable>(target, button).interactable;
+    static CharacterSelectListDataEntry[] Entries => Field<Transform>(Select, "_characterSelectListContent").GetComponentsInChildren<CharacterSelectListDataEntry>(true);
+    static string EntryText(int slot) => Field<Text>(Entries[slot], "_characterNicknameText").text + " | " + Field<Text>(Entries[slot], "_characterInfoText").text;
+    static bool Interactable(object target, string button) => Field<Selectable>(target, button).interactable;
 
-    static void Type(string field, string text) => F<InputField>(Menu, field).text = text;
+    static void Type(string field, string text) => Field<InputField>(Menu, field).text = text;
     static string[] HostFields => new[] { "_serverNameInput", "_serverPasswordInput", "_serverPortInput", "_serverMaxConnectionsInput", "_serverMotd1Input", "_serverMotd2Input", "_serverMotd3Input" };
-    static string[] HostFieldTexts => HostFields.Select(f => F<InputField>(Menu, f).text).ToArray();
+    static string[] HostFieldTexts => HostFields.Select(f => Field<InputField>(Menu, f).text).ToArray();
 
     // the character select screen in a host mode, with a slot selected
     static void SelectSlot(int slot, int hostMode = 0)
@@ -61,7 +61,7 @@ public class MenuTests
         using (var client = new TcpClient()) client.Connect(IPAddress.Loopback, port);
         Assert.False(network._inSoloMode);
         Assert.Equal(new[] { "Realm", "Password: secret", $"Port: {port} (TCP)", "Connections: 1 / 4" },
-            new[] { "_serverNameText", "_serverPasswordText", "_serverPortText", "_serverConnectionsText" }.Select(t => F<Text>(HostConsole._current, t).text));
+            new[] { "_serverNameText", "_serverPasswordText", "_serverPortText", "_serverConnectionsText" }.Select(t => Field<Text>(HostConsole._current, t).text));
         Assert.Empty(TestGame.Errors);
     }
 
@@ -69,7 +69,7 @@ public class MenuTests
     public void Menu_conditions_show_their_objects_the_host_mode_names_the_start_and_quit_ends_the_program()
     {
         TestGame.Start();
-        GameObject[] shown = { F<GameObject>(Menu, "_mainMenuParentObject"), F<GameObject>(Menu, "_mainMenuCanvasObject"), Menu._characterMenuParentObject,
+        GameObject[] shown = { Field<GameObject>(Menu, "_mainMenuParentObject"), Field<GameObject>(Menu, "_mainMenuCanvasObject"), Menu._characterMenuParentObject,
             Menu._characterSelectUIObject, Menu._characterCreationUIObject, Menu._inGameUIObject, Menu._inGameMenuUIObject };
         var expected = new (int condition, string active)[] { (0, "1100000"), (1, "0011000"), (2, "0010100"), (3, "0000000"), (5, "0000011"), (0, "1100000") };
         foreach (var (condition, active) in expected)
@@ -77,14 +77,14 @@ public class MenuTests
             Menu.Set_MenuCondition(condition);
             TestGame.Frames(2);
             Assert.Equal(active, string.Concat(shown.Select(o => o.activeSelf ? "1" : "0")));
-            Assert.Equal(condition == 0, F<Camera>(Menu, "_mainMenuCamera").enabled);
+            Assert.Equal(condition == 0, Field<Camera>(Menu, "_mainMenuCamera").enabled);
         }
         Menu.Set_MenuCondition(1);
         foreach (var (mode, header) in new[] { (2, "Join Game"), (1, "Host Game"), (0, "Singleplayer") })
         {
             Menu.Set_HostMode(mode);
             TestGame.Frames(1);
-            Assert.Equal(header, F<Text>(Select, "_gameModeTypeHeader").text);
+            Assert.Equal(header, Field<Text>(Select, "_gameModeTypeHeader").text);
         }
         Assert.Empty(TestGame.Errors);
         Menu.Quit_Game();
@@ -102,8 +102,8 @@ public class MenuTests
         Creation.RandomizeAll();
         Creation.DefaultAll();
         Creation.SelectBodyPreset_Female();
-        F<Slider>(Creation, "_bodySlider_height").value = 1.1f;
-        F<Slider>(Creation, "_hueSlider").value = 90f;
+        Field<Slider>(Creation, "_bodySlider_height").value = 1.1f;
+        Field<Slider>(Creation, "_hueSlider").value = 90f;
         PlayerRaceModel model = Creation._raceDisplayModels[1];
         int ear = (model._SetEarIndex + 1) % model._earDisplays.Length, hair = (model._SetHairIndex + 1) % model._hairStyles.Length;
         foreach (string apply in new[] { "Ear", "Eye", "Mouth", "Hair", "Misc", "Tail", "Texture" })
@@ -118,15 +118,15 @@ public class MenuTests
 
         var equip = model.GetComponent<RaceModelEquipDisplay>();
         Assert.Equal(new[] { false, true }, Creation._raceDisplayModels.Select(m => m.gameObject.activeSelf));
-        Assert.Equal("Poon", F<Text>(Creation, "_raceDescriptionHeader").text);
+        Assert.Equal("Poon", Field<Text>(Creation, "_raceDescriptionHeader").text);
         Assert.Equal(new Vector3(1f, 1.1f, 1f), model._armatureTransform.localScale);
         Assert.Equal(35.5f, model._baseBodyMesh.GetBlendShapeWeight(1));
         Assert.True(model._earDisplays[ear].transform.parent.gameObject.activeSelf);
         Assert.True(model._hairStyles[hair].gameObject.activeSelf);
-        Assert.Equal((1, 90f, true), (equip._chestDyeIndex, model._setSkinColorProfile._hue, F<MenuElement[]>(Creation, "_customizationTabs")[3].isEnabled));
+        Assert.Equal((1, 90f, true), (equip._chestDyeIndex, model._setSkinColorProfile._hue, Field<MenuElement[]>(Creation, "_customizationTabs")[3].isEnabled));
         Assert.Contains(equip._backWeaponRenders.Concat(equip._rightHandWeaponRenders).Concat(equip._leftHandWeaponRenders), r => r.gameObject.activeSelf);
 
-        F<InputField>(Creation, "_characterNameInputField").text = "Bram";
+        Field<InputField>(Creation, "_characterNameInputField").text = "Bram";
         TestGame.Frames(1);
         Assert.True(Interactable(Creation, "_createCharacterButton"));
         Creation.CreateCharacter();
@@ -140,7 +140,7 @@ public class MenuTests
         Assert.Equal((1.1f, 35.5f, 12f, 90f, true), (look._heightWeight, look._bottomWeight, look._boobWeight, look._setSkinColorProfile._hue, look._displayBoobs));
         Assert.Equal((ear, hair, 1, 1), (look._setEar, look._setHairStyle, look._chestDyeIndex, look._legsDyeIndex));
         StatStruct stats = file._statsProfile._baseStatStruct;
-        Assert.Equal(new[] { "_attackStatCounter", "_defenseStatCounter", "_magicAttackStatCounter", "_rangedAttackStatCounter" }.Select(c => F<Text>(Creation, c).text),
+        Assert.Equal(new[] { "_attackStatCounter", "_defenseStatCounter", "_magicAttackStatCounter", "_rangedAttackStatCounter" }.Select(c => Field<Text>(Creation, c).text),
             new[] { stats._attack, stats._defense, stats._magicAttack, stats._rangedAttack }.Select(s => s.ToString()));
         Assert.All(new[] { stats._attack, stats._defense, stats._magicAttack, stats._rangedAttack }, s => Assert.InRange(s, 1, 5));
         Assert.Equal(new[] { ("Health Potion", false, 3), ("Leather Top", true, 1), ("Leather Pants", true, 1), ("Short Bow", true, 1) },
@@ -158,7 +158,7 @@ public class MenuTests
         SelectSlot(1);
         Assert.Equal(7, Entries.Length);
         Assert.Equal(new[] { "Nix | Lv. 1 Freelancer", "Tova | Lv. 1 Freelancer", "Empty Slot | -" }, new[] { 0, 1, 2 }.Select(EntryText));
-        Assert.True(F<Image>(Entries[1], "_selectedImage").enabled);
+        Assert.True(Field<Image>(Entries[1], "_selectedImage").enabled);
         CharacterFile tova = Saved(1);
         PlayerRaceModel model = Creation._raceDisplayModels[1];
         Assert.Equal(new[] { false, true }, Creation._raceDisplayModels.Select(m => m.gameObject.activeSelf));
@@ -169,7 +169,7 @@ public class MenuTests
         Assert.Equal((false, true, true), (Interactable(Select, "_characterCreateButton"), Interactable(Select, "_characterDeleteButton"), Interactable(Select, "_enterGameButton")));
 
         Select.Init_DeleteCharacterPrompt(true);
-        F<InputField>(Select, "_characterDeleteConfirmInput").text = "Tova";
+        Field<InputField>(Select, "_characterDeleteConfirmInput").text = "Tova";
         TestGame.Frames(1);
         Assert.True(Interactable(Select, "_characterDeleteConfirmButton"));
         Select.Init_DeleteCharacter();
@@ -221,7 +221,7 @@ public class MenuTests
         Select.Init_DeleteCharacterPrompt(true);
         foreach (string typed in new[] { "", "nix", "Nix ", "Ni" })
         {
-            F<InputField>(Select, "_characterDeleteConfirmInput").text = typed;
+            Field<InputField>(Select, "_characterDeleteConfirmInput").text = typed;
             TestGame.Frames(1);
             Assert.False(Interactable(Select, "_characterDeleteConfirmButton"));
         }
@@ -230,7 +230,7 @@ public class MenuTests
 
         Select.Init_DeleteCharacterPrompt(false);
         TestGame.Frames(1);
-        Assert.Equal(string.Empty, F<InputField>(Select, "_characterDeleteConfirmInput").text);
+        Assert.Equal(string.Empty, Field<InputField>(Select, "_characterDeleteConfirmInput").text);
         Assert.Equal((true, true), (Interactable(Select, "_enterGameButton"), Entries[1]._characterFileSelectButton.interactable));
         Assert.Equal("Nix", Saved(0)._nickName);
         Assert.Empty(TestGame.Errors);
@@ -252,7 +252,7 @@ public class MenuTests
         Type("_serverPortInput", " 7000 ");
         Menu.Save_HostSettingsToProfile();
         Assert.Equal(7000, ProfileDataManager._current._hostSettingsProfile._serverPort);
-        Assert.Equal("7000", F<InputField>(Menu, "_serverPortInput").text);
+        Assert.Equal("7000", Field<InputField>(Menu, "_serverPortInput").text);
         Assert.Empty(TestGame.Errors);
     }
 }
