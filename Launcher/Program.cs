@@ -65,7 +65,7 @@ namespace Launcher
         {
             MainMenuManager menu = MainMenuManager._current;
             menu.Set_HostMode(hostMode);
-            menu.Set_MenuCondition(1);
+            menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
             if (slot < 0 || slot >= ProfileDataManager._current._characterFiles.Length)
             {
                 Console.Error.WriteLine($"There is no character slot {slot}.");
@@ -89,14 +89,14 @@ namespace Launcher
         {
             MainMenuManager menu = MainMenuManager._current;
             CharacterCreationManager creation = menu.GetComponent<CharacterCreationManager>();
-            menu.Set_MenuCondition(1);
+            menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
             if (slot < 0 || slot >= ProfileDataManager._current._characterFiles.Length) return Fail($"There is no character slot {slot}.");
             ProfileDataManager._current.Set_FileIndex(slot);
             EngineHost.Run(2);
             if (!((Button)Blanks.Get(menu.GetComponent<CharacterSelectManager>(), "_characterCreateButton")).interactable)
                 return Fail($"Character slot {slot} already holds a character.");
             if (race < 0 || race >= creation._raceDisplayModels.Length) return Fail($"There is no race {race} (0 to {creation._raceDisplayModels.Length - 1}).");
-            menu.Set_MenuCondition(2);
+            menu.Set_MenuCondition((int)MainMenuCondition.CharacterCreation);
             creation.SelectRace(race);
             EngineHost.RunUntil(() => !(bool)Blanks.Get(creation, "_isRollingStats"), 60);
             ((InputField)Blanks.Get(creation, "_characterNameInputField")).text = nickname;
