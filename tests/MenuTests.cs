@@ -29,7 +29,7 @@ public class MenuTests
     static void SelectSlot(int slot, int hostMode = 0)
     {
         Menu.Set_HostMode(hostMode);
-        Menu.Set_MenuCondition(1);
+        Menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         Entries[slot].Select_CharacterData();
         TestGame.Frames(2);
     }
@@ -43,7 +43,7 @@ public class MenuTests
         for (int i = 0; i < typed.Length; i++) Type(HostFields[i], typed[i]);
         Menu.Save_HostSettingsToProfile();
         Type("_serverNameInput", "unsaved");
-        Menu.Set_MenuCondition(0);
+        Menu.Set_MenuCondition((int)MainMenuCondition.MainMenu);
         Assert.Equal(typed, HostFieldTexts);
 
         TestGame.Start(TestGame.DataPath);
@@ -79,7 +79,7 @@ public class MenuTests
             Assert.Equal(active, string.Concat(shown.Select(o => o.activeSelf ? "1" : "0")));
             Assert.Equal(condition == 0, Field<Camera>(Menu, "_mainMenuCamera").enabled);
         }
-        Menu.Set_MenuCondition(1);
+        Menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         foreach (var (mode, header) in new[] { (2, "Join Game"), (1, "Host Game"), (0, "Singleplayer") })
         {
             Menu.Set_HostMode(mode);
@@ -95,9 +95,9 @@ public class MenuTests
     public void Character_creation_shows_the_choices_on_the_race_model_and_writes_them_to_the_slot()
     {
         TestGame.Start();
-        Menu.Set_MenuCondition(1);
+        Menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         Entries[2].Select_CharacterData();
-        Menu.Set_MenuCondition(2);
+        Menu.Set_MenuCondition((int)MainMenuCondition.CharacterCreation);
         Creation.SelectRace(1);
         Creation.RandomizeAll();
         Creation.DefaultAll();
@@ -246,7 +246,7 @@ public class MenuTests
             Type("_serverNameInput", "Renamed");
             Type(field, typed);
             Menu.Save_HostSettingsToProfile();
-            Menu.Set_MenuCondition(0);
+            Menu.Set_MenuCondition((int)MainMenuCondition.MainMenu);
             Assert.Equal(saved.Skip(1).Prepend("Renamed"), HostFieldTexts);
         }
         Type("_serverPortInput", " 7000 ");

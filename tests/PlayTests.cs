@@ -58,7 +58,7 @@ public class PlayTests
         AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)port;
         MainMenuManager menu = MainMenuManager._current;
         menu.Set_HostMode(2);
-        menu.Set_MenuCondition(1);
+        menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         ProfileDataManager._current.Set_FileIndex(0);
         TestGame.Frames(2);
         menu.GetComponent<CharacterSelectManager>().Select_CharacterFile();

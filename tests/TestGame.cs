@@ -38,9 +38,9 @@ public static class TestGame
     {
         MainMenuManager menu = MainMenuManager._current;
         CharacterCreationManager creation = menu.GetComponent<CharacterCreationManager>();
-        menu.Set_MenuCondition(1);
+        menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         ProfileDataManager._current.Set_FileIndex(slot);
-        menu.Set_MenuCondition(2);
+        menu.Set_MenuCondition((int)MainMenuCondition.CharacterCreation);
         creation.SelectRace(race);
         Frames(30);
         Field<UnityEngine.UI.InputField>(creation, "_characterNameInputField").text = nickname;
@@ -54,7 +54,7 @@ public static class TestGame
     {
         MainMenuManager menu = MainMenuManager._current;
         menu.Set_HostMode(hostMode);
-        menu.Set_MenuCondition(1);
+        menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         ProfileDataManager._current.Set_FileIndex(slot);
         Frames(2);
         menu.GetComponent<CharacterSelectManager>().Select_CharacterFile();
