@@ -57,7 +57,7 @@ public class PlayTests
         if (create) TestGame.CreateCharacter(0, "Visitor");
         AtlyssNetworkManager._current.GetComponent<TelepathyTransport>().port = (ushort)port;
         MainMenuManager menu = MainMenuManager._current;
-        menu.Set_HostMode(2);
+        menu.Set_HostMode((int)NetworkInitCondition.Join_Multiplayer);
         menu.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         ProfileDataManager._current.Set_FileIndex(0);
         TestGame.Frames(2);
