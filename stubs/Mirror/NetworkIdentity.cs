@@ -85,7 +85,7 @@ namespace Mirror
 
         void OnDestroy()
         {
-            if (isServer) NetworkServer.Reset(this);
+            if (isServer) NetworkServer.UnSpawnInternal(this);
             else if (isClient) NetworkClient.StopClientObject(this);
         }
     }

@@ -71,7 +71,7 @@ namespace Mirror
             foreach (NetworkConnectionToClient conn in connections.Values) conn.isReady = false;
             foreach (NetworkIdentity identity in spawned.Values.ToArray())
             {
-                Reset(identity);
+                UnSpawnInternal(identity);
                 if (identity && identity.sceneId == 0) UnityEngine.Object.Destroy(identity.gameObject);
             }
             spawned.Clear();
@@ -174,7 +174,7 @@ namespace Mirror
         {
             foreach (NetworkIdentity identity in conn.owned.ToArray())
             {
-                Reset(identity);
+                UnSpawnInternal(identity);
                 if (identity) UnityEngine.Object.Destroy(identity.gameObject);
             }
             conn.owned.Clear();
@@ -215,11 +215,11 @@ namespace Mirror
         public static void UnSpawn(GameObject obj)
         {
             NetworkIdentity identity = obj ? obj.GetComponent<NetworkIdentity>() : null;
-            if (identity && identity.isServer) Reset(identity);
+            if (identity && identity.isServer) UnSpawnInternal(identity);
         }
 
         // Unspawns: the host client's side stops first, then the server's; the object itself stays.
-        internal static void Reset(NetworkIdentity identity)
+        internal static void UnSpawnInternal(NetworkIdentity identity)
         {
             if (!identity.isServer) return;
             NetworkClient.StopClientObject(identity);
